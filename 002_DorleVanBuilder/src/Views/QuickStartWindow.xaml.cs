@@ -1,0 +1,17 @@
+using System;
+using System.Windows;
+using DorleVan.Builder.Views.Settings;
+
+namespace DorleVan.Builder.Views
+{
+    public partial class QuickStartWindow : Window
+    {
+        public QuickStartWindow()
+        {
+            InitializeComponent();
+            PageHost.CloseAction = Close;
+            // On close, disposes the DataContext if it implements IDisposable.
+            Closed += (_, _) => (DataContext as IDisposable)?.Dispose();
+        }
+    }
+}
