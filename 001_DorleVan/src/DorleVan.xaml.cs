@@ -836,20 +836,4 @@ namespace DorleVan
             }
         }
     }
-    #region datagrid to Manager
-    /// в этой обертке храняться данные для записи в DataGrid
-    public class GridOrders
-    {
-        public int Ticket { get; set; }
-        public string Symbol { get; set; }
-        public string OrderType { get; set; }
-        public double Profit { get; set; }
-        public double Price { get; set; }
-        public double SL { get; set; }
-        public double TP { get; set; }
-        public int Magick { get; set; }
-        public string Comment { get; set; }
-        public Color Color { get; set; }
-    }
-    #endregion
 }

@@ -48,10 +48,10 @@ namespace DorleVan
                     {
                         StartWinActiv = true;
                         DorleVanWin tempwindow = new DorleVanWin(Symbol, SymbolStatus);
-                        // ShowDialog blocks until the window closes, so Window is assigned only
-                        // after closing and stays null while the panel is open.
-                        tempwindow.ShowDialog();
+                        // Window is assigned before ShowDialog blocks, so the open panel is
+                        // reachable (PowerBoolShutDown, OrderManager) while it runs.
                         Window = tempwindow;
+                        tempwindow.ShowDialog();
                     }
                 }
                 catch (Exception e)

@@ -91,7 +91,6 @@ namespace DorleVan
                 Uri address = new Uri(HTTP + "Service.svc");
                 EndpointAddress EA = new EndpointAddress(address);
                 var binding = new BasicHttpBinding();
-                binding.HostNameComparisonMode = HostNameComparisonMode.StrongWildcard;
                 binding.Security.Mode = BasicHttpSecurityMode.None;
                 binding.MaxBufferSize = 40000000;
                 binding.MaxReceivedMessageSize = 40000000;
