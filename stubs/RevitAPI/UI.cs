@@ -1,0 +1,122 @@
+// Stand-in for the Revit API (Autodesk.Revit.UI, .Attributes): not the real library. What an
+// add-in's start meets: the application it is loaded by, its ribbon, the command data Revit
+// passes to a command, and the task dialog.
+using System;
+using System.Collections.Generic;
+using Autodesk.Revit.DB;
+
+namespace Autodesk.Revit.UI
+{
+    public enum Result { Cancelled = -1, Succeeded = 0, Failed = 1 }
+
+    public interface IExternalApplication
+    {
+        Result OnStartup(UIControlledApplication application);
+        Result OnShutdown(UIControlledApplication application);
+    }
+
+    public interface IExternalCommand
+    {
+        Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
+    }
+
+    public class ElementSet : List<Element>
+    {
+    }
+
+    public class UIDocument
+    {
+        public UIDocument(Document document) { Document = document; }
+        public Document Document { get; }
+    }
+
+    public class UIApplication
+    {
+        public UIDocument ActiveUIDocument { get; set; }
+        /// <summary>The handle of Revit's main window; windows opened by the add-in are owned by it.</summary>
+        public IntPtr MainWindowHandle { get; set; }
+    }
+
+    public class ExternalCommandData
+    {
+        public ExternalCommandData(UIApplication application) { Application = application; }
+        public UIApplication Application { get; }
+    }
+
+    public class UIControlledApplication
+    {
+        public List<string> Tabs { get; } = new List<string>();
+        public List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();
+
+        public void CreateRibbonTab(string tabName)
+        {
+            if (Tabs.Contains(tabName)) throw new ArgumentException("A tab with this name already exists.");
+            Tabs.Add(tabName);
+        }
+
+        public RibbonPanel CreateRibbonPanel(string tabName, string panelName)
+        {
+            if (!Tabs.Contains(tabName)) throw new ArgumentException("No tab with this name exists.");
+            var panel = new RibbonPanel(tabName, panelName);
+            Panels.Add(panel);
+            return panel;
+        }
+    }
+
+    public class RibbonPanel
+    {
+        public RibbonPanel(string tabName, string name) { TabName = tabName; Name = name; }
+        public string TabName { get; }
+        public string Name { get; }
+        public List<PushButtonData> Items { get; } = new List<PushButtonData>();
+
+        public RibbonItem AddItem(PushButtonData data)
+        {
+            Items.Add(data);
+            return new RibbonItem(data.Name);
+        }
+    }
+
+    public class RibbonItem
+    {
+        public RibbonItem(string name) { Name = name; }
+        public string Name { get; }
+        public string ToolTip { get; set; }
+    }
+
+    public class PushButtonData
+    {
+        public PushButtonData(string name, string text, string assemblyName, string className)
+        {
+            Name = name; Text = text; AssemblyName = assemblyName; ClassName = className;
+        }
+        public string Name { get; }
+        public string Text { get; }
+        public string AssemblyName { get; }
+        public string ClassName { get; }
+        public string ToolTip { get; set; }
+    }
+
+    public static class TaskDialog
+    {
+        /// <summary>What the dialogs showed, oldest first (the stand-in has no screen).</summary>
+        public static readonly List<string> Shown = new List<string>();
+
+        public static void Show(string title, string mainInstruction)
+        {
+            lock (Shown) Shown.Add(title + ": " + mainInstruction);
+        }
+    }
+}
+
+namespace Autodesk.Revit.Attributes
+{
+    public enum TransactionMode { Manual, ReadOnly }
+
+    [AttributeUsage(AttributeTargets.Class)]
+    public sealed class TransactionAttribute : Attribute
+    {
+        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
+        public TransactionMode Mode { get; }
+    }
+}
