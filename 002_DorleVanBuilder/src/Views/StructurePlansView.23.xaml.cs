@@ -479,8 +479,9 @@ public partial class StructurePlansView : UserControl
         double x1, y1, x2, y2;
         try
         {
-            x1 = bc.FirstControlPoint.X;  y1 = bc.FirstControlPoint.Y;
-            x2 = bc.SecondControlPoint.X; y2 = bc.SecondControlPoint.Y;
+            var cubic = (UglyToad.PdfPig.Core.PdfSubpath.CubicBezierCurve)bc; // a quadratic one falls to the chord
+            x1 = cubic.FirstControlPoint.X;  y1 = cubic.FirstControlPoint.Y;
+            x2 = cubic.SecondControlPoint.X; y2 = cubic.SecondControlPoint.Y;
         }
         catch
         {

@@ -21,7 +21,7 @@ using DorleVan.Builder.Elements.Piles;
 using DorleVan.Builder.Elements.Slabs;
 using DorleVan.Builder.Models;
 using DorleVan.Builder.Geometry;
-using PdfPigPath = UglyToad.PdfPig.Content.PdfPath;
+using PdfPigPath = UglyToad.PdfPig.Graphics.PdfPath;
 using WpfMatrix = System.Windows.Media.Matrix;
 using WpfPath = System.Windows.Shapes.Path;
 using WpfPoint = System.Windows.Point;

@@ -957,7 +957,7 @@ public partial class StructurePlansView : UserControl
                     ? new Vec2(_drawingFromPoint.Value.X - offX, _drawingFromPoint.Value.Y - offY)
                     : (Vec2?)null;
 
-                var localRes = _cadStore.Index.QueryNear(mouseDwgAdjusted, snapRadiusWorld * 3, CadPrimVisibleForSnap);
+                var localRes = _cadStore.Index.Query(mouseDwgAdjusted, snapRadiusWorld * 3, CadPrimVisibleForSnap);
                 if (localRes.Count > 0)
                 {
                     var cands = SnapCalculator.CollectSnapPoints(localRes, mouseDwgAdjusted, snapRadiusWorld, anchor);

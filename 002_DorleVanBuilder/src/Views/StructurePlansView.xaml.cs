@@ -591,7 +591,7 @@ namespace DorleVan.Builder.Views
             if (_cadStore.Index != null)
             {
                 // The index returns only primitives on visible layers.
-                foreach (CadPrimitive p in _cadStore.Index.Candidates(q, searchRadius, CadPrimVisibleForSnap))
+                foreach (CadPrimitive p in _cadStore.Index.Query(q, searchRadius, CadPrimVisibleForSnap))
                 {
                     double d = CadPrimDistance(p, q);
                     if (d < bestDist) { bestDist = d; best = p.Layer; }

@@ -23,7 +23,7 @@ public sealed class CadVisualPolyline : CadVisual
     public IReadOnlyList<Vec2> Points { get; }
     public bool Closed { get; }
 
-    public CadVisualPolyline(IReadOnlyList<Vec2> points, bool closed)
+    public CadVisualPolyline(IReadOnlyList<Vec2> points, bool closed = false)
     {
         Points = points ?? Array.Empty<Vec2>();
         Closed = closed;

@@ -819,7 +819,7 @@ public static class CadDxfImporter
         shiftX = 0; shiftY = 0;
         // NativeBounds only grows from primitives, so text, fills and dimensions take no part in
         // centring. Empty bounds leave the shift at zero.
-        if (placement == CadPlacementMode.CenterExtents && !nb.IsEmpty)
+        if (placement == CadPlacementMode.CenterOnImportedBounds && !nb.IsEmpty)
         {
             shiftX = (minX + maxX) * 0.5;
             shiftY = (minY + maxY) * 0.5;

@@ -4,6 +4,9 @@ using DorleVan.Builder.Models.Cad;
 
 namespace DorleVan.Builder.Views.Cad
 {
+    // WPF's Geometry, not the DorleVan.Builder.Geometry namespace that this namespace sees first.
+    using Geometry = System.Windows.Media.Geometry;
+
     public sealed class CadRenderBatch
     {
         public string Layer { get; init; } = "0";
