@@ -4,6 +4,8 @@ public enum CallKind
 {
     Login = 0,
     AuthenticatedCall = 1,
+    /// <summary>The classifier's name for a call made without a token: the sign-in call.</summary>
+    Unauthenticated = Login,
 }
 
 /// <summary>
@@ -41,6 +43,7 @@ public enum MessageKey
     ClientFault = 25,
     ResponseUnreadable = 26,
     DeviceIdentityUnavailable = 27,
+    ChargeOutcomeUncertain = 28,
 }
 
 /// <summary>
@@ -82,6 +85,9 @@ public enum OutcomeCode
     MalformedResponse = 21,
     UnexpectedServerError = 22,
     ClientVersionUnsupported = 23,
+    TransportUnavailable = 24,
+    RequestAbortedOrTimedOut = 25,
+    ChargeOutcomeUncertain = 26,
 }
 
 public enum ServerOriginKind

@@ -10,6 +10,8 @@ public enum AccountStatus
     SignedIn,
     NotVerified,
     Suspended,
+    Offline,
+    SignedInNotValidated,
 }
 
 /// <summary>

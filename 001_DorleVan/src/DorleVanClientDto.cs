@@ -214,6 +214,23 @@ namespace DorleVan
         }
     }
 
+    /// <summary>
+    /// A reply that allows or refuses with a reason code. The clients read a success body through
+    /// it; a body without it counts as not allowed.
+    /// </summary>
+    public interface IBusinessResult
+    {
+        bool Allowed { get; }
+        ProtectedActionReasonCode ReasonCode { get; }
+    }
+
+    /// <summary>
+    /// Base of the protected-session replies (start, heartbeat, validate).
+    /// </summary>
+    public abstract class ProtectedActionClientCapture
+    {
+    }
+
     public class StartSessionRequest
     {
         public int DeviceId { get; set; }
@@ -227,7 +244,7 @@ namespace DorleVan
         public string ClientRequestId { get; set; }
     }
 
-    public class StartSessionResponse : ProtectedActionClientCapture
+    public class StartSessionResponse : ProtectedActionClientCapture, IBusinessResult
     {
         public bool Allowed { get; set; }
         public int? SessionId { get; set; }
@@ -248,7 +265,7 @@ namespace DorleVan
         public string ServerNonce { get; set; } = string.Empty;
     }
 
-    public class HeartbeatResponse : ProtectedActionClientCapture
+    public class HeartbeatResponse : ProtectedActionClientCapture, IBusinessResult
     {
         public bool Allowed { get; set; }
         public ProtectedActionReasonCode ReasonCode { get; set; }
@@ -263,7 +280,7 @@ namespace DorleVan
         public string FeatureKey { get; set; } = "core.export-modified-etabs";
     }
 
-    public class ValidateSessionResponse : ProtectedActionClientCapture
+    public class ValidateSessionResponse : ProtectedActionClientCapture, IBusinessResult
     {
         public bool Allowed { get; set; }
         public ProtectedActionReasonCode ReasonCode { get; set; }

@@ -7,6 +7,15 @@ namespace DorleVan
     // ─────────────────────────────────────────────────────────────────────
     //  Server options and client login wire DTOs
     // ─────────────────────────────────────────────────────────────────────
+    public static class DorleVanServerDefaults
+    {
+        /// <summary>
+        /// No server address is built in: until server-settings.json names one, the client is
+        /// unconfigured and refuses protected actions. Official builds use their own fixed origin.
+        /// </summary>
+        public const string FallbackBaseUrl = "";
+    }
+
     public class DorleVanServerOptions
     {
         public string BaseUrl { get; set; } = DorleVanServerDefaults.FallbackBaseUrl;

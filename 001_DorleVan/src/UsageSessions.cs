@@ -1,3 +1,5 @@
+using System;
+
 namespace DorleVan;
 
 /// <summary>
@@ -44,6 +46,8 @@ public enum UsageSessionFinalizeStatus
     AlreadyConsumed = 5,
     InvalidRequest = 6,
     RecoveryExpired = 7,
+    /// <summary>What the tolerant converter reads for a status it cannot map.</summary>
+    Error = 99,
 }
 
 /// <summary>
@@ -58,4 +62,23 @@ public enum UsageSessionReserveStatus
     EmailNotConfirmed = 5,
     TooManyUnfinishedOperations = 6,
     AttemptAlreadyUsed = 7,
+    ChromeTokensRequired = 8,
+    InsufficientTokens = 9,
+    InvalidInput = 10,
+    AccountStateChanged = 11,
+    /// <summary>What the tolerant converter reads for a status it cannot map.</summary>
+    Error = 99,
+}
+
+/// <summary>
+/// A status is known when the enum names it; the converters write any other value as its number.
+/// </summary>
+public static class UsageSessionReserveStatusExtensions
+{
+    public static bool IsKnown(this UsageSessionReserveStatus status) => Enum.IsDefined(status);
+}
+
+public static class UsageSessionFinalizeStatusExtensions
+{
+    public static bool IsKnown(this UsageSessionFinalizeStatus status) => Enum.IsDefined(status);
 }

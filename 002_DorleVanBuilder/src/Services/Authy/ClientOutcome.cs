@@ -27,15 +27,15 @@ public sealed class ClientCallResult
 	public static ClientCallResult Transport(CallKind kind, bool timedOut = false) =>
 		new() { Kind = kind, TransportFailed = true, TimedOut = timedOut };
 
-	public static ClientCallResult Http(CallKind kind, int status, bool allowed = false,
-		ProtectedActionReasonCode? reason = null, bool malformed = false, string errorReasonCode = null) =>
+	public static ClientCallResult Http(CallKind kind, int statusCode, bool allowed = false,
+		ProtectedActionReasonCode? reasonCode = null, bool envelopeExceededCap = false, string errorReasonCode = null) =>
 		new()
 		{
 			Kind = kind,
-			HttpStatus = status,
+			HttpStatus = statusCode,
 			Allowed = allowed,
-			ReasonCode = reason,
-			MalformedBody = malformed,
+			ReasonCode = reasonCode,
+			MalformedBody = envelopeExceededCap,
 			ErrorReasonCode = errorReasonCode
 		};
 }

@@ -110,7 +110,7 @@ public sealed class BuilderLicenseClient
             // HttpClient's own timeout throws TaskCanceledException, which derives from
             // OperationCanceledException, so it is also reported as a timeout rather than a plain
             // transport failure.
-            return new ServerCall<TResponse> { Result = ClientCallResult.Transport(CallKind.AuthenticatedCall, timeout: true) };
+            return new ServerCall<TResponse> { Result = ClientCallResult.Transport(CallKind.AuthenticatedCall, timedOut: true) };
         }
         catch (Exception)
         {
@@ -148,7 +148,7 @@ public sealed class BuilderLicenseClient
             {
                 return new ServerCall<TResponse>
                 {
-                    Result = ClientCallResult.Http(CallKind.AuthenticatedCall, status, malformedResponse: true)
+                    Result = ClientCallResult.Http(CallKind.AuthenticatedCall, status, envelopeExceededCap: true)
                 };
             }
 
@@ -168,7 +168,7 @@ public sealed class BuilderLicenseClient
             // malformed rather than as a timeout.
             return new ServerCall<TResponse>
             {
-                Result = ClientCallResult.Http(CallKind.AuthenticatedCall, status, malformedResponse: true)
+                Result = ClientCallResult.Http(CallKind.AuthenticatedCall, status, envelopeExceededCap: true)
             };
         }
     }

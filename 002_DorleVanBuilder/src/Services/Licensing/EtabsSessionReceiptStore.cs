@@ -910,7 +910,7 @@ public static class EtabsSessionReconciler
             return false;
         }
         var reserved = call.Body;
-        if (reserved.Allowed && reserved.Status == DorleVan.Builder.Models.Licensing.UsageSessionReserveStatus.Reserved)
+        if (reserved.Allowed && reserved.Status == UsageSessionReserveStatus.Reserved)
         {
             // A reserved answer without a well-formed run id cannot be released. The intent stays
             // and the pass continues.
@@ -940,10 +940,10 @@ public static class EtabsSessionReconciler
         }
         // A denied reserve with one of these statuses drops the intent without any release call.
         if (!reserved.Allowed
-            && reserved.Status is DorleVan.Builder.Models.Licensing.UsageSessionReserveStatus.ChromeTokensRequired
-                or DorleVan.Builder.Models.Licensing.UsageSessionReserveStatus.InsufficientTokens
-                or DorleVan.Builder.Models.Licensing.UsageSessionReserveStatus.InvalidInput
-                or DorleVan.Builder.Models.Licensing.UsageSessionReserveStatus.AccountStateChanged)
+            && reserved.Status is UsageSessionReserveStatus.ChromeTokensRequired
+                or UsageSessionReserveStatus.InsufficientTokens
+                or UsageSessionReserveStatus.InvalidInput
+                or UsageSessionReserveStatus.AccountStateChanged)
         {
             EtabsSessionReceiptStore.ClearIntent(receipt);
         }

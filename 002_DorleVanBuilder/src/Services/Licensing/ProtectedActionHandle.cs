@@ -151,7 +151,7 @@ public sealed class ProtectedActionHandle
 
             if (response.Body is not null
                 && ProtectedActionRunner.ClassifyFinalizeBody(response.Body)
-                    == FinalizeBodyOutcome.TerminalSuccess)
+                    == ProtectedActionRunner.FinalizeDecision.Confirmed)
             {
                 EtabsSessionReceiptStore.Clear(
                     _accountKey, _runId, _attemptKey);

@@ -4,7 +4,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
 using DorleVan.Builder.Models.Licensing;
-using DorleVan.Builder.Models.ProtectedSessions;
 using DorleVan.Builder.Models.ServerAuth;
 using DorleVan.Builder.Services.Authy;
 using DorleVan.Builder.Services.ProtectedSessions;
@@ -14,7 +13,7 @@ using DorleVan.Builder.Views;
 
 namespace DorleVan.Builder.Services.Licensing
 {
-    public static class ProtectedActionRunner
+    public static partial class ProtectedActionRunner
     {
         /// <summary>The message shown when the reserve reports no ETABS sessions left.</summary>
         private const string NoEtabsSessionsMessage =
@@ -267,7 +266,7 @@ namespace DorleVan.Builder.Services.Licensing
                     // resolved by the reconcile later.
                     await manager.EndAsync();
                     ShowMessage(LicensingErrorMessages.For(
-                        Services.Authy.MessageKey.ChargeOutcomeUncertain));
+                        MessageKey.ChargeOutcomeUncertain));
                     return PipelineResult.Aborted();
                 }
                 if (reserve.Gate == ReserveGate.InsufficientBalance)
@@ -369,9 +368,9 @@ namespace DorleVan.Builder.Services.Licensing
         {
             // Only CHARGE_OUTCOME_UNCERTAIN maps to Uncertain. Every other outcome is Unavailable
             // with that outcome's message.
-            Services.Authy.OutcomeCode code = outcome.Code;
-            return code == Services.Authy.OutcomeCode.ChargeOutcomeUncertain
-            ? (ReserveGate.Uncertain, Services.Authy.MessageKey.ChargeOutcomeUncertain)
+            OutcomeCode code = outcome.Code;
+            return code == OutcomeCode.ChargeOutcomeUncertain
+            ? (ReserveGate.Uncertain, MessageKey.ChargeOutcomeUncertain)
             : (ReserveGate.Unavailable, outcome.MessageKey);
         }
 
@@ -440,43 +439,6 @@ namespace DorleVan.Builder.Services.Licensing
             }
             return RefusalMessageFor(decision);
         }
-
-        /// <summary>True when the answer proves no reservation can exist for the attempt:
-        /// HTTP 400, 401, 403 or 426, or a 409 other than CHARGE_OUTCOME_UNCERTAIN.</summary>
-        internal static bool NoHoldPossible(ClientCallResult result)
-        {
-            // Without an HTTP status the request may have reached the server, so a hold is never
-            // ruled out and the intent is kept.
-            if (result.TransportFailed || result.HttpStatus is not { } status) return false;
-            if (status is 400 or 401 or 403 or 426) return true;
-            // The reason code is matched case-sensitively. Any other spelling counts as a plain
-            // 409, and the intent is cleared.
-            return status == 409 &&
-                   !string.Equals(result.ErrorReasonCode,
-                       "CHARGE_OUTCOME_UNCERTAIN", StringComparison.Ordinal);
-        }
-
-        /// <summary>What a finalize answer decides about the reserved press.</summary>
-        internal enum FinalizeDecision
-        {
-            /// <summary>A consumed, successful state came back — the charge stands confirmed.</summary>
-            Confirmed,
-            /// <summary>NOT_RESERVED / RECOVERY_EXPIRED: a terminal answer.</summary>
-            Terminal,
-            /// <summary>No usable terminal answer — the intent is kept.</summary>
-            Keep
-        }
-
-        /// <summary>The finalize body-to-decision mapping in one place.</summary>
-        internal static FinalizeDecision ClassifyFinalizeBody(FinalizeUsageSessionResponse body) =>
-            body.Status switch
-            {
-                UsageSessionFinalizeStatus.Consumed or UsageSessionFinalizeStatus.AlreadyConsumed
-                    => body.Success ? FinalizeDecision.Confirmed : FinalizeDecision.Keep,
-                UsageSessionFinalizeStatus.NotReserved or UsageSessionFinalizeStatus.RecoveryExpired
-                    => FinalizeDecision.Terminal,
-                _ => FinalizeDecision.Keep
-            };
 
         /// <summary>Best-effort release of a held reservation. On a successful release the
         /// stored intent is cleared; failures are swallowed and the intent stays.</summary>
@@ -572,7 +534,7 @@ namespace DorleVan.Builder.Services.Licensing
                         // GateForUnparsedAnswer.
                         if (reserveCall.Body != null ||
                             ProtectedOutcomeClassifier.Classify(reserveCall.Result).Code !=
-                                Services.Authy.OutcomeCode.ChargeOutcomeUncertain)
+                                OutcomeCode.ChargeOutcomeUncertain)
                             break;
                         if (resends >= MaxUncertainReserveResends) break;
                         resends++;

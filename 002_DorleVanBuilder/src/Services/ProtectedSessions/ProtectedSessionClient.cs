@@ -3,7 +3,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using System.Threading;
 using System.Threading.Tasks;
-using DorleVan.Builder.Models.ProtectedSessions;
 using DorleVan.Builder.Models.ServerAuth;
 using DorleVan.Builder.Services.Authy;
 using DorleVan.Builder.Services.ServerAuth;
@@ -104,9 +103,9 @@ namespace DorleVan.Builder.Services.ProtectedSessions
                         CallKind.AuthenticatedCall,
                         code,
                         allowed: false,
-                        reason: null,
-                        parseFailed: false,
-                        codeString: envelope?.ReasonCode),
+                        reasonCode: null,
+                        envelopeExceededCap: false,
+                        errorReasonCode: envelope?.ReasonCode),
                     Error = envelope
                 };
             }
@@ -120,7 +119,7 @@ namespace DorleVan.Builder.Services.ProtectedSessions
             {
                 return new ServerCall<TResponse>
                 {
-                    Result = ClientCallResult.Http(CallKind.AuthenticatedCall, code, allowed: false, parseFailed: true)
+                    Result = ClientCallResult.Http(CallKind.AuthenticatedCall, code, allowed: false, envelopeExceededCap: true)
                 };
             }
 
@@ -130,7 +129,7 @@ namespace DorleVan.Builder.Services.ProtectedSessions
             {
                 return new ServerCall<TResponse>
                 {
-                    Result = ClientCallResult.Http(CallKind.AuthenticatedCall, code, allowed: false, parseFailed: true)
+                    Result = ClientCallResult.Http(CallKind.AuthenticatedCall, code, allowed: false, envelopeExceededCap: true)
                 };
             }
 
@@ -147,8 +146,8 @@ namespace DorleVan.Builder.Services.ProtectedSessions
                     CallKind.AuthenticatedCall,
                     code,
                     allowed: allowed,
-                    reason: reason,
-                    parseFailed: false),
+                    reasonCode: reason,
+                    envelopeExceededCap: false),
                 Body = typedBody
             };
         }

@@ -1,7 +1,6 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
-using DorleVan.Builder.Models.ProtectedSessions;
 using DorleVan.Builder.Models.ServerAuth;
 using DorleVan.Builder.Services.Authy;
 using DorleVan.Builder.Services.ServerAuth;
