@@ -87,7 +87,7 @@ namespace DorleVan.Builder.Views
 
             // Results are written only after all checks pass, so a rejected OK leaves the previous
             // values.
-            DrawingMode = RectRadio.IsChecked == true ? SlabDrawingMode.Rectangular : SlabDrawingMode.FreeFormSketch;
+            DrawingMode = RectRadio.IsChecked == true ? SlabDrawingMode.Rectangular : SlabDrawingMode.FreeSketch;
             BottomLevelName = bottom;
             TopLevelName = top;
             BottomOffsetMm = bOff;

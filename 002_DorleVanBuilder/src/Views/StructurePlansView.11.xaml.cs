@@ -198,7 +198,7 @@ public partial class StructurePlansView : UserControl
     {
         // Circular columns and a centre insertion point use the click as the centre directly.
         if (col.Geometry.Shape == ColumnShape.Circular ||
-            col.Geometry.InsertionPoint == ColumnInsertionPoint.CenterCenter)
+            col.Geometry.InsertionPoint == ColumnInsertionPoint.Center)
             return clickedWorld;
  
         // Compute the world half-extents of the rotated(!) bounding rectangle.
@@ -254,7 +254,7 @@ public partial class StructurePlansView : UserControl
     private static Point ComputeGhostCenterScreen(Point cursorScreen, ColumnElement col, double scale)
     {
         if (col.Geometry.Shape == ColumnShape.Circular ||
-            col.Geometry.InsertionPoint == ColumnInsertionPoint.CenterCenter)
+            col.Geometry.InsertionPoint == ColumnInsertionPoint.Center)
             return cursorScreen;
  
         var (wM, dM) = col.Geometry.Shape == ColumnShape.Square

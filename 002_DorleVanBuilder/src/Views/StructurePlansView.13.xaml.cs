@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using DorleVan.Builder.Diagnostics;
 using DorleVan.Builder.Elements;
-using DorleVan.Builder.Elements.Linear;
 using DorleVan.Builder.Elements.Beams;
 using DorleVan.Builder.Elements.Columns;
 using DorleVan.Builder.Elements.Piles;
@@ -72,7 +71,7 @@ public partial class StructurePlansView
         {
             // Each lookup searches every level and takes the first match by Id. The element can be
             // on a level other than the active one.
-            var column = vm.ColumnsByLevel.SelectMany(kv => kv.Value).FirstOrDefault(c => c.Id == _selectedColumnId);
+            var column = vm.ColumnsByLevel.SelectMany(kv => kv.Value).FirstOrDefault(c => c.Identity.InternalId == _selectedColumnId);
             if (column != null)
             {
                 ShowColumnProperties(column, vm);
@@ -89,7 +88,7 @@ public partial class StructurePlansView
         // Beam selected — search across all levels
         if (!string.IsNullOrEmpty(_selectedBeamId))
         {
-            var beam = vm.BeamsByLevel.SelectMany(kv => kv.Value).FirstOrDefault(b => b.Id == _selectedBeamId);
+            var beam = vm.BeamsByLevel.SelectMany(kv => kv.Value).FirstOrDefault(b => b.Identity.InternalId == _selectedBeamId);
             if (beam != null)
             {
                 ShowBeamProperties(beam, vm);
@@ -149,7 +148,7 @@ public partial class StructurePlansView
         // Pile selected
         if (!string.IsNullOrEmpty(_selectedPileId))
         {
-            var pile = vm.PilesByLevel.SelectMany(kv => kv.Value).FirstOrDefault(p => p.Id == _selectedPileId);
+            var pile = vm.PilesByLevel.SelectMany(kv => kv.Value).FirstOrDefault(p => p.Identity.InternalId == _selectedPileId);
             if (pile != null)
             {
                 ShowPileProperties(pile, vm);
@@ -318,16 +317,16 @@ public partial class StructurePlansView
         typeCombo.SelectionChanged += (_, _) =>
         {
             // Any item other than "PT Slab", including no selection, maps to
-            // SlabStructuralType.Normal.
+            // SlabStructuralType.RC.
             s.Geometry.StructuralType = typeCombo.SelectedItem?.ToString() == "PT Slab"
                 ? SlabStructuralType.PT
-                : SlabStructuralType.Normal;
+                : SlabStructuralType.RC;
             vm.StatusMessage = $"Type changed: {typeCombo.SelectedItem}";
         };
         PropertiesStack.Children.Add(typeCombo);
 
         // Material row (read-only — from ElementTypeMaterialSettings)
-        var settings = vm.ElementMaterialSettings.FirstOrDefault(e => e.ElementTypeKey == "Slab");
+        var settings = vm.ElementMaterialSettings.FirstOrDefault(e => e.ElementType == "Slab");
         if (settings != null)
         {
             AddPropertyRow("Concrete", settings.ConcreteMaterialName);

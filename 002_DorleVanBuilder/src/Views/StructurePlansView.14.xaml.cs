@@ -157,7 +157,7 @@ namespace DorleVan.Builder.Views;
             beamTypeCombo.SelectedIndex = beam.Geometry.BeamType == Models.BeamType.SpandrelBeam ? 1 : 0;
             beamTypeCombo.SelectionChanged += (_, _) => { 
                 if(beamTypeCombo.SelectedIndex == 1) beam.Geometry.BeamType = Models.BeamType.SpandrelBeam;
-                else if(beamTypeCombo.SelectedIndex == 0) beam.Geometry.BeamType = Models.BeamType.TypicalBeam;
+                else if(beamTypeCombo.SelectedIndex == 0) beam.Geometry.BeamType = Models.BeamType.StandardBeam;
                 DrawPlan(); 
             };
             PropertiesStack.Children.Add(beamTypeCombo);

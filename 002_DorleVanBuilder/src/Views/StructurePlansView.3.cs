@@ -53,7 +53,7 @@ public partial class StructurePlansView : UserControl
                 if (!double.IsNaN(activeElev))
                 {
                     var btm = vm.Levels.FirstOrDefault(l => l.Name == c.Identity.LevelId);
-                    var top = vm.Levels.FirstOrDefault(l => l.Name == c.TopLevelId);
+                    var top = vm.Levels.FirstOrDefault(l => l.Name == c.LevelSpan.TopLevelId);
                     // A column counts if the active elevation lies between its base and top
                     // levels, inclusive. The 1e-6 tolerance keeps a column whose base or top sits
                     // exactly at this elevation.

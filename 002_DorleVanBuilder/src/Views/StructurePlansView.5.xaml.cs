@@ -53,7 +53,7 @@ public partial class StructurePlansView : UserControl
         }
 
         // Pad preview — rectangle outline at cursor
-        if (_foundationFoundationType == FoundationType.PadFooting)
+        if (_foundationFoundationType == FoundationType.IsolatedFooting)
         {
             // The pad preview needs no drag. It follows the hover point whenever the foundation
             // tool is active, and draws nothing otherwise.

@@ -42,7 +42,7 @@ public partial class StructurePlansView
         };
         PropertiesStack.Children.Add(tBox);
 
-        if (f.FoundationType == FoundationType.Isolated || f.FoundationType == FoundationType.PileCap)
+        if (f.FoundationType == FoundationType.IsolatedFooting || f.FoundationType == FoundationType.PileCap)
         {
             // Corner coordinates are in metres and are shown in millimetres. For example, X1 = 2
             // and X2 = 3.5 give a width of 1500 mm.

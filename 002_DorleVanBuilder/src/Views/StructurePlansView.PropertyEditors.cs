@@ -521,9 +521,9 @@ namespace DorleVan.Builder.Views
 
             internal void OnBeamTypeChanged(object sender, SelectionChangedEventArgs e)
             {
-                // Only index 1 means Secondary. Any other index, including -1 when nothing is
-                // selected, maps to Primary.
-                var newType = beamTypeCombo.SelectedIndex == 1 ? BeamType.Secondary : BeamType.Primary;
+                // Only index 1 means SpandrelBeam. Any other index, including -1 when nothing is
+                // selected, maps to StandardBeam.
+                var newType = beamTypeCombo.SelectedIndex == 1 ? BeamType.SpandrelBeam : BeamType.StandardBeam;
                 if (newType == beam.Geometry.BeamType)
                     return;
 

@@ -1,8 +1,6 @@
-using CoordinateConstraint = DorleVan.Builder.Models.CoordinateConstraint;
 using DorleVan.Builder.Elements.Beams;
 using DorleVan.Builder.Elements.Columns;
 using DorleVan.Builder.Elements.Common;
-using DorleVan.Builder.Elements.Levels;
 using DorleVan.Builder.Elements.Piles;
 using DorleVan.Builder.Elements.Slabs;
 using DorleVan.Builder.Models;

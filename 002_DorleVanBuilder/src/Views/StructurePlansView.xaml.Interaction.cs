@@ -23,8 +23,8 @@ public partial class StructurePlansView
         {
             foreach (var col in kv.Value)
             {
-                var bl = vm.Levels.FirstOrDefault(l => l.Name == col.BaseLevelName);
-                var tl = vm.Levels.FirstOrDefault(l => l.Name == col.TopLevelName);
+                var bl = vm.Levels.FirstOrDefault(l => l.Name == col.Identity.LevelId);
+                var tl = vm.Levels.FirstOrDefault(l => l.Name == col.LevelSpan.TopLevelId);
                 if (bl == null || tl == null) continue;
                 if (!IsColumnOnLevel(col, vm)) continue;
 

@@ -1,4 +1,4 @@
-namespace DorleVan.Builder.Services.Undo;
+namespace DorleVan.Builder.Models;
 
 /// <summary>
 /// Holds no state of its own. Undo and Redo just invoke the supplied delegates, so each call runs
@@ -11,11 +11,11 @@ public sealed class DelegateUndoRedoAction : IUndoRedoAction
 
     public string Description { get; }
 
-    public DelegateUndoRedoAction(string description, Action undo, Action redo)
+    public DelegateUndoRedoAction(string description, Action onUndo, Action onRedo)
     {
         Description = description;
-        _undo = undo;
-        _redo = redo;
+        _undo = onUndo;
+        _redo = onRedo;
     }
 
     public void Undo() => _undo();
