@@ -5,7 +5,7 @@ namespace DorleVan.Builder.Views.Settings
     public partial class ModelingTechniquesView : UserControl
     {
         /// <summary>
-        /// The XAML holds only an empty Grid, so this view shows nothing.
+        /// The XAML binds two radio buttons to the ModelingTechniquesViewModel's method choices.
         /// </summary>
         public ModelingTechniquesView()
         {

@@ -1,0 +1,22 @@
+using System;
+using System.Windows;
+using DorleVan.Builder.ViewModels;
+using DorleVan.Builder.Views.Settings;
+
+namespace DorleVan.Builder.Views
+{
+    /// <summary>
+    /// Hosts <see cref="MaterialLibraryView"/> as a dialog bound to the given view model, which is
+    /// disposed when the window closes if it is disposable.
+    /// </summary>
+    public partial class MaterialLibraryWindow : Window
+    {
+        public MaterialLibraryWindow(MaterialLibraryViewModel vm)
+        {
+            InitializeComponent();
+            DataContext = vm;
+            PageHost.CloseAction = Close;
+            Closed += (_, _) => (DataContext as IDisposable)?.Dispose();
+        }
+    }
+}
