@@ -71,10 +71,10 @@ public class SeismicWindViewModel : INotifyPropertyChanged, IDisposable
     /// <summary>
     /// A null from the binding is stored as an empty string, never null.
     /// </summary>
-    public string SeismicTopStory { get => SeismicWindOptions.ResolveStory(Settings.TopStoryForSeismic,  _levelNames, top: true);  set => Settings.TopStoryForSeismic  = value ?? string.Empty; }
-    public string SeismicBottomStory { get => SeismicWindOptions.ResolveStory(Settings.BottomStoryForSeismic, _levelNames, top: false); set => Settings.BottomStoryForSeismic = value ?? string.Empty; }
-    public string WindTopStory    { get => SeismicWindOptions.ResolveStory(Settings.WindTopStory,    _levelNames, top: true);  set => Settings.WindTopStory    = value ?? string.Empty; }
-    public string WindBottomStory { get => SeismicWindOptions.ResolveStory(Settings.WindBottomStory, _levelNames, top: false); set => Settings.WindBottomStory = value ?? string.Empty; }
+    public string SeismicTopStory { get => SeismicWindOptions.ResolveStory(Settings.TopStoryForSeismic,  _levelNames, wantTop: true);  set => Settings.TopStoryForSeismic  = value ?? string.Empty; }
+    public string SeismicBottomStory { get => SeismicWindOptions.ResolveStory(Settings.BottomStoryForSeismic, _levelNames, wantTop: false); set => Settings.BottomStoryForSeismic = value ?? string.Empty; }
+    public string WindTopStory    { get => SeismicWindOptions.ResolveStory(Settings.WindTopStory,    _levelNames, wantTop: true);  set => Settings.WindTopStory    = value ?? string.Empty; }
+    public string WindBottomStory { get => SeismicWindOptions.ResolveStory(Settings.WindBottomStory, _levelNames, wantTop: false); set => Settings.WindBottomStory = value ?? string.Empty; }
 
     public IReadOnlyList<string> AsceCodes => SeismicWindOptions.AsceCodes;
     public IReadOnlyList<string> TimePeriodOptions => SeismicWindOptions.TimePeriodOptions;

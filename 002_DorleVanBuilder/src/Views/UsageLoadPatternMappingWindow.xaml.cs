@@ -1,5 +1,4 @@
 using System.Windows;
-using DorleVan.Builder.ViewModels.Settings;
 
 namespace DorleVan.Builder.Views;
 

@@ -1,0 +1,20 @@
+using System;
+using System.Windows;
+
+namespace DorleVan.Builder.Views
+{
+    /// <summary>
+    /// Dialog host for <see cref="Settings.LoadCombinationsView"/>. The caller sets the view model as the
+    /// DataContext; the page's Close button closes this window.
+    /// </summary>
+    public partial class LoadCombinationsWindow : Window
+    {
+        public LoadCombinationsWindow()
+        {
+            InitializeComponent();
+            PageHost.CloseAction = Close;
+            // On close, disposes the DataContext if it implements IDisposable.
+            Closed += (_, _) => (DataContext as IDisposable)?.Dispose();
+        }
+    }
+}
