@@ -92,6 +92,15 @@ public class SlabUsageDefinition : INotifyPropertyChanged
     private string _llPattern = "LL1";
     public string LiveLoadPatternName { get => _llPattern; set { _llPattern = value; OnPropertyChanged(); } }
 
+    private string _concreteMaterial = string.Empty;
+    /// <summary>
+    /// Concrete and rebar material names a slab takes when this usage is chosen for it.
+    /// </summary>
+    public string ConcreteMaterial { get => _concreteMaterial; set { _concreteMaterial = value; OnPropertyChanged(); } }
+
+    private string _rebarMaterial = string.Empty;
+    public string RebarMaterial { get => _rebarMaterial; set { _rebarMaterial = value; OnPropertyChanged(); } }
+
     /// <summary>
     /// Returns Name, so lists and combo boxes show the usage name.
     /// </summary>

@@ -144,6 +144,20 @@ public class StructurePlansViewModel : INotifyPropertyChanged
     public RelayCommand CopyToolCommand { get; }
     public RelayCommand AlignToolCommand { get; }
     public RelayCommand RotateToolCommand { get; }
+    private string _statusMessage = "";
+    /// <summary>
+    /// The last edit the properties panel made, shown in the plan's status bar.
+    /// </summary>
+    public string StatusMessage
+    {
+        get => _statusMessage; set { _statusMessage = value; OnPropertyChanged(); }
+    }
+
+    /// <summary>
+    /// Draws the openings of every level, not only the active one.
+    /// </summary>
+    public bool DebugShowAllLevelOpenings { get; set; }
+
     public bool SnapEnabled
     {
         get => _snapEnabled;

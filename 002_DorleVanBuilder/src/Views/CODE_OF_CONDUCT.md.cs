@@ -83,8 +83,8 @@ namespace DorleVan.Builder.Views
                 foreach (var kvp in vm.WallsByLevel)
                     foreach (var w in kvp.Value)
                     {
-                        var bL = vm.Levels.FirstOrDefault(l => l.Key == kvp.Key);
-                        var tL = vm.Levels.FirstOrDefault(l => l.Key == w.TopLevelKey);
+                        var bL = vm.Levels.FirstOrDefault(l => l.Name == kvp.Key);
+                        var tL = vm.Levels.FirstOrDefault(l => l.Name == w.TopLevelName);
                         if (bL == null || tL == null || activeElev < bL.Elevation || activeElev > tL.Elevation) continue;
                         lines.Add(new SnapLine(w.StartX, w.StartY, w.EndX, w.EndY));
                     }
@@ -99,8 +99,8 @@ namespace DorleVan.Builder.Views
                 foreach (var kvp in vm.WallsByLevel)
                     foreach (var w in kvp.Value)
                     {
-                        var bL = vm.Levels.FirstOrDefault(l => l.Key == kvp.Key);
-                        var tL = vm.Levels.FirstOrDefault(l => l.Key == w.TopLevelKey);
+                        var bL = vm.Levels.FirstOrDefault(l => l.Name == kvp.Key);
+                        var tL = vm.Levels.FirstOrDefault(l => l.Name == w.TopLevelName);
                         if (bL == null || tL == null || actV < bL.Elevation || actV > tL.Elevation) continue;
                         var wc = WallMath.ComputeCorners(w.StartX, w.StartY, w.EndX, w.EndY, w.ThicknessMm);
                         if (wc.Length == 0) continue;
@@ -126,7 +126,7 @@ namespace DorleVan.Builder.Views
             // Openings are de-duplicated across levels, then limited to the active level unless
             // the debug flag shows all levels.
             if (vm.ShowOpenings)
-                foreach (var op in GetAllOpeningsDistinct(vm.OpeningsByLevel).Where(o => vm.DebugShowAllLevelOpenings || o.LevelKey == vm.ActiveLevel?.Key).ToList())
+                foreach (var op in GetAllOpeningsDistinct(vm.OpeningsByLevel).Where(o => vm.DebugShowAllLevelOpenings || o.LevelName == vm.ActiveLevel?.Name).ToList())
                     for (int k = 0; k < op.Points.Count; k++)
                     {
                         int k2 = (k + 1) % op.Points.Count;
@@ -138,8 +138,8 @@ namespace DorleVan.Builder.Views
                 foreach (var kvp in vm.RetainingWallsByLevel)
                     foreach (var rw in kvp.Value)
                     {
-                        var bL = vm.Levels.FirstOrDefault(l => l.Key == kvp.Key);
-                        var tL = vm.Levels.FirstOrDefault(l => l.Key == rw.TopLevelKey);
+                        var bL = vm.Levels.FirstOrDefault(l => l.Name == kvp.Key);
+                        var tL = vm.Levels.FirstOrDefault(l => l.Name == rw.TopLevelName);
                         if (bL == null || tL == null || activeElev < bL.Elevation || activeElev > tL.Elevation) continue;
                         var rc = DorleVan.Builder.Geometry.Helpers.WallMath.ComputeCorners(rw.StartX, rw.StartY, rw.EndX, rw.EndY, rw.ThicknessMm);
                         // Looping over rc.Length lets an empty corner array add nothing.

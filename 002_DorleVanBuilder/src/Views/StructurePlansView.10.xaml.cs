@@ -8,7 +8,6 @@ using DorleVan.Builder.Elements.Columns;
 using DorleVan.Builder.Elements.Beams;
 using DorleVan.Builder.Elements.Foundations;
 using DorleVan.Builder.Elements.Slabs;
-using DorleVan.Builder.Export;
 using DorleVan.Builder.Models;
 using DorleVan.Builder.ViewModels;
 

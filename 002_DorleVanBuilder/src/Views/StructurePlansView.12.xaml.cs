@@ -183,9 +183,8 @@ public partial class StructurePlansView : UserControl
         if (!vm.BeamsByLevel.ContainsKey(beam.Identity.LevelId))
             vm.BeamsByLevel[beam.Identity.LevelId] = new List<Elements.Beams.BeamElement>();
         vm.BeamsByLevel[beam.Identity.LevelId].Add(beam);
-        PushUndoAction(new DelegateUndoRedoAction("Draw Beam",
-            () => RemoveBeamFromVm(beam),
-            () => RestoreBeamToVm(beam)));
+        var commit = new BeamCommitState { vm = vm, View = this, b = beam };
+        PushUndoAction(new DelegateUndoRedoAction("Draw Beam", commit.RemoveBeamFromLevel, commit.AddBeamToLevel));
         return true;
     }
 

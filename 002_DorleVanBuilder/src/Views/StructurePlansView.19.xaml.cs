@@ -160,7 +160,7 @@ public partial class StructurePlansView : UserControl
 
         // Any drawing, measuring, placement or PDF mode takes priority. Right-click only exits
         // that command and selects nothing.
-        if (vm.ActiveTool != PlanTool.None || _isMeasuring || _isMeasuringAngle || _isPdfMoveMode || _isPdfCalibXY || _isPdfCalibrating || _isPdfInsertionMode ||
+        if (vm.ActiveTool != StructureTool.Select || _isMeasuring || _isMeasuringAngle || _isPdfMoveMode || _isPdfCalibXY || _isPdfCalibrating || _isPdfInsertionMode ||
             _isDrawingPoly || _isDrawingRect || _isDrawingOpeningPoly || _isDrawingOpeningRect || _isDrawingBeamLine || _isDrawingWallLine || _isCoreWallDrawing ||
             _isDrawingFoundationRect || _isDrawingFoundationStrip || _isDrawingFoundationRaft || _isDrawingRetainingWallLine || _isDrawingGridLine || _isDrawingDetailLine ||
             _awaitingColumnPlacement || _awaitingPilePlacement)

@@ -38,6 +38,7 @@ namespace DorleVan.Builder.Views
         public Action? Open3DAction { get; set; }
 
         private DorleVan.Builder.Models.UndoRedoManager _undoRedo = new DorleVan.Builder.Models.UndoRedoManager();
+        private readonly EditorSpatialIndex _editorSpatial = new();
         private SnapResult _snapResult = new(false, new Point(0, 0), "", "");
         private double _zoomPercent = 100.0;
 

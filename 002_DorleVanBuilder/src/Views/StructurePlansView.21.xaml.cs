@@ -228,7 +228,7 @@ namespace DorleVan.Builder.Views
             // Filtering needs at least two selected items and the Select tool, since with one item
             // there is nothing to narrow.
             return vm != null
-                && vm.ActiveTool == StructurePlanTool.Select
+                && vm.ActiveTool == StructureTool.Select
                 && _multiSelection.Count > 1;
         }
 

@@ -14,7 +14,6 @@ using DorleVan.Builder.Elements.Piles;
 using DorleVan.Builder.Elements.Slabs;
 using DorleVan.Builder.Geometry;
 using DorleVan.Builder.Models;
-using DorleVan.Builder.Rendering;
 using DorleVan.Builder.Services;
 using DorleVan.Builder.ViewModels;
 

@@ -16,7 +16,6 @@ using DorleVan.Builder.Elements.Common;
 using DorleVan.Builder.Elements.Slabs;
 using DorleVan.Builder.Models;
 using DorleVan.Builder.ViewModels;
-using DorleVan.Builder.Widgets.StructurePlans;
 using SkiaSharp;
 
 namespace DorleVan.Builder.Views

@@ -11,7 +11,6 @@ namespace DorleVan.Builder.Views;
 
 public partial class StructurePlansView : UserControl
 {
-    private record UsageDto(string Name, double SDL, double LL);
     private record MaterialDefDto(string ElementType, string DorleVanName, string RevitName, string EtabsName);
     private record BeamDto(string Id, string LevelName, double StartX, double StartY, double EndX, double EndY,
         double WidthMm, double DepthMm, string MaterialName);

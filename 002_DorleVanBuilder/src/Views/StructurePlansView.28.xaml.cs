@@ -56,64 +56,6 @@ namespace DorleVan.Builder.Views
             public string LevelKey { get; init; } = "";
         }
 
-        // ==================== CAD TARGET ====================
-
-        private readonly partial struct CadTarget : IEquatable<CadTarget>
-        {
-            public override string ToString()
-            {
-                var builder = new StringBuilder();
-                builder.Append("CadTarget { ");
-                // PrintMembers always returns true, so the output is always "CadTarget { Type =
-                // ..., Id = ... }" with a space before the closing brace.
-                if (PrintMembers(builder))
-                {
-                    builder.Append(' ');
-                }
-                builder.Append('}');
-                return builder.ToString();
-            }
-
-            private bool PrintMembers(StringBuilder builder)
-            {
-                builder.Append("Type = ").Append(Type);
-                builder.Append(", Id = ").Append(Id);
-                return true;
-            }
-
-            public static bool operator ==(CadTarget left, CadTarget right) => left.Equals(right);
-
-            public static bool operator !=(CadTarget left, CadTarget right) => !(left == right);
-
-            public override int GetHashCode()
-            {
-                // Same two fields as Equals, so equal targets always hash alike; overflow wraps
-                // rather than throws in the default unchecked context, and a null string hashes to
-                // 0.
-                return EqualityComparer<string>.Default.GetHashCode(cadType) * -1521134295
-                    + EqualityComparer<string>.Default.GetHashCode(cadId);
-            }
-
-            public override bool Equals(object? obj) => obj is CadTarget other && Equals(other);
-
-            public bool Equals(CadTarget other)
-            {
-                // Default string comparison is ordinal and case-sensitive, so IDs differing only
-                // in case are different targets.
-                return EqualityComparer<string>.Default.Equals(cadType, other.cadType)
-                    && EqualityComparer<string>.Default.Equals(cadId, other.cadId);
-            }
-
-            /// <summary>
-            /// Enables positional deconstruction such as var (type, id) = target.
-            /// </summary>
-            public void Deconstruct(out string Type, out string Id)
-            {
-                Type = this.Type;
-                Id = this.Id;
-            }
-        }
-
         /// <summary>
         /// As a record, two snap lines are equal when all four coordinates are equal.
         /// </summary>

@@ -14,7 +14,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using System.Windows.Threading;
 using Path = System.IO.Path;
-using DorleVan.Builder.Helpers;
 using DorleVan.Builder.Models;
 using DorleVan.Builder.Services;
 
@@ -644,9 +643,9 @@ public partial class StructurePlansView : UserControl
             Point a = View.WorldToScreen(wx, wy);
             if ((screenPt - a).Length <= 10.0)
             {
-                return new SnapResult(found: true, new Point(wx, wy), type, id);
+                return new SnapResult(HasSnap: true, new Point(wx, wy), type, id);
             }
-            return new SnapResult(found: false, default(Point), "", "");
+            return new SnapResult(HasSnap: false, default(Point), "", "");
         }
 
         internal bool IsOpeningOnActiveLevel(SlabOpening o)
@@ -1084,7 +1083,7 @@ public partial class StructurePlansView : UserControl
         }
     }
 
-    private sealed class OpeningEditContext
+    private sealed partial class OpeningEditContext
     {
         public ComboBox lvlCombo;
 
@@ -1103,5 +1102,12 @@ public partial class StructurePlansView : UserControl
         public TextBox btmOffBox;
 
         public TextBox topOffBox;
+    }
+
+    private sealed partial class BeamTypeContext
+    {
+        public BeamLevelMove EditContext = null!;
+
+        public BeamType NewBeamType;
     }
 }

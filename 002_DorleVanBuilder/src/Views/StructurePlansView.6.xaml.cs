@@ -7,7 +7,6 @@ using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Shapes;
 using DorleVan.Builder.ViewModels;
-using DorleVan.Builder.Helpers;
 
 namespace DorleVan.Builder.Views
 {
@@ -37,6 +36,8 @@ namespace DorleVan.Builder.Views
 
                 // The same normalised box is used for edge crossing tests.
                 Rect selRect = new Rect(sx1, sy1, sx2 - sx1, sy2 - sy1);
+                var hit = new SelectionHitTester { View = this, ScreenMinX = sx1, ScreenMaxX = sx2, ScreenMinY = sy1, ScreenMaxY = sy2,
+                    isWindow = isWindow, selRect = selRect, levelName = levelName, vm = vm };
 
                 // Slabs
                 if (vm.ShowSlabs && vm.SlabsByLevel.TryGetValue(levelName, out var slabs))
@@ -47,7 +48,7 @@ namespace DorleVan.Builder.Views
                         // no points is never selected.
                         if (slab.Geometry.Points.Count < 2)
                         {
-                            if (slab.Geometry.Points.Count == 1 && IsInWindowBounds(slab.Geometry.Points[0].X, slab.Geometry.Points[0].Y))
+                            if (slab.Geometry.Points.Count == 1 && hit.IsInWindowBounds(slab.Geometry.Points[0].X, slab.Geometry.Points[0].Y))
                                 newSelection.Add(new SelectionItem("Slab", slab.Identity.InternalId, levelName));
                             continue;
                         }
@@ -78,7 +79,7 @@ namespace DorleVan.Builder.Views
                     {
                         if (o.Points.Count < 2)
                         {
-                            if (o.Points.Count == 1 && IsInWindowBounds(o.Points[0].X, o.Points[0].Y))
+                            if (o.Points.Count == 1 && hit.IsInWindowBounds(o.Points[0].X, o.Points[0].Y))
                                 newSelection.Add(new SelectionItem("Opening", o.Id, levelName));
                             continue;
                         }
@@ -166,7 +167,7 @@ namespace DorleVan.Builder.Views
                         // An empty outline falls back to testing only the start point.
                         if (poly.Length == 0)
                         {
-                            if (IsInWindowBounds(beam.Geometry.StartX, beam.Geometry.StartY))
+                            if (hit.IsInWindowBounds(beam.Geometry.StartX, beam.Geometry.StartY))
                                 newSelection.Add(new SelectionItem("Beam", beam.Identity.InternalId, levelName));
                             continue;
                         }
@@ -205,7 +206,7 @@ namespace DorleVan.Builder.Views
 
                             if (poly.Length == 0)
                             {
-                                if (IsInWindowBounds(wall.StartX, wall.StartY))
+                                if (hit.IsInWindowBounds(wall.StartX, wall.StartY))
                                     newSelection.Add(new SelectionItem("Wall", wall.Id, kv.Key));
                                 continue;
                             }
@@ -255,7 +256,7 @@ namespace DorleVan.Builder.Views
                             var poly = Geometry.Helpers.ShapeGeometry.CreateLineOutline(f.X1, f.Y1, f.X2, f.Y2, f.ThicknessMm);
                             if (poly.Length == 0)
                             {
-                                if (IsInWindowBounds(f.X1, f.Y1))
+                                if (hit.IsInWindowBounds(f.X1, f.Y1))
                                     newSelection.Add(new SelectionItem("Foundation", f.Id, levelName));
                                 // The item is already added above, so continue avoids adding it a
                                 // second time at the common check below.
@@ -304,7 +305,7 @@ namespace DorleVan.Builder.Views
 
                             if (poly.Length == 0)
                             {
-                                if (IsInWindowBounds(rw.StartX, rw.StartY))
+                                if (hit.IsInWindowBounds(rw.StartX, rw.StartY))
                                     newSelection.Add(new SelectionItem("RetainingWall", rw.Id, kv.Key));
                                 continue;
                             }
@@ -323,7 +324,7 @@ namespace DorleVan.Builder.Views
                 }
 
                 // Piles
-                var allPilesXY = GetAllPilesDistinct(vm.PilesByLevel).Where(p => IsPileOnLevel(p, vm));
+                var allPilesXY = GetAllPilesDistinct(vm.PilesByLevel).Where(hit.IsPileOnLevel);
                 double pileViewScale = Math.Abs(_viewMatrix.M11);
                 foreach (var p in allPilesXY)
                 {
@@ -355,7 +356,7 @@ namespace DorleVan.Builder.Views
                     // level name.
                     foreach (var g in vm.DrawnGrids)
                     {
-                        if (IsSegmentInSelection(g.X1, g.Y1, g.X2, g.Y2))
+                        if (hit.IsSegmentInSelection(g.X1, g.Y1, g.X2, g.Y2))
                         {
                             newSelection.Add(new SelectionItem("DrawnGrid", g.Id, levelName));
                         }
@@ -369,7 +370,7 @@ namespace DorleVan.Builder.Views
                         double dx = dl.EndX - dl.StartX, dy = dl.EndY - dl.StartY;
                         // Detail lines of near-zero length are never selectable, in either mode.
                         if (dx * dx + dy * dy < 1e-20) continue;
-                        if (IsSegmentInSelection(dl.StartX, dl.StartY, dl.EndX, dl.EndY))
+                        if (hit.IsSegmentInSelection(dl.StartX, dl.StartY, dl.EndX, dl.EndY))
                         {
                             newSelection.Add(new SelectionItem("DetailLine", dl.Id, levelName));
                         }

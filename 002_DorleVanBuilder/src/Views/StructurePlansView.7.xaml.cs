@@ -95,14 +95,14 @@ namespace DorleVan.Builder.Views
         /// touching an edge returns false. A single point never matches, because the loop needs at
         /// least two points.
         /// </summary>
-        private static bool RectIntersectsPolyline(Rect r, IReadOnlyList<Point> pts, bool closed)
+        private static bool RectIntersectsPolyline(Rect r, IReadOnlyList<Point> pts, bool isClosed)
         {
             if (pts.Count == 0) return false;
             for (int i = 0; i < pts.Count - 1; i++)
                 if (RectIntersectsSegment(r, pts[i], pts[i + 1])) return true;
             // The closing edge from the last point back to the first is added only for closed
             // shapes.
-            if (closed && pts.Count >= 2)
+            if (isClosed && pts.Count >= 2)
                 if (RectIntersectsSegment(r, pts[^1], pts[0])) return true;
             return false;
         }

@@ -39,6 +39,8 @@ public partial class StructurePlansView : UserControl
         double activeElev = vm.ActiveLevel?.Elevation ?? double.MinValue;
         // With no active level, the per-level dictionaries are looked up by an empty name.
         string activeLvl = vm.ActiveLevel?.Name ?? string.Empty;
+        var snapFinder = new SnapContext { View = this, screenPt = screenPt, activeLvl = activeLvl, vm = vm };
+        SnapResult TryGetSnapPoint(double wx, double wy, string type, string id = "") => snapFinder.TrySnapPoint(wx, wy, type, id);
 
         // 1. Grid Intersections
         if (vm.SnapOptions.GridIntersections)
@@ -402,7 +404,7 @@ public partial class StructurePlansView : UserControl
             // The filtered list is built once, and the vertex and midpoint tests both read from
             // it.
             var distinctOpenings = GetAllOpeningsDistinct(vm.OpeningsByLevel)
-                .Where(o => o.IsVisibleBelowLevelStream(activeElev))
+                .Where(snapFinder.IsOpeningOnActiveLevel)
                 .ToList();
             foreach (var opening in distinctOpenings)
             {
@@ -726,7 +728,7 @@ public partial class StructurePlansView : UserControl
         // 7. Opening Edges
         if (!pointsOnly && vm.ShowOpenings && vm.SnapOptions.Edges)
         {
-            foreach (var opening in GetAllOpeningsDistinct(vm.OpeningsByLevel).Where(o => o.IsVisibleBelowLevelStream(activeElev)).ToList())
+            foreach (var opening in GetAllOpeningsDistinct(vm.OpeningsByLevel).Where(snapFinder.IsOpeningEligibleForSnap).ToList())
             {
                 for (int i = 0; i < opening.Points.Count; i++)
                 {

@@ -4,20 +4,11 @@ using System.Text.Json;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Shapes;
-using DorleVan.Builder.Features.BuildingCore;
-using DorleVan.Builder.Features.StructuralColumns;
-using DorleVan.Builder.Features.StructuralFloors;
-using DorleVan.Builder.Features.StructuralWalls;
-using DorleVan.Builder.Plans.ETABS;
-using DorleVan.Builder.Plans.Geometry;
-using BuildingCoreDims = DorleVan.Builder.Features.BuildingCore.BuildingCoreDimensions;
-using ColumnSharedLayoutService = DorleVan.Builder.Features.StructuralColumns.ColumnSharedLayoutService;
 
 namespace DorleVan.Builder.Views
 {
     public partial class StructurePlansView
     {
-        private record SnapResult(bool HasSnap, Point WorldPoint, string? SnapType, string? SourceId);
         private record Pt2D(double X, double Y);
         private record OpeningDto(
             string Id,

@@ -8,7 +8,6 @@ using DorleVan.Builder.Geometry.Helpers;
 using DorleVan.Builder.Models;
 using DorleVan.Builder.Services;
 using DorleVan.Builder.ViewModels;
-using DorleVan.Builder.Views.Dialogs;
 
 namespace DorleVan.Builder.Views
 {

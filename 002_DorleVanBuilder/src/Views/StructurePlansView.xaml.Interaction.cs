@@ -87,6 +87,9 @@ public partial class StructurePlansView
         return Math.Sqrt((p.X - projX) * (p.X - projX) + (p.Y - projY) * (p.Y - projY));
     }
 
+    private static bool IsPointOnSegment(System.Windows.Point p, System.Windows.Point a, System.Windows.Point b, double tolerance)
+        => DistanceToSegment(p, a.X, a.Y, b.X, b.Y) <= tolerance;
+
     private string HitTestBeam(System.Windows.Point worldPt, StructurePlansViewModel vm)
     {
         var levelName = vm.ActiveLevel?.Name ?? string.Empty;
@@ -201,12 +204,12 @@ public partial class StructurePlansView
     private SnapResult TryGetSnapPoint(System.Windows.Point screenPt, StructurePlansViewModel vm)
     {
         // Pass 1: narrow threshold
-        var result = TryGetSnapPointCore(screenPt, vm, narrow: true);
+        var result = TryGetSnapPointCore(screenPt, vm, pointsOnly: true);
         // A snap found within the narrow threshold wins over farther targets. The wide pass runs
         // only when nothing is close.
         if (result.HasSnap) return result;
         // Pass 2: wider threshold
-        return TryGetSnapPointCore(screenPt, vm, narrow: false);
+        return TryGetSnapPointCore(screenPt, vm, pointsOnly: false);
     }
 
     private static bool CadTypeIsLine(string type) =>

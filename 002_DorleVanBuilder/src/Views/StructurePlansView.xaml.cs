@@ -10,9 +10,6 @@ using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using System.Windows.Shapes;
 using System.Windows.Threading;
-using DorleVan.Builder.Constants;
-using DorleVan.Builder.Events;
-using DorleVan.Builder.Helpers;
 using DorleVan.Builder.Models;
 
 using DorleVan.Builder.Services;
@@ -25,10 +22,6 @@ using Microsoft.Win32;
 using DorleVan.Builder.Elements.Columns;
 using DorleVan.Builder.Elements.Piles;
 using DorleVan.Builder.Elements.Slabs;
-using DorleVan.Builder.Services.Revit;
-using DorleVan.Builder.Services.Revit.Common;
-using DorleVan.Builder.Services.Revit.Internal;
-using DorleVan.Builder.Utilities;
 using MouseButtonEventArgs = System.Windows.Input.MouseButtonEventArgs;
 using Brushes = System.Windows.Media.Brushes;
 using FontFamily = System.Windows.Media.FontFamily;
@@ -116,7 +109,6 @@ namespace DorleVan.Builder.Views
         private bool _isDrawingDetailLine;
         private BuilderPoint _detailLineStart;
         private Point? _cadBasePoint;
-        private string? _cadInstructionText;
         private bool _cadHasSecondPoint;
         private Point _rotateRefWorld;
         private Point _rotateCenterWorld;

@@ -124,8 +124,8 @@ public sealed class DrawingShortcutParser
     }
 
     // Facts of the tables.
-    public static IReadOnlyCollection<char> ImmediateKeys => Immediate.Keys;
-    public static IReadOnlyCollection<string> SequenceKeys => Sequences.Keys;
+    public static IReadOnlyCollection<char> ImmediateKeys => Immediate.Keys.ToList();
+    public static IReadOnlyCollection<string> SequenceKeys => Sequences.Keys.ToList();
     /// <summary>Every key that can start a sequence ('c','s','r','d').</summary>
     public static IReadOnlyCollection<char> PrefixKeys => PrefixAlsoCommand.Keys.Concat(PrefixOnly).ToList();
 }
