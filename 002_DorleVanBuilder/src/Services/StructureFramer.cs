@@ -45,8 +45,8 @@ public static class StructureFramer
                 {
                     // Column goes from the previous level up to this one.
                     columns.Add(new BuilderColumn(
-                        bottom: new BuilderPoint(x, y, prevElevation),
-                        top:    new BuilderPoint(x, y, level.Elevation)
+                        Start:  new BuilderPoint(x, y, prevElevation),
+                        End:    new BuilderPoint(x, y, level.Elevation)
                     ));
                 }
             }
@@ -86,8 +86,8 @@ public static class StructureFramer
                 for (int i = 0; i < xPositions.Count - 1; i++)
                 {
                     beams.Add(new BuilderBeam(
-                        start: new BuilderPoint(xPositions[i],     y, elev),
-                        end:   new BuilderPoint(xPositions[i + 1], y, elev)
+                        Start: new BuilderPoint(xPositions[i],     y, elev),
+                        End:   new BuilderPoint(xPositions[i + 1], y, elev)
                     ));
                 }
             }
@@ -98,8 +98,8 @@ public static class StructureFramer
                 for (int i = 0; i < yPositions.Count - 1; i++)
                 {
                     beams.Add(new BuilderBeam(
-                        start: new BuilderPoint(x, yPositions[i],     elev),
-                        end:   new BuilderPoint(x, yPositions[i + 1], elev)
+                        Start: new BuilderPoint(x, yPositions[i],     elev),
+                        End:   new BuilderPoint(x, yPositions[i + 1], elev)
                     ));
                 }
             }
