@@ -45,7 +45,7 @@ public static class StructureFramer
                 {
                     // Column goes from the previous level up to this one.
                     columns.Add(new BuilderColumn(
-                        Start: new BuilderPoint(x, y, prevElevation),
+                        Start:  new BuilderPoint(x, y, prevElevation),
                         End:    new BuilderPoint(x, y, level.Elevation)
                     ));
                 }
