@@ -41,10 +41,50 @@ namespace DorleVan
         public List<BuilderImportItem> Beams { get; set; }
     }
 
-    /// <summary>One level, grid or element of the file, named by its name (levels, grids) or id.</summary>
+    /// <summary>
+    /// One level, grid or element of the file, named by its name (levels, grids) or id, with the
+    /// fields its kind carries. Lengths are in the project's units, except the *Mm sizes.
+    /// </summary>
     public class BuilderImportItem
     {
         public string Id { get; set; }
         public string Name { get; set; }
+
+        // Levels
+        public double Elevation { get; set; }
+
+        // Grids: the axis they cross, their extent along the other axis, and their position on it.
+        public string Axis { get; set; }
+        public double Start { get; set; }
+        public double End { get; set; }
+        public double Offset { get; set; }
+
+        // Elements
+        public string FamilyName { get; set; }
+        public string TypeName { get; set; }
+        public string Level { get; set; }
+        public string BaseLevel { get; set; }
+        public string TopLevel { get; set; }
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double CenterX { get; set; }
+        public double CenterY { get; set; }
+        public double StartX { get; set; }
+        public double StartY { get; set; }
+        public double EndX { get; set; }
+        public double EndY { get; set; }
+        public double WidthMm { get; set; }
+        public double DepthMm { get; set; }
+        public double LengthMm { get; set; }
+        public double ThicknessMm { get; set; }
+        public string Usage { get; set; }
+        public string HostSlabId { get; set; }
+        public List<BuilderImportPoint> BoundaryPoints { get; set; }
+    }
+
+    public class BuilderImportPoint
+    {
+        public double X { get; set; }
+        public double Y { get; set; }
     }
 }

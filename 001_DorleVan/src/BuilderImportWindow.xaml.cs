@@ -28,7 +28,7 @@ namespace DorleVan
         {
             InitializeComponent();
             AppSettings.EnsureLoaded();
-            ThemeManager.ApplyTo(this, DbManager.UiTheme);
+            ThemeManager.ApplyTheme(this, AppSettings.UiTheme);
         }
 
         /// <summary>Opens the window as a modal dialog.</summary>
@@ -138,7 +138,7 @@ namespace DorleVan
             }
 
             // A null value stops here, before any transaction is opened.
-            var uiDoc = AyButton.CS_AS_RevitDoc_FS_Var;
+            var uiDoc = RevitContext.UIDocument;
             if (uiDoc == null)
             {
                 MessageBox.Show(

@@ -45,7 +45,7 @@ namespace DorleVan
 
             // Scale and naming options are still filled without a document; levels and templates
             // are not.
-            var doc = DorleVanCommand.UIApp?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 NoDocumentText.Visibility = Visibility.Visible;
@@ -56,7 +56,7 @@ namespace DorleVan
             // لود لول‌ها
             LevelsPanel.Children.Clear();
             // Each check box keeps its Level in Tag so Create_Click can read it back.
-            foreach (Level level in new LevelService(doc).GetLevels())
+            foreach (Level level in new LevelCollector(doc).GetLevels())
             {
                 var cb = new CheckBox
                 {
@@ -72,11 +72,11 @@ namespace DorleVan
             }
 
             // لود Floor Plan templateها
-            var templates = new FloorPlanTemplateService(doc).GetTemplates();
+            var templates = new ViewTemplateCollector(doc).GetFloorPlanTemplates();
             TemplateComboBox.ItemsSource = templates;
 
             // انتخاب پیش‌فرض
-            int defaultIndex = TemplateNameMatcher.FindDefaultIndex(
+            int defaultIndex = DefaultViewTemplateMatcher.GetPreferredTemplateIndex(
                 templates.Select(v => v.Name).ToList());
             // A negative index means no template name matched, so nothing is selected and the
             // template passed on may be null.
@@ -112,7 +112,7 @@ namespace DorleVan
 
         private void Create_Click(object sender, RoutedEventArgs e)
         {
-            var doc = DorleVanCommand.UIApp?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null) { MessageBox.Show("No active document.", "Columns Axes Plans", MessageBoxButton.OK, MessageBoxImage.Warning); return; }
 
             var selectedLevels = LevelsPanel.Children.OfType<CheckBox>()

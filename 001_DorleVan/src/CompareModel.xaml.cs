@@ -21,9 +21,9 @@ namespace DorleVan
             InitializeComponent();
 
             // گرفتن سند فعال Revit
-            if (SelectionSync.ActiveUiDocument != null)
+            if (RevitContext.UIDocument != null)
             {
-                _doc = SelectionSync.ActiveUiDocument.Document;
+                _doc = RevitContext.UIDocument.Document;
             }
         }
 

@@ -23,7 +23,7 @@ namespace DorleVan
             {
                 // The document is read on every click, so it follows whichever Revit document
                 // SelectionSync holds at that moment.
-                var doc = SelectionSync.ActiveUiDocument?.Document;
+                var doc = RevitContext.UIDocument?.Document;
                 if (doc == null || EtabsConnector.GlobalSapModel == null)
                 {
                     MessageBox.Show("Revit and ETABS must both be connected before comparing.", "Warning", MessageBoxButton.OK, MessageBoxImage.Warning);

@@ -46,7 +46,7 @@ namespace DorleVan
                 // document is open.
                 LabelMetadataRegistry.ResetLabelMetadata();
                 MetadataUsageLog.LogMetadataUsage(true);
-                var doc = DorleVanCommand.UIApp?.Document;
+                var doc = RevitContext.UIDocument?.Document;
                 if (doc == null)
                 {
                     MessageBox.Show("No active document.");

@@ -43,7 +43,7 @@ namespace DorleVan
 
         private void LoadTemplates()
         {
-            var tvc = new TemplateViewCollector(_doc);
+            var tvc = new ViewTemplateCollector(_doc);
             var templates = tvc.GetFloorPlanTemplates();
             TemplateComboBox.ItemsSource = templates;
             TemplateComboBox.DisplayMemberPath = "Name";
@@ -69,7 +69,7 @@ namespace DorleVan
         {
             LevelsPanel.Children.Clear();
             var lc = new LevelCollector(_doc);
-            var levels = lc.GetSortedLevels();
+            var levels = lc.GetLevels();
 
             foreach (var lv in levels)
             {

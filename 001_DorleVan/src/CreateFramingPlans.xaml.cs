@@ -46,12 +46,12 @@ namespace DorleVan
         }
         private void LoadTemplates()
         {
-            var resolver = new FramingPlanTemplateResolver(_doc);
+            var resolver = new ViewTemplateCollector(_doc);
 
-            var options = resolver.GetTemplateOptions();
+            var options = resolver.GetStructuralPlanTemplates();
 
             TemplateComboBox.ItemsSource = options;
-            TemplateComboBox.DisplayMemberPath = "DisplayName";
+            TemplateComboBox.DisplayMemberPath = "Name";
 
             // Default-select "TL4" (case-insensitive on Name); fall back to the
             // first option to avoid an empty combo.
@@ -81,8 +81,8 @@ namespace DorleVan
         {
             LevelsPanel.Children.Clear();
 
-            var service = new FramingPlanLevelService(_doc);
-            var levels = service.GetAvailableRevitLevels();
+            var service = new LevelCollector(_doc);
+            var levels = service.GetLevels();
 
             // Each CheckBox keeps its Level in Tag, and Create_Click reads the selection back from
             // there.

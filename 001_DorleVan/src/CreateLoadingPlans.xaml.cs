@@ -60,8 +60,8 @@ namespace DorleVan
 
         private void LoadTemplates()
         {
-            var templateManager = new ViewTemplateManager(_doc);
-            var templates = templateManager.GetViewPlanTemplates();
+            var templateManager = new ViewTemplateCollector(_doc);
+            var templates = templateManager.GetFloorPlanTemplates();
             TemplateComboBox.ItemsSource = templates;
             TemplateComboBox.DisplayMemberPath = "Name";
             // The default template is matched case-insensitively. Otherwise the first template is
@@ -89,8 +89,8 @@ namespace DorleVan
         {
             LevelsPanel.Children.Clear();
 
-            var levelManager = new LevelManager(_doc);
-            var revitLevels = levelManager.GetExistingLevels();
+            var levelManager = new LevelCollector(_doc);
+            var revitLevels = levelManager.GetLevels();
 
             foreach (Level level in revitLevels)
             {

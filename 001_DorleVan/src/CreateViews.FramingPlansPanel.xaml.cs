@@ -33,7 +33,7 @@ namespace DorleVan
             // NamingMode_SelectionChanged enables it only for index 1.
             NamingPatternTextBox.IsEnabled = false;
 
-            Document doc = MyRevitCommand.UiApp?.ActiveUIDocument?.Document;
+            Document doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 NoDocumentText.Visibility = Visibility.Visible;
@@ -119,7 +119,7 @@ namespace DorleVan
                 return;
             }
 
-            var doc = MyRevitCommand.UiApp?.ActiveUIDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 System.Windows.MessageBox.Show("No active Revit document found.", "Error", MessageBoxButton.OK, MessageBoxImage.Warning);

@@ -15,7 +15,7 @@ namespace DorleVan
         {
             // The document is looked up on every click rather than cached, so a project closed
             // after this window opened is caught here and no wizard opens without one.
-            var doc = MyRevitCommand.UiApp?.ActiveUIDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 System.Windows.MessageBox.Show("No active Revit document found.");
@@ -23,7 +23,7 @@ namespace DorleVan
             }
 
             CreateFramingPlans createFramingPlansWindow = new CreateFramingPlans(doc);
-            ToolUiTheme.ApplyToDialog(createFramingPlansWindow, ToolUiTheme.CurrentTheme);
+            ThemeManager.ApplyTheme(createFramingPlansWindow, ThemeManager.CurrentTheme);
             // ShowDialog blocks until the wizard closes, so only one wizard can be open from this
             // window at a time.
             createFramingPlansWindow.ShowDialog();
@@ -31,7 +31,7 @@ namespace DorleVan
 
         private void CreateLoadingPlans_Click(object sender, RoutedEventArgs e)
         {
-            var doc = MyRevitCommand.UiApp?.ActiveUIDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 System.Windows.MessageBox.Show("No active Revit document found.");
@@ -39,13 +39,13 @@ namespace DorleVan
             }
 
             CreateLoadingPlans createLoadingPlansWindow = new CreateLoadingPlans(doc);
-            ToolUiTheme.ApplyToDialog(createLoadingPlansWindow, ToolUiTheme.CurrentTheme);
+            ThemeManager.ApplyTheme(createLoadingPlansWindow, ThemeManager.CurrentTheme);
             createLoadingPlansWindow.ShowDialog();
         }
 
         private void CreateColumnAndAxes_Click(object sender, RoutedEventArgs e)
         {
-            var doc = MyRevitCommand.UiApp?.ActiveUIDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 System.Windows.MessageBox.Show("No active Revit document found.", "Error",
@@ -54,7 +54,7 @@ namespace DorleVan
             }
 
             var createColumnsAxesWindow = new CreateColumnsAxesPlans(doc);
-            ToolUiTheme.ApplyToDialog(createColumnsAxesWindow, ToolUiTheme.CurrentTheme);
+            ThemeManager.ApplyTheme(createColumnsAxesWindow, ThemeManager.CurrentTheme);
             createColumnsAxesWindow.ShowDialog();
         }
 
@@ -63,7 +63,7 @@ namespace DorleVan
             // Unlike the other wizards, this one takes no document, so no active-document check
             // comes first.
             CreateColumnDetails createColumnDetailsWindow = new CreateColumnDetails();
-            ToolUiTheme.ApplyToDialog(createColumnDetailsWindow, ToolUiTheme.CurrentTheme);
+            ThemeManager.ApplyTheme(createColumnDetailsWindow, ThemeManager.CurrentTheme);
             // The choices are read only when the dialog returns true; cancelling or closing it
             // skips the message.
             if (createColumnDetailsWindow.ShowDialog() == true)

@@ -27,7 +27,7 @@ namespace DorleVan
 
         private void PopulateEtabsVersions()
         {
-            string[]? versions = EtabsInstallations.TryGetInstalledVersions();
+            string[]? versions = ETABSInstallationLocator.FindInstalledVersions();
             // A null result and an empty list are handled alike: the combo stays empty and the
             // button is disabled.
             if (versions == null || versions.Length == 0)
@@ -47,7 +47,7 @@ namespace DorleVan
 
         private void RefreshConnectionStatus()
         {
-            bool connected = EtabsConnection.IsConnected();
+            bool connected = EtabsConnector.IsAvailable();
 
             ConnectionStatusText.Text = connected
                 ? AppLocalization.T("csi_tools_connected")
@@ -70,7 +70,7 @@ namespace DorleVan
             // while disconnected and with a version selected.
             OpenEtabsBtn.IsEnabled = !connected && EtabsVersionCombo.SelectedItem != null;
 
-            (Window.GetWindow(this) as MainWindow)?.RefreshEtabsFooterStatus();
+            (Window.GetWindow(this) as IEtabsStatusHost)?.RefreshEtabsFooterStatus();
         }
 
         private void EtabsVersionCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)
@@ -78,7 +78,7 @@ namespace DorleVan
             // This applies the same rule as RefreshConnectionStatus whenever the selection
             // changes.
             OpenEtabsBtn.IsEnabled = EtabsVersionCombo.SelectedItem != null
-                && !EtabsConnection.IsConnected();
+                && !EtabsConnector.IsAvailable();
         }
 
         private void OpenEtabs_Click(object sender, RoutedEventArgs e)

@@ -3,6 +3,7 @@ using System.Net.Http;
 using System.Windows;
 using System.Windows.Media;
 using DorleVan.Services;
+using AppStrings = DorleVan.AppStringCatalog;
 
 namespace DorleVan
 {
@@ -26,8 +27,7 @@ namespace DorleVan
         public DrawFromBuilderWindow()
         {
             InitializeComponent();
-            ThemeManager.ApplyTheme();
-            ThemeApplier.ApplyTo(this, AppSettings.UiTheme);
+            ThemeManager.ApplyTheme(this, AppSettings.UiTheme);
             DorleVanLog.AttachToWindow(this);
 
             _controller.StatusMessage += AppendMessage;
@@ -44,7 +44,7 @@ namespace DorleVan
         {
             // The downloads button stays collapsed until a version is refused. Nothing in this
             // window collapses it again.
-            DownloadsButton.Content = AppStrings.ViewDownloads();
+            DownloadsButton.Content = AppStringCatalog.ShowDownloads;
             DownloadsButton.Visibility = Visibility.Visible;
         }
 
@@ -136,7 +136,7 @@ namespace DorleVan
 
                 // After a connection test, a pending sign-out notice is shown through the
                 // verification window.
-                if (Services.AuthService.Instance.SignedOutNoticePending)
+                if (AuthStatusService.Instance.SignedOutNoticePending)
                     VerificationWindow.Show(this);
             }
             catch (Exception ex)

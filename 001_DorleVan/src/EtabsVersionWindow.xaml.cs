@@ -14,14 +14,14 @@ namespace DorleVan
         {
             InitializeComponent();
 
-            var versions = EtabsDetection.DetectInstalledVersions();
+            var versions = ETABSInstallationLocator.FindInstalledVersions();
             // A null and an empty result are handled alike: the error is shown and no version is
             // chosen.
             if (versions == null || versions.Length == 0)
             {
                 System.Windows.MessageBox.Show(
-                    Strings.EtabsDetectNoVersions,
-                    Strings.EtabsDetectTitle,
+                    AppStringCatalog.EtabsDetectNoVersions,
+                    AppStringCatalog.EtabsDetectTitle,
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
                 DialogResult = false;
@@ -45,7 +45,7 @@ namespace DorleVan
             // OK is disabled without a selection, but this check still stops an empty result.
             if (EtabsCombo.SelectedItem == null)
             {
-                System.Windows.MessageBox.Show(Strings.EtabsChooseMessage);
+                System.Windows.MessageBox.Show(AppStringCatalog.EtabsChooseMessage);
                 return;
             }
 

@@ -11,8 +11,8 @@ namespace DorleVan
         {
             InitializeComponent();
             // The text is filled before the theme is applied.
-            VersionText.Text = Strings.InfoVersionPrefix + AppBuildInfo.UserFacing;
-            ThemeManager.Apply(this);
+            VersionText.Text = AppStringCatalog.InfoVersionPrefix + AppBuildInfo.UserFacing;
+            ThemeManager.ApplyTheme(this, ThemeManager.CurrentTheme);
         }
 
         private void Close_Click(object sender, RoutedEventArgs e)

@@ -43,7 +43,7 @@ namespace DorleVan
             NamingPatternTextBox.Text = "Loading Plan - {levelName}";
             NamingPatternTextBox.IsEnabled = false;
 
-            var doc = Globals.LatestUiDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 NoDocumentText.Visibility = Visibility.Visible;
@@ -53,7 +53,7 @@ namespace DorleVan
 
             // پر کردن لول‌ها
             LevelsPanel.Children.Clear();
-            var levels = new LevelSelect(doc).GetAllLevels();
+            var levels = new LevelCollector(doc).GetLevels();
             foreach (var lvl in levels)
             {
                 var cb = new System.Windows.Controls.CheckBox
@@ -70,7 +70,7 @@ namespace DorleVan
             }
 
             // پر کردن View Templateها
-            var templates = new TemplateSelect(doc).GetPlanViewTemplates();
+            var templates = new ViewTemplateCollector(doc).GetFloorPlanTemplates();
             TemplateComboBox.ItemsSource = templates;
             // Prefers the template with this exact name, ignoring case. Otherwise it takes the
             // first one. With no templates nothing is selected, and Create passes a null template.
@@ -110,7 +110,7 @@ namespace DorleVan
         private async void Create_Click(object sender, RoutedEventArgs e)
         {
             // بررسی مجوز ورود
-            if (!BillingSession.LoginAllowed)
+            if (!ServerClient.LoginAllowed)
             {
                 System.Windows.MessageBox.Show(
                     "سرور پشتیبانی مجوز مطابق این نسخه برنامه را از این نشانی ارائه نمی‌دهد.",
@@ -120,7 +120,7 @@ namespace DorleVan
                 return;
             }
 
-            var doc = Globals.LatestUiDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 System.Windows.MessageBox.Show("پروژه‌ای باز نیست!", "خطا",
@@ -157,7 +157,7 @@ namespace DorleVan
             // Disabling the button stops a second click while the await is pending. The finally
             // block turns it back on even if creation throws.
             CreateButton.IsEnabled = false;
-            CreateLoadingPlans.CreateResult result;
+            CreateLoadingPlans.Result result;
             try
             {
                 result = await CreateLoadingPlans.ExecuteCreateAsync(

@@ -29,7 +29,7 @@ public partial class LoginDialog : Window
         // Otherwise it stays collapsed.
         if (TokenManager.Instance.HasPreviousSession())
         {
-            SignedOutNoticeText.Text = AppStrings.LoginSignedOutNotice;
+            SignedOutNoticeText.Text = AppStringCatalog.LoginSignedOutNotice;
             SignedOutNoticeText.Visibility = Visibility.Visible;
         }
     }
@@ -77,7 +77,7 @@ public partial class LoginDialog : Window
 
         if (string.IsNullOrEmpty(email) || string.IsNullOrEmpty(pin))
         {
-            ShowError(AppStrings.LoginEmptyCredentials);
+            ShowError(AppStringCatalog.LoginEmptyCredentials);
             return;
         }
 
@@ -93,7 +93,7 @@ public partial class LoginDialog : Window
             var options = _options;
             // The server call runs off the UI thread to keep the dialog responsive. Execution
             // resumes on the dispatcher afterwards.
-            var result = await Task.Run(() => ServerClient.CreateClientToken(options, email, pin, AppStrings.VersionCurrent));
+            var result = await Task.Run(() => ServerClient.CreateClientToken(options, email, pin, AppStringCatalog.VersionCurrent));
             if (result.Body is { Success: true })
             {
                 Token = result.Body.Token;
@@ -114,7 +114,7 @@ public partial class LoginDialog : Window
         }
         catch (Exception ex)
         {
-            DiagnosticsCoordinator.ReportFailure(AppStrings.LoginSignInFailureMessage, FailureKind.ClientFault, null, ex);
+            DiagnosticsCoordinator.ReportFailure(AppStringCatalog.LoginSignInFailureMessage, FailureKind.ClientFault, null, ex);
             ShowError(FailurePresenter.Describe(MessageKey.ClientFault));
         }
         finally

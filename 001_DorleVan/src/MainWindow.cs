@@ -14,16 +14,16 @@ namespace DorleVan
         {
             InitializeComponent();
             global::DorleVan.UiLanguage.Apply();
-            WindowTheme.Apply(this, UiPreferences.UiTheme);
+            ThemeManager.ApplyTheme(this, AppSettings.UiTheme);
             UpdateAccountWidget();
             // AuthManager is a singleton that outlives this window, so OnClosed must remove this
             // handler. Otherwise the singleton keeps the closed window alive and keeps calling it.
-            AuthManager.Instance.AuthStateChanged += OnAuthStateChanged;
+            AuthStatusService.Instance.AuthStateChanged += OnAuthStateChanged;
         }
 
         protected override void OnClosed(EventArgs e)
         {
-            AuthManager.Instance.AuthStateChanged -= OnAuthStateChanged;
+            AuthStatusService.Instance.AuthStateChanged -= OnAuthStateChanged;
             base.OnClosed(e);
         }
 
@@ -43,40 +43,40 @@ namespace DorleVan
 
         private void UpdateAccountWidget()
         {
-            var auth = AuthManager.Instance;
+            var auth = AuthStatusService.Instance;
             var status = auth.Status;
             string fullName = auth.FullName;
             string email = auth.Email;
 
-            AccountCompactLabel.Text = AccountDisplayHelper.CompactSummary(status, fullName, email);
+            AccountCompactLabel.Text = AccountStatusFormatter.ResolveCompactLabel(status, fullName, email);
 
             // The three layouts are decided separately by the helper, so exactly which panels show
             // depends only on its rules.
-            AccountSignedInPanel.Visibility = AccountDisplayHelper.ShowsSignedInLayout(status)
+            AccountSignedInPanel.Visibility = AccountStatusFormatter.IsSignedIn(status)
                 ? Visibility.Visible
                 : Visibility.Collapsed;
-            AccountStatusPanel.Visibility = AccountDisplayHelper.ShowsStatusLayout(status)
+            AccountStatusPanel.Visibility = AccountStatusFormatter.IsTransientFaultState(status)
                 ? Visibility.Visible
                 : Visibility.Collapsed;
-            AccountSignedOutPanel.Visibility = AccountDisplayHelper.ShowsSignedOutLayout(status)
+            AccountSignedOutPanel.Visibility = AccountStatusFormatter.IsSignedOut(status)
                 ? Visibility.Visible
                 : Visibility.Collapsed;
 
-            AccountDisplayNameText.Text = AccountDisplayHelper.FriendlyIdentity(fullName, email) ?? string.Empty;
+            AccountDisplayNameText.Text = AccountStatusFormatter.ResolvePrimaryName(fullName, email) ?? string.Empty;
 
             // A null line hides the email row instead of leaving an empty gap.
-            string emailLine = AccountDisplayHelper.ManualEmailLine(fullName, email);
+            string emailLine = AccountStatusFormatter.ResolveEmailLine(fullName, email);
             AccountEmailText.Text = emailLine ?? string.Empty;
             AccountEmailText.Visibility = emailLine == null ? Visibility.Collapsed : Visibility.Visible;
 
-            AccountStatusText.Text = AccountDisplayHelper.CompactSummary(status, fullName, email);
+            AccountStatusText.Text = AccountStatusFormatter.ResolveCompactLabel(status, fullName, email);
 
-            string detail = AccountDisplayHelper.DetailText(status);
+            string detail = AccountStatusFormatter.ResolveStatusDetail(status);
             AccountStatusDetailText.Text = detail ?? string.Empty;
             AccountStatusDetailText.Visibility = detail == null ? Visibility.Collapsed : Visibility.Visible;
 
-            AccountTryAgainButton.Content = Strings.AccountTryAgain;
-            AccountTryAgainButton.Visibility = AccountDisplayHelper.ShowsTryAgain(status)
+            AccountTryAgainButton.Content = AppStringCatalog.TryAgain;
+            AccountTryAgainButton.Visibility = AccountStatusFormatter.CanTryAgain(status)
                 ? Visibility.Visible
                 : Visibility.Collapsed;
         }
@@ -98,10 +98,10 @@ namespace DorleVan
             // The popup is closed before any dialog opens.
             AccountPopup.IsOpen = false;
             // A stored token means the session only needs reconnecting, not a full sign-in.
-            if (AuthManager.Instance.HasToken)
-                AuthService.BeginReconnect(this);
+            if (AuthStatusService.Instance.HasToken)
+                AuthController.RetryStatusCheck(this);
             else
-                LoginWindow.ShowModal(this);
+                AuthSignInHandler.SignIn(this);
             // Any later result of the reconnect reaches the widget through AuthStateChanged.
             UpdateAccountWidget();
         }
@@ -109,32 +109,32 @@ namespace DorleVan
         private void AccountTryAgain_Click(object sender, RoutedEventArgs e)
         {
             AccountPopup.IsOpen = false;
-            AuthService.BeginReconnect(this);
+            AuthController.RetryStatusCheck(this);
             UpdateAccountWidget();
         }
 
         private void AccountSignOut_Click(object sender, RoutedEventArgs e)
         {
             AccountPopup.IsOpen = false;
-            if (!AuthManager.Instance.HasToken)
+            if (!AuthStatusService.Instance.HasToken)
             {
-                MessageBox.Show(this, Strings.AccountSignOutAlready,
-                    Strings.AccountSignOutTitle, MessageBoxButton.OK, MessageBoxImage.Information);
+                MessageBox.Show(this, AppStringCatalog.NoActiveSession,
+                    AppStringCatalog.AuthenticationTitle, MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
             }
 
             // Any answer other than OK, including closing the box, cancels the sign-out.
             if (MessageBox.Show(
                     this,
-                    Strings.AccountSignOutConfirm,
-                    Strings.AccountSignOutHeading,
+                    AppStringCatalog.SignOutPrompt,
+                    AppStringCatalog.SignOutTitle,
                     MessageBoxButton.OKCancel,
                     MessageBoxImage.Question) != MessageBoxResult.OK)
                 return;
 
-            LoginWindow.SignOut();
-            MessageBox.Show(this, Strings.AccountSignOutDone,
-                Strings.AccountSignOutTitle, MessageBoxButton.OK, MessageBoxImage.Information);
+            AuthSignInHandler.SignOut();
+            MessageBox.Show(this, AppStringCatalog.SignedOut,
+                AppStringCatalog.AuthenticationTitle, MessageBoxButton.OK, MessageBoxImage.Information);
             UpdateAccountWidget();
         }
 
@@ -199,7 +199,7 @@ namespace DorleVan
                 }
 
                 UpdateNoticeText.Text = decision.Text;
-                UpdateNoticeDownloadsButton.Content = Strings.UpdateOpenDownloads;
+                UpdateNoticeDownloadsButton.Content = AppStringCatalog.ShowDownloads;
                 UpdateNoticeBar.Visibility = Visibility.Visible;
             }
             catch
@@ -241,7 +241,7 @@ namespace DorleVan
             ShowUpdateNoticeWhenKnown();
             // The restore finishes later. The refresh below shows the state as it is now, and the
             // outcome comes through AuthStateChanged.
-            AuthService.RestoreSilentlyAsync(this);
+            AuthController.RestoreSilentlyAsync(this);
             UpdateAccountWidget();
 
             RefreshEtabsFooterStatus();
@@ -250,14 +250,14 @@ namespace DorleVan
         /// <summary>Footer line under the tabs: last successful ETABS link (session only).</summary>
         public void RefreshEtabsFooterStatus()
         {
-            bool linked = EtabsLinkState.IsLinked();
+            bool linked = EtabsConnector.IsAvailable();
             FooterEtabsStatusText.Text = linked
-                ? Uix.S("main_footer_etabs_linked")
-                : Uix.S("main_footer_etabs_unlinked");
+                ? AppLocalization.T("main_footer_etabs_linked")
+                : AppLocalization.T("main_footer_etabs_unlinked");
             // FindResource throws if the resolved key is missing.
             FooterEtabsStatusText.Foreground = linked
-                ? (Brush)FindResource(Uix.K("CsiOkBrush"))
-                : (Brush)FindResource(Uix.K("CsiErrBrush"));
+                ? (Brush)FindResource("CsiOkBrush")
+                : (Brush)FindResource("CsiErrBrush");
         }
     }
 }

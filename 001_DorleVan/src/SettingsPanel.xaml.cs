@@ -19,7 +19,7 @@ namespace DorleVan
             // Loaded can fire each time the panel is shown again. Every field is then overwritten
             // from the reloaded settings, so unsaved edits are discarded.
             AppSettings.Reload();
-            SharedParametersGenerator.TryLoadSharedParametersFile();
+            SharedParametersGenerator.EnsureSharedParametersFile();
 
             // Invariant culture keeps the text in the form TryReadCover expects, e.g. 25.5 rather
             // than 25,5.
@@ -37,11 +37,11 @@ namespace DorleVan
                 .FirstOrDefault(item => item.Content.ToString() == AppSettings.DesignCode);
 
             // Any theme other than Dark or DarkGray is shown as Light.
-            string theme = InteriorDesign.PanelHost.ThemeManager.CurrentTheme switch
+            string theme = ThemeManager.CurrentTheme switch
             {
-                AppTheme.Dark => AppStrings.ThemeDark,
-                AppTheme.DarkGray => AppStrings.ThemeDarkGray,
-                _ => AppStrings.ThemeLight
+                AppTheme.Dark => AppStringCatalog.ThemeDarkName,
+                AppTheme.DarkGray => AppStringCatalog.ThemeDarkGrayName,
+                _ => AppStringCatalog.ThemeLightName
             };
 
             // Setting SelectedItem raises SelectionChanged, which writes the same theme back to
@@ -53,15 +53,15 @@ namespace DorleVan
 
         private void InstallSharedParameters_Click(object sender, RoutedEventArgs e)
         {
-            var uidoc = DorleVanApp.CachedUIDoc;
+            var uidoc = RevitContext.UIDocument;
 
             // With no cached document there is nothing to add parameters to, so nothing is
             // installed.
             if (uidoc == null)
             {
                 System.Windows.MessageBox.Show(
-                    AppStrings.SettingsProjectNotOpenMessage,
-                    AppStrings.SettingsProjectNotOpenTitle,
+                    AppStringCatalog.OpenProjectBeforeInstall,
+                    AppStringCatalog.NoActiveProject,
                     MessageBoxButton.OK,
                     MessageBoxImage.Warning);
 
@@ -72,12 +72,12 @@ namespace DorleVan
             {
                 var generator = new SharedParametersGenerator(uidoc.Document);
                 generator.GenerateSharedParameters(SharedParametersGenerator.SharedParametersFile);
-                TaskDialog.Show(AppStrings.SharedParametersInstallTitle, AppStrings.SharedParametersInstallSuccess);
+                TaskDialog.Show(AppStringCatalog.Success, AppStringCatalog.SharedParametersInstalled);
             }
             catch (Exception ex)
             {
                 // Any failure is reported only by its exception message.
-                TaskDialog.Show(AppStrings.SharedParametersIssueTitle, ex.Message);
+                TaskDialog.Show(AppStringCatalog.Error, ex.Message);
             }
         }
 
@@ -93,8 +93,8 @@ namespace DorleVan
                 !TryReadCover(WallCoverTextBox.Text, out double walls))
             {
                 System.Windows.MessageBox.Show(
-                    AppStrings.SettingsInvalidConcreteCoverMessage,
-                    AppStrings.SettingsInvalidConcreteCoverTitle,
+                    AppStringCatalog.ConcreteCoverInvalid,
+                    AppStringCatalog.Validation,
                     MessageBoxButton.OK,
                     MessageBoxImage.Warning);
 
@@ -113,15 +113,15 @@ namespace DorleVan
                 AppSettings.DesignCode = selectedDesignCode.Content.ToString();
                 // Any code other than ACI 318 selects the EC2 tables, so the table names always
                 // follow the chosen code.
-                if (AppSettings.DesignCode == AppStrings.DesignCodeAci318)
+                if (AppSettings.DesignCode == AppStringCatalog.DesignCodeAci318)
                 {
-                    AppSettings.BeamFlexureTableName = AppStrings.BeamFlexureTableAci318;
-                    AppSettings.BeamShearTableName = AppStrings.BeamShearTableAci318;
+                    AppSettings.BeamFlexureTableName = ParameterConstants.ACILongTableName;
+                    AppSettings.BeamShearTableName = ParameterConstants.ACIShearTableName;
                 }
                 else
                 {
-                    AppSettings.BeamFlexureTableName = AppStrings.BeamFlexureTableEc2;
-                    AppSettings.BeamShearTableName = AppStrings.BeamShearTableEc2;
+                    AppSettings.BeamFlexureTableName = ParameterConstants.ECLongTableName;
+                    AppSettings.BeamShearTableName = ParameterConstants.ECShearTableName;
                 }
             }
 
@@ -129,9 +129,9 @@ namespace DorleVan
             {
                 string theme = selectedTheme.Content.ToString();
                 // Same mapping as the selection handler: unrecognised text falls back to Light.
-                if (theme == AppStrings.ThemeDark)
+                if (theme == AppStringCatalog.ThemeDarkName)
                     AppSettings.UiTheme = AppTheme.Dark;
-                else if (theme == AppStrings.ThemeDarkGray)
+                else if (theme == AppStringCatalog.ThemeDarkGrayName)
                     AppSettings.UiTheme = AppTheme.DarkGray;
                 else
                     AppSettings.UiTheme = AppTheme.Light;
@@ -147,15 +147,15 @@ namespace DorleVan
             {
                 System.Windows.MessageBox.Show(
                     ex.Message,
-                    AppStrings.SettingsSaveFailureTitle,
+                    AppStringCatalog.SettingsSaveFailed,
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
                 return;
             }
 
             System.Windows.MessageBox.Show(
-                AppStrings.SettingsSaveSuccessMessage,
-                AppStrings.SettingsSaveSuccessTitle,
+                AppStringCatalog.SettingsSaved,
+                AppStringCatalog.Success,
                 MessageBoxButton.OK,
                 MessageBoxImage.Information);
         }
@@ -168,7 +168,7 @@ namespace DorleVan
             };
 
             // Theme hints are applied before ShowDialog so the window opens in the current theme.
-            InteriorDesign.PanelHost.ThemeManager.ApplyWindowHints(infoWindow, InteriorDesign.PanelHost.ThemeManager.CurrentTheme);
+            ThemeManager.ApplyTheme(infoWindow, ThemeManager.CurrentTheme);
             infoWindow.ShowDialog();
         }
 
@@ -181,9 +181,9 @@ namespace DorleVan
             if (ThemeComboBox.SelectedItem is System.Windows.Controls.ComboBoxItem item)
             {
                 string theme = item.Content.ToString();
-                if (theme == AppStrings.ThemeDark)
+                if (theme == AppStringCatalog.ThemeDarkName)
                     AppSettings.UiTheme = AppTheme.Dark;
-                else if (theme == AppStrings.ThemeDarkGray)
+                else if (theme == AppStringCatalog.ThemeDarkGrayName)
                     AppSettings.UiTheme = AppTheme.DarkGray;
                 else
                     AppSettings.UiTheme = AppTheme.Light;

@@ -19,8 +19,8 @@ namespace DorleVan
         {
             InitializeComponent();
 
-            SettingsStore.Reload();
-            SettingsStore.Normalize();
+            AppSettings.Reload();
+            AppSettings.Normalize();
 
             // Covers are formatted with the invariant culture because TryReadCover parses with it;
             // 25.5 shows as "25.5" and reads back as 25.5 on any system locale.
@@ -35,7 +35,7 @@ namespace DorleVan
             // the design code and table names as they were.
             DesignCodeComboBox.SelectedItem = DesignCodeComboBox.Items.OfType<ComboBoxItem>()
                 .FirstOrDefault(item => item.Content.ToString() == AppSettings.DesignCode);
-            string themeName = DialogHelper.CurrentTheme switch { AppTheme.Dark => AppStringCatalog.ThemeDarkName, AppTheme.DarkGray => AppStringCatalog.ThemeDarkGrayName, _ => AppStringCatalog.ThemeLightName };
+            string themeName = ThemeManager.CurrentTheme switch { AppTheme.Dark => AppStringCatalog.ThemeDarkName, AppTheme.DarkGray => AppStringCatalog.ThemeDarkGrayName, _ => AppStringCatalog.ThemeLightName };
             // Setting SelectedItem raises ThemeComboBox_SelectionChanged, so AppSettings.UiTheme
             // already matches the shown theme before Save runs.
             ThemeComboBox.SelectedItem = ThemeComboBox.Items.OfType<ComboBoxItem>()
@@ -57,8 +57,8 @@ namespace DorleVan
 
             try
             {
-                var installer = new ParameterInstaller(doc);
-                installer.InstallAll(SharedParametersManager.SharedParametersFile);
+                var installer = new SharedParametersGenerator(doc);
+                installer.GenerateSharedParameters(SharedParametersGenerator.SharedParametersFile);
                 TaskDialog.Show(AppStringCatalog.Success, AppStringCatalog.SharedParametersInstalled);
             }
             catch (Exception ex)
@@ -120,7 +120,7 @@ namespace DorleVan
             {
                 // The new values are already in AppSettings at this point. If saving throws, they
                 // stay there and the window stays open.
-                SettingsStore.Save();
+                AppSettings.Save();
             }
             catch (Exception ex)
             {
@@ -135,7 +135,7 @@ namespace DorleVan
         {
             var infoWindow = new SharedParametersInfoWindow();
             infoWindow.Owner = this;
-            DialogHelper.ApplyThemeToWindow(infoWindow, DialogHelper.CurrentTheme);
+            ThemeManager.ApplyTheme(infoWindow, ThemeManager.CurrentTheme);
 
             infoWindow.ShowDialog();
         }

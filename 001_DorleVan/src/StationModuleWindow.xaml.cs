@@ -20,8 +20,8 @@ namespace DorleVan
             InitializeComponent();
             // The shared parameters file is ensured before any module content is placed in the
             // window.
-            SettingsStore.EnsureSharedParametersFile();
-            DialogHelper.ApplyThemeToWindow(this, AppSettings.UiTheme);
+            SharedParametersGenerator.EnsureSharedParametersFile();
+            ThemeManager.ApplyTheme(this, AppSettings.UiTheme);
 
             ModuleSubtitleText.Text = moduleTitle;
             // An empty title collapses the subtitle, leaving the account button alone in that row.
@@ -61,11 +61,11 @@ namespace DorleVan
         {
             // The decision may arrive later through a callback, so applying it is queued on the UI
             // thread.
-            UpdateNoticeService.GetDecision(decision =>
+            UpdateChecker.CheckAsync(decision =>
                 Dispatcher.BeginInvoke(new Action(() => ApplyUpdateNotice(decision))));
         }
 
-        private void ApplyUpdateNotice(UpdateNoticeDecision decision)
+        private void ApplyUpdateNotice(UpdateDecision decision)
         {
             try
             {
@@ -88,14 +88,14 @@ namespace DorleVan
 
         private void UpdateNoticeDownloads_Click(object sender, RoutedEventArgs e)
         {
-            UpdateNoticeService.OpenDownloadPageFromNotice();
+            UpdateChecker.OpenDownloadsPage();
         }
 
         private void ApplyTestBuildBanner()
         {
             try
             {
-                var buildInfo = BuildInfo.Current;
+                var buildInfo = BuildChannel.Current;
                 TestBuildBannerText.Text = buildInfo.BannerText;
                 TestBuildBannerDetail.Text = buildInfo.BannerDetail;
                 TestBuildBannerDetail.Visibility =
@@ -115,7 +115,7 @@ namespace DorleVan
 
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
-            FooterVersionText.Text = AddinVersion.FooterText;
+            FooterVersionText.Text = AppBuildInfo.FooterText;
             ApplyTestBuildBanner();
             ShowUpdateNoticeWhenKnown();
             // Order: update notice first, then auth.
@@ -237,7 +237,7 @@ namespace DorleVan
             if (confirm != MessageBoxResult.OK)
                 return;
 
-            AuthSignInHandler.ClearToken();
+            AuthSignInHandler.SignOut();
             MessageBox.Show(
                 this,
                 AppStringCatalog.SignedOut,

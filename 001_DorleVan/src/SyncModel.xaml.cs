@@ -21,7 +21,7 @@ namespace DorleVan
             _doc = _uiDoc.Document;
             // Publishes the document to SelectionSync, which the compare views read as their Revit
             // source.
-            SelectionSync.ActiveUiDocument = _uiDoc;
+            RevitContext.UIDocument = _uiDoc;
 
             _connector = new EtabsConnector();
 
@@ -82,7 +82,7 @@ namespace DorleVan
                 }
 
                 var connector = new EtabsConnector();
-                var etabsNames = connector.SelectFramesInEtabs(); // Select on ETABS
+                var etabsNames = connector.GetSelectedBeamNames(); // Select on ETABS
 
                 if (etabsNames.Count == 0)
                 {
@@ -99,7 +99,7 @@ namespace DorleVan
 
                 UpdateEtabsBeamCount();
                 // Only reached after a non-empty pick; the early returns skip CompleteSelection.
-                connector.CompleteSelection();
+                connector.Release();
             }
             catch (Exception ex)
             {

@@ -37,13 +37,13 @@ namespace DorleVan
 
         private void UpdateRevitBeamCount()
         {
-            RevitBeamCountText.Text = $"{AppResources.Get(AppText.SciSelectedSuffix)}{SyncSelection.RevitBeams.Count}";
+            RevitBeamCountText.Text = $"{AppLocalization.T(AppText.SciSelectedSuffix)}{SelectionSync.RevitSelectedBeams.Count}";
         }
 
         private void UpdateEtabsBeamCount()
         {
             // The count comes from EtabsSelectedNames, not EtabsBeamNames.
-            EtabsBeamCountText.Text = $"{AppResources.Get(AppText.SciSelectedSuffix)}{SyncSelection.EtabsSelectedNames.Count}";
+            EtabsBeamCountText.Text = $"{AppLocalization.T(AppText.SciSelectedSuffix)}{SelectionSync.EtabsSelectedFrames.Count}";
         }
 
         private void AddRevitBeam_Click(object sender, RoutedEventArgs e)
@@ -55,9 +55,9 @@ namespace DorleVan
             {
                 // This check runs before the window is hidden, so returning here needs no Show
                 // call.
-                if (SyncSelection.ActiveUiDocument == null)
+                if (RevitContext.UIDocument == null)
                 {
-                    MessageBox.Show(AppResources.Get(AppText.SciError1), AppResources.Get(AppText.SciWarningTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(AppLocalization.T(AppText.SciError1), AppLocalization.T(AppText.SciWarningTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
 
@@ -67,16 +67,16 @@ namespace DorleVan
                 if (parentPanel != null)
                     parentPanel.Hide();
 
-                SyncSelection.CollectRevitBeams();
+                SelectionSync.SelectRevitBeams();
 
-                if (SyncSelection.RevitBeams.Count == 0)
+                if (SelectionSync.RevitSelectedBeams.Count == 0)
                 {
-                    MessageBox.Show(AppResources.Get(AppText.SciWarning1), AppResources.Get(AppText.SciInfoTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(AppLocalization.T(AppText.SciWarning1), AppLocalization.T(AppText.SciInfoTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
                 }
                 else
                 {
-                    MessageBox.Show($"{AppResources.Get(AppText.SciSuccess1)}{SyncSelection.RevitBeams.Count}{AppResources.Get(AppText.SciSuccess1Suffix)}",
-                                    AppResources.Get(AppText.SciSuccess1Title),
+                    MessageBox.Show($"{AppLocalization.T(AppText.SciSuccess1)}{SelectionSync.RevitSelectedBeams.Count}{AppLocalization.T(AppText.SciSuccess1Suffix)}",
+                                    AppLocalization.T(AppText.SciSuccess1Title),
                                     MessageBoxButton.OK,
                                     MessageBoxImage.Information);
                 }
@@ -92,8 +92,8 @@ namespace DorleVan
                 if (parentPanel != null)
                     parentPanel.Show();
 
-                MessageBox.Show(AppResources.Get(AppText.SciError2) + ex.Message,
-                                AppResources.Get(AppText.SciError2Title),
+                MessageBox.Show(AppLocalization.T(AppText.SciError2) + ex.Message,
+                                AppLocalization.T(AppText.SciError2Title),
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Error);
             }
@@ -111,7 +111,7 @@ namespace DorleVan
                 // not attached.
                 if (EtabsConnector.GlobalEtabsObject == null)
                 {
-                    MessageBox.Show(AppResources.Get(AppText.SciError3), AppResources.Get(AppText.SciWarningTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(AppLocalization.T(AppText.SciError3), AppLocalization.T(AppText.SciWarningTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
 
@@ -120,21 +120,21 @@ namespace DorleVan
 
                 if (tempNames.Count == 0)
                 {
-                    MessageBox.Show(AppResources.Get(AppText.SciWarning2), AppResources.Get(AppText.SciInfoTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(AppLocalization.T(AppText.SciWarning2), AppLocalization.T(AppText.SciInfoTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
 
                 // Geçici listeye ekle
-                SyncSelection.EtabsBeamNames.AddRange(tempNames);
+                SelectionSync.EtabsBeamNames.AddRange(tempNames);
                 // Each pick is appended to both lists with no duplicate check. Picking the same
                 // beam twice adds its name twice and raises the count by two. ClearSelection_Click
                 // must clear both lists to keep them in step.
-                SyncSelection.EtabsSelectedNames.AddRange(tempNames);
+                SelectionSync.EtabsSelectedFrames.AddRange(tempNames);
 
                 // Kullanıcıya isimleri göster
-                string allNames = string.Join(Environment.NewLine, SyncSelection.EtabsSelectedNames);
-                MessageBox.Show(AppResources.Get(AppText.SciSuccess2) + allNames,
-                                AppResources.Get(AppText.SciSuccess2Title),
+                string allNames = string.Join(Environment.NewLine, SelectionSync.EtabsSelectedFrames);
+                MessageBox.Show(AppLocalization.T(AppText.SciSuccess2) + allNames,
+                                AppLocalization.T(AppText.SciSuccess2Title),
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Information);
 
@@ -143,8 +143,8 @@ namespace DorleVan
             }
             catch (Exception ex)
             {
-                MessageBox.Show(AppResources.Get(AppText.SciError4) + ex.Message,
-                                AppResources.Get(AppText.SciError4Title),
+                MessageBox.Show(AppLocalization.T(AppText.SciError4) + ex.Message,
+                                AppLocalization.T(AppText.SciError4Title),
                                 MessageBoxButton.OK,
                                 MessageBoxImage.Error);
             }
@@ -155,19 +155,19 @@ namespace DorleVan
             {
                 // The null-conditional turns a missing active UI document into a null doc, so one
                 // check covers both cases.
-                var doc = SyncSelection.ActiveUiDocument?.Document;
+                var doc = RevitContext.UIDocument?.Document;
                 if (doc == null)
                 {
-                    MessageBox.Show(AppResources.Get(AppText.SciError5), AppResources.Get(AppText.SciWarningTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
+                    MessageBox.Show(AppLocalization.T(AppText.SciError5), AppLocalization.T(AppText.SciWarningTitle), MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
                 }
 
-                SyncSelection.ApplyEtabsSelection(doc);
+                SelectionSync.ApplyEtabsSelection(doc);
             }
             catch (Exception ex)
             {
-                MessageBox.Show(AppResources.Get(AppText.SciError6) + ex.Message,
-                    AppResources.Get(AppText.SciError6Title),
+                MessageBox.Show(AppLocalization.T(AppText.SciError6) + ex.Message,
+                    AppLocalization.T(AppText.SciError6Title),
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
             }
@@ -175,16 +175,16 @@ namespace DorleVan
         private void ClearSelection_Click(object sender, RoutedEventArgs e)
         {
             // Revit ve ETABS listelerini temizle
-            SyncSelection.RevitBeams.Clear();
-            SyncSelection.EtabsBeamNames.Clear();
-            SyncSelection.EtabsSelectedNames.Clear();
+            SelectionSync.RevitSelectedBeams.Clear();
+            SelectionSync.EtabsBeamNames.Clear();
+            SelectionSync.EtabsSelectedFrames.Clear();
 
             // Ekranda gösterilen sayıları sıfırla
-            RevitBeamCountText.Text = $"{AppResources.Get(AppText.SciSelectedSuffix)}0";
-            EtabsBeamCountText.Text = $"{AppResources.Get(AppText.SciSelectedSuffix)}0";
+            RevitBeamCountText.Text = $"{AppLocalization.T(AppText.SciSelectedSuffix)}0";
+            EtabsBeamCountText.Text = $"{AppLocalization.T(AppText.SciSelectedSuffix)}0";
 
-            MessageBox.Show(AppResources.Get(AppText.SciSuccess3),
-                            AppResources.Get(AppText.SciInfoTitle),
+            MessageBox.Show(AppLocalization.T(AppText.SciSuccess3),
+                            AppLocalization.T(AppText.SciInfoTitle),
                             MessageBoxButton.OK,
                             MessageBoxImage.Information);
         }

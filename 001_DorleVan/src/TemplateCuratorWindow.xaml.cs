@@ -21,8 +21,8 @@ namespace DorleVan
         public TemplateCuratorWindow()
         {
             InitializeComponent();
-            WindowSizing.Apply();
-            ThemeManager.ApplyTo(this, PreferencesManager.UiTheme);
+            WindowSizing.Apply(this);
+            ThemeManager.ApplyTheme(this, AppSettings.UiTheme);
         }
 
         public static void Open()
@@ -32,7 +32,7 @@ namespace DorleVan
 
         private void AuditButton_Click(object sender, RoutedEventArgs e)
         {
-            var doc = ClickOnceApp.ActiveUIDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null)
             {
                 MessageBox.Show(
@@ -122,7 +122,7 @@ namespace DorleVan
 
         private void ApplyButton_Click(object sender, RoutedEventArgs e)
         {
-            var doc = ClickOnceApp.ActiveUIDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null || _lastAudit == null || _manifest == null)
             {
                 MessageBox.Show(
@@ -259,7 +259,7 @@ namespace DorleVan
 
         private void CleanupButton_Click(object sender, RoutedEventArgs e)
         {
-            var doc = ClickOnceApp.ActiveUIDocument?.Document;
+            var doc = RevitContext.UIDocument?.Document;
             if (doc == null || _lastAudit == null || _manifest == null)
             {
                 MessageBox.Show(
@@ -495,7 +495,7 @@ namespace DorleVan
 
             try
             {
-                var activeDoc = ClickOnceApp.ActiveUIDocument?.Document;
+                var activeDoc = RevitContext.UIDocument?.Document;
                 // After an audit the apply report is null. With no open document, the title and
                 // path both export as "Untitled". Without a manifest, families fall back to the
                 // library's families root.

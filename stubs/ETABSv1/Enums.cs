@@ -56,3 +56,12 @@ public enum eLoadCaseType
 {
     LinearStatic = 1,
 }
+
+public enum eFrameDesignOrientation
+{
+    Column = 1,
+    Beam = 2,
+    Brace = 3,
+    Null = 4,
+    Other = 5,
+}

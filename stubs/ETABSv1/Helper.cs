@@ -16,6 +16,9 @@ public class Helper : cHelper
     private static readonly cOAPI RunningInstance = new();
 
     public cOAPI GetObject(string programId) => programId == EtabsProgramId ? RunningInstance : null;
+
+    /// <summary>The program at the path, not yet started; one instance runs per process, so it is that one.</summary>
+    public cOAPI CreateObject(string fullPath) => RunningInstance;
 }
 
 public sealed class cOAPI
@@ -25,6 +28,9 @@ public sealed class cOAPI
     }
 
     public cSapModel SapModel { get; } = new(new ModelData());
+
+    /// <summary>Starts the program; the stand-in is always running.</summary>
+    public int ApplicationStart() => 0;
 }
 
 public sealed class cSapModel
@@ -47,7 +53,10 @@ public sealed class cSapModel
         LoadPatterns = new cLoadPatterns(model);
         LoadCases = new cLoadCases(model);
         DatabaseTables = new cDatabaseTables(model);
+        SelectObj = new cSelectObj(model);
     }
+
+    public cSelectObj SelectObj { get; }
 
     public cStory Story { get; }
     public cFrameObj FrameObj { get; }

@@ -93,6 +93,7 @@ internal sealed class ObjectData
     public double[] Modifiers;
     public double LocalAxisAngle;
     public bool IsOpening;
+    public bool Selected;
     public string Pier = "";
     public readonly List<LoadData> Loads = new();
 }

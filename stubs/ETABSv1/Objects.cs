@@ -22,6 +22,38 @@ public sealed class cFrameObj
             propertyName, userName, coordinateSystem, ModifierCount, ref name);
     }
 
+    public int GetNameList(ref int count, ref string[] names) => ModelData.NameList(model.Frames.Keys, ref count, ref names);
+
+    public int GetSection(string name, ref string propertyName, ref string autoSelectList)
+    {
+        if (!model.Frames.TryGetValue(name, out var frame))
+            return 1;
+        propertyName = frame.Property;
+        autoSelectList = "";
+        return 0;
+    }
+
+    /// <summary>A level frame is a beam, a plumb one a column, any other a brace.</summary>
+    public int GetDesignOrientation(string name, ref eFrameDesignOrientation orientation)
+    {
+        if (!model.Frames.TryGetValue(name, out var frame))
+            return 1;
+        PointData i = model.Points[frame.Points[0]], j = model.Points[frame.Points[1]];
+        orientation = Math.Abs(i.Z - j.Z) < 1e-9 ? eFrameDesignOrientation.Beam
+            : Math.Abs(i.X - j.X) < 1e-9 && Math.Abs(i.Y - j.Y) < 1e-9 ? eFrameDesignOrientation.Column
+            : eFrameDesignOrientation.Brace;
+        return 0;
+    }
+
+    /// <summary>Selects or clears a frame, as a user's pick in ETABS does.</summary>
+    public int SetSelected(string name, bool selected, eItemType itemType = eItemType.Objects)
+    {
+        if (!model.Frames.TryGetValue(name, out var frame))
+            return 1;
+        frame.Selected = selected;
+        return 0;
+    }
+
     public int SetLocalAxes(string name, double angleDegrees, eItemType itemType)
     {
         if (!model.Frames.TryGetValue(name, out var frame))

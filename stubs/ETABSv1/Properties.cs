@@ -13,6 +13,15 @@ public sealed class cPropFrame
         => ModelData.NameList(model.FrameProps.Where(p => p.Value.Type == propertyType).Select(p => p.Key),
             ref count, ref names);
 
+    public int GetRectangle(string name, ref string fileName, ref string material, ref double depth, ref double width,
+        ref int color, ref string notes, ref string guid)
+    {
+        if (!model.FrameProps.TryGetValue(name, out var prop) || prop.Type != eFramePropType.Rectangular)
+            return 1;
+        (fileName, material, depth, width, color, notes, guid) = ("", prop.Material, prop.Dimensions[0], prop.Dimensions[1], 0, "", "");
+        return 0;
+    }
+
     /// <summary>depth is along local axis 3, width along local axis 2.</summary>
     public int SetRectangle(string name, string material, double depth, double width, int color, string notes, string guid)
     {

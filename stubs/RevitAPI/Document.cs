@@ -10,12 +10,33 @@ namespace Autodesk.Revit.DB
     public class Document
     {
         private readonly Dictionary<long, Element> _elements = new Dictionary<long, Element>();
+        private readonly Dictionary<BuiltInCategory, Category> _categories = new Dictionary<BuiltInCategory, Category>();
         private long _nextId = 1;
         internal Transaction OpenTransaction;
 
-        public Document(string title = "Project1") { Title = title; }
+        public Document(string title = "Project1")
+        {
+            Title = title;
+            Create = new Creation.Document(this);
+            ParameterBindings = new BindingMap();
+            PrintManager = new PrintManager(this);
+        }
 
         public string Title { get; }
+
+        /// <summary>True for a family opened in the family editor, false for a project.</summary>
+        public bool IsFamilyDocument { get; set; }
+
+        /// <summary>Where the project was saved; empty for a project that never was.</summary>
+        public string PathName { get; set; } = string.Empty;
+
+        public ApplicationServices.Application Application { get; set; } = new ApplicationServices.Application();
+
+        public Creation.Document Create { get; }
+
+        public BindingMap ParameterBindings { get; }
+
+        public PrintManager PrintManager { get; }
 
         /// <summary>How many times the model was regenerated (each commit regenerates too).</summary>
         public int RegenerationCount { get; private set; }
@@ -25,10 +46,16 @@ namespace Autodesk.Revit.DB
 
         public void Regenerate() => RegenerationCount++;
 
+        /// <summary>Deletes the element and what it owns (a view's annotations); gives the deleted ids.</summary>
         public ICollection<ElementId> Delete(ElementId id)
         {
             RequireTransaction();
-            return _elements.Remove(id.Value) ? new List<ElementId> { id } : new List<ElementId>();
+            if (!_elements.ContainsKey(id.Value)) return new List<ElementId>();
+            var deleted = new List<ElementId> { id };
+            _elements.Remove(id.Value);
+            foreach (Element owned in _elements.Values.Where(e => e.OwnerViewId.Equals(id)).ToList())
+                deleted.AddRange(Delete(owned.Id));
+            return deleted;
         }
 
         internal IEnumerable<Element> Elements => _elements.Values;
@@ -36,20 +63,27 @@ namespace Autodesk.Revit.DB
         internal T Add<T>(T element) where T : Element
         {
             RequireTransaction();
-            element.Document = this;
-            element.Id = new ElementId(_nextId++);
-            _elements.Add(element.Id.Value, element);
+            Register(element);
             OpenTransaction.Created.Add(element.Id.Value);
             return element;
         }
 
         /// <summary>Adds an element that a project brings with it (a view type, a template), outside any transaction.</summary>
-        public T Seed<T>(T element) where T : Element
+        public T Seed<T>(T element) where T : Element => Register(element);
+
+        private T Register<T>(T element) where T : Element
         {
             element.Document = this;
             element.Id = new ElementId(_nextId++);
             _elements.Add(element.Id.Value, element);
             return element;
+        }
+
+        internal Category CategoryOf(BuiltInCategory builtIn)
+        {
+            if (!_categories.TryGetValue(builtIn, out var category))
+                _categories[builtIn] = category = new Category(builtIn);
+            return category;
         }
 
         internal void Undo(IEnumerable<long> created)
@@ -73,13 +107,114 @@ namespace Autodesk.Revit.DB
         public override bool Equals(object obj) => Equals(obj as ElementId);
         public override int GetHashCode() => Value.GetHashCode();
         public override string ToString() => Value.ToString();
+        public static bool operator ==(ElementId a, ElementId b) => a is null ? b is null : a.Equals(b);
+        public static bool operator !=(ElementId a, ElementId b) => !(a == b);
     }
 
     public class Element
     {
+        private readonly Dictionary<string, Parameter> _parameters = new Dictionary<string, Parameter>();
+        private Category _category;
+
         public Document Document { get; internal set; }
         public ElementId Id { get; internal set; }
         public virtual string Name { get; set; }
+
+        /// <summary>The view that owns the element (an annotation), else InvalidElementId.</summary>
+        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
+        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
+        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+        public bool Pinned { get; set; }
+
+        public Category Category
+        {
+            get => _category ?? (DefaultCategory is BuiltInCategory c && Document != null ? Document.CategoryOf(c) : null);
+            set => _category = value;
+        }
+
+        /// <summary>The category elements of this class take unless given another.</summary>
+        protected virtual BuiltInCategory? DefaultCategory => null;
+
+        public virtual ElementId GetTypeId() => ElementId.InvalidElementId;
+
+        /// <summary>A built-in parameter of the element; the stand-in gives every element each one it is asked for.</summary>
+        public Parameter get_Parameter(BuiltInParameter parameter) => ParameterNamed(parameter.ToString(), create: true);
+
+        /// <summary>A parameter by name: one the element holds, or a shared one bound to its category.</summary>
+        public Parameter LookupParameter(string name)
+        {
+            bool bound = Document != null && Category != null && Document.ParameterBindings.IsBound(name, Category);
+            return ParameterNamed(name, bound);
+        }
+
+        private Parameter ParameterNamed(string name, bool create)
+        {
+            if (!_parameters.TryGetValue(name, out var parameter) && create)
+                _parameters[name] = parameter = new Parameter(this, name);
+            return parameter;
+        }
+
+        /// <summary>The element itself and the elements that refer to it (tags of it, tags of its room).</summary>
+        public IList<ElementId> GetDependentElements(ElementFilter filter) =>
+            new[] { Id }.Concat(Document.Elements.OfType<IRefersTo>().Where(r => r.RefersTo.Contains(Id)).Select(r => ((Element)r).Id)).ToList();
+    }
+
+    /// <summary>An element that refers to other elements (a tag to what it tags).</summary>
+    internal interface IRefersTo
+    {
+        IEnumerable<ElementId> RefersTo { get; }
+    }
+
+    public class ElementFilter
+    {
+    }
+
+    public enum StorageType { None, Integer, Double, String, ElementId }
+
+    public class Parameter
+    {
+        private object _value;
+
+        internal Parameter(Element element, string name)
+        {
+            Element = element;
+            Definition = new Definition(name);
+        }
+
+        public Element Element { get; }
+        public Definition Definition { get; }
+        public bool IsReadOnly => false;
+        public bool HasValue => _value != null;
+
+        public StorageType StorageType =>
+            _value is string ? StorageType.String : _value is double ? StorageType.Double
+            : _value is ElementId ? StorageType.ElementId : _value is int ? StorageType.Integer : StorageType.None;
+
+        public string AsString() => _value as string;
+        public double AsDouble() => _value is double d ? d : 0;
+        public int AsInteger() => _value is int i ? i : 0;
+        public ElementId AsElementId() => _value as ElementId ?? ElementId.InvalidElementId;
+
+        public bool Set(string value) => Store(value);
+        public bool Set(double value) => Store(value);
+        public bool Set(int value) => Store(value);
+        public bool Set(ElementId value) => Store(value);
+
+        private bool Store(object value)
+        {
+            Element.Document?.RequireTransaction();
+            _value = value;
+            return true;
+        }
+    }
+
+    public enum BuiltInParameter
+    {
+        INVALID = -1,
+        VIEWER_VOLUME_OF_INTEREST_CROP,
+        FAMILY_TOP_LEVEL_PARAM,
+        WALL_HEIGHT_TYPE,
+        ALL_MODEL_MARK,
     }
 }
 

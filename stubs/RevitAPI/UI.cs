@@ -3,6 +3,7 @@
 // passes to a command, and the task dialog.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI
@@ -26,13 +27,15 @@ namespace Autodesk.Revit.UI
 
     public class UIDocument
     {
-        public UIDocument(Document document) { Document = document; }
+        public UIDocument(Document document) { Document = document; Selection = new Selection.Selection(document); }
         public Document Document { get; }
+        public Selection.Selection Selection { get; }
     }
 
     public class UIApplication
     {
         public UIDocument ActiveUIDocument { get; set; }
+        public ApplicationServices.Application Application => ActiveUIDocument?.Document.Application;
         /// <summary>The handle of Revit's main window; windows opened by the add-in are owned by it.</summary>
         public IntPtr MainWindowHandle { get; set; }
     }
@@ -45,6 +48,7 @@ namespace Autodesk.Revit.UI
 
     public class UIControlledApplication
     {
+        public ApplicationServices.ControlledApplication ControlledApplication { get; } = new ApplicationServices.ControlledApplication();
         public List<string> Tabs { get; } = new List<string>();
         public List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();
 
@@ -118,5 +122,36 @@ namespace Autodesk.Revit.Attributes
     {
         public TransactionAttribute(TransactionMode mode) { Mode = mode; }
         public TransactionMode Mode { get; }
+    }
+}
+
+namespace Autodesk.Revit.UI.Selection
+{
+    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face }
+
+    public interface ISelectionFilter
+    {
+        bool AllowElement(Element elem);
+        bool AllowReference(Reference reference, XYZ position);
+    }
+
+    /// <summary>
+    /// The document's selection. With no screen to pick on, a pick returns what is selected when
+    /// it starts (as if the user had picked those elements), kept to what the filter allows.
+    /// </summary>
+    public class Selection
+    {
+        private readonly Document _document;
+        private List<ElementId> _selected = new List<ElementId>();
+
+        internal Selection(Document document) { _document = document; }
+
+        public ICollection<ElementId> GetElementIds() => _selected.ToList();
+
+        public void SetElementIds(ICollection<ElementId> elementIds) => _selected = elementIds.ToList();
+
+        public IList<Reference> PickObjects(ObjectType objectType, ISelectionFilter selectionFilter, string statusPrompt) =>
+            _selected.Select(_document.GetElement).Where(e => e != null && selectionFilter.AllowElement(e))
+                .Select(e => new Reference(e)).ToList();
     }
 }

@@ -1,5 +1,5 @@
 // Stand-in for the Revit API (Autodesk.Revit.DB): not the real library. Levels, views, view
-// types and the collector that finds them.
+// types, print sets and the collector that finds elements.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -11,13 +11,15 @@ namespace Autodesk.Revit.DB
     {
         public double Elevation { get; set; }
 
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Levels;
+
         public static Level Create(Document document, double elevation) =>
             document.Add(new Level { Elevation = elevation, Name = "Level " + elevation });
     }
 
-    public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, StructuralPlan, Section, Elevation, Schedule }
+    public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, StructuralPlan, Section, Elevation, Detail, Schedule }
 
-    public enum ViewType { Undefined, FloorPlan, CeilingPlan, EngineeringPlan, Section, Elevation, Schedule, DrawingSheet }
+    public enum ViewType { Undefined, FloorPlan, CeilingPlan, EngineeringPlan, Section, Elevation, Detail, Schedule, DrawingSheet }
 
     public class ViewFamilyType : Element
     {
@@ -26,35 +28,166 @@ namespace Autodesk.Revit.DB
 
     public class View : Element
     {
+        private string _name;
+
         public bool IsTemplate { get; set; }
         public ViewType ViewType { get; set; }
         public int Scale { get; set; } = 100;
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
+        public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
+        public bool CropBoxActive { get; set; }
+        internal ElementId ViewFamilyTypeId { get; set; } = ElementId.InvalidElementId;
+
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Views;
+
+        /// <summary>View names are unique in a project, without regard to case.</summary>
+        public override string Name
+        {
+            get => _name;
+            set
+            {
+                if (Document != null && Document.Elements.OfType<View>().Any(v => v != this && string.Equals(v.Name, value, StringComparison.OrdinalIgnoreCase)))
+                    throw new Exceptions.ArgumentException("The name \"" + value + "\" is already in use by another view.");
+                _name = value;
+            }
+        }
+
+        public override ElementId GetTypeId() => ViewFamilyTypeId;
+
+        /// <summary>The first free name of the form "base", "base(1)", "base(2)", … as Revit names new views.</summary>
+        internal static string FreeName(Document document, string baseName)
+        {
+            var taken = new HashSet<string>(document.Elements.OfType<View>().Select(v => v.Name), StringComparer.OrdinalIgnoreCase);
+            string name = baseName;
+            for (int n = 1; taken.Contains(name); n++) name = baseName + "(" + n + ")";
+            return name;
+        }
+
+        internal static ViewFamilyType TypeOf(Document document, ElementId viewFamilyTypeId) =>
+            document.GetElement(viewFamilyTypeId) as ViewFamilyType
+            ?? throw new Exceptions.ArgumentException("viewFamilyTypeId is not a view family type of this document.");
     }
 
     public class ViewPlan : View
     {
-        public ElementId LevelId { get; private set; }
-        public ElementId ViewFamilyTypeId { get; private set; }
         public Level GenLevel => (Level)Document.GetElement(LevelId);
 
-        /// <summary>Creates a plan of the level with a plan view type of the document.</summary>
+        /// <summary>Creates a plan of the level with a plan view type of the document, named after the level.</summary>
         public static ViewPlan Create(Document document, ElementId viewFamilyTypeId, ElementId levelId)
         {
-            if (!(document.GetElement(viewFamilyTypeId) is ViewFamilyType vft))
-                throw new ArgumentException("viewFamilyTypeId is not a view family type of this document.");
+            ViewFamilyType vft = TypeOf(document, viewFamilyTypeId);
             if (!(document.GetElement(levelId) is Level level))
-                throw new ArgumentException("levelId is not a level of this document.");
-            if (document.Elements.OfType<ViewPlan>().Any(v => !v.IsTemplate && v.Name == level.Name && v.ViewFamilyTypeId.Equals(viewFamilyTypeId)))
-                throw new ArgumentException("A plan of this type already exists for the level.");
-            return document.Add(new ViewPlan
+                throw new Exceptions.ArgumentException("levelId is not a level of this document.");
+            ViewType viewType = vft.ViewFamily == ViewFamily.StructuralPlan ? ViewType.EngineeringPlan
+                : vft.ViewFamily == ViewFamily.CeilingPlan ? ViewType.CeilingPlan
+                : vft.ViewFamily == ViewFamily.FloorPlan ? ViewType.FloorPlan
+                : throw new Exceptions.ArgumentException("The view family type is not a plan type.");
+            var plan = document.Add(new ViewPlan { LevelId = levelId, ViewFamilyTypeId = viewFamilyTypeId, ViewType = viewType });
+            plan.Name = FreeName(document, level.Name);
+            return plan;
+        }
+    }
+
+    public class ViewSection : View
+    {
+        /// <summary>The view a callout was drawn in; InvalidElementId for a section.</summary>
+        public ElementId ParentViewId { get; private set; } = ElementId.InvalidElementId;
+
+        /// <summary>A section whose box gives its extent and, through its transform, its direction.</summary>
+        public static ViewSection CreateSection(Document document, ElementId viewFamilyTypeId, BoundingBoxXYZ sectionBox)
+        {
+            if (TypeOf(document, viewFamilyTypeId).ViewFamily != ViewFamily.Section)
+                throw new Exceptions.ArgumentException("The view family type is not a section type.");
+            var section = document.Add(new ViewSection { ViewFamilyTypeId = viewFamilyTypeId, ViewType = ViewType.Section, CropBox = sectionBox, CropBoxActive = true });
+            section.Name = FreeName(document, "Section 1");
+            return section;
+        }
+
+        /// <summary>A callout of the parent view between two corner points, of the parent's kind.</summary>
+        public static ViewSection CreateCallout(Document document, ElementId parentViewId, ElementId viewFamilyTypeId, XYZ point1, XYZ point2)
+        {
+            if (!(document.GetElement(parentViewId) is View parent))
+                throw new Exceptions.ArgumentException("parentViewId is not a view of this document.");
+            TypeOf(document, viewFamilyTypeId);
+            var box = new BoundingBoxXYZ
             {
-                Name = level.Name,
-                LevelId = levelId,
-                ViewFamilyTypeId = viewFamilyTypeId,
-                ViewType = vft.ViewFamily == ViewFamily.StructuralPlan ? ViewType.EngineeringPlan
-                    : vft.ViewFamily == ViewFamily.CeilingPlan ? ViewType.CeilingPlan : ViewType.FloorPlan
+                Min = new XYZ(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y), Math.Min(point1.Z, point2.Z)),
+                Max = new XYZ(Math.Max(point1.X, point2.X), Math.Max(point1.Y, point2.Y), Math.Max(point1.Z, point2.Z)),
+            };
+            var callout = document.Add(new ViewSection
+            {
+                ParentViewId = parentViewId, ViewFamilyTypeId = viewFamilyTypeId, ViewType = parent.ViewType,
+                LevelId = parent.LevelId, CropBox = box, CropBoxActive = true,
             });
+            callout.Name = FreeName(document, "Callout of " + parent.Name);
+            return callout;
+        }
+    }
+
+    /// <summary>A set of views: a print set's members.</summary>
+    public class ViewSet : IEnumerable<View>
+    {
+        private readonly List<View> _views = new List<View>();
+        public int Size => _views.Count;
+        public bool Insert(View view)
+        {
+            if (Contains(view)) return false;
+            _views.Add(view);
+            return true;
+        }
+        public bool Contains(View view) => _views.Any(v => v.Id.Equals(view.Id));
+        public IEnumerator<View> GetEnumerator() => _views.GetEnumerator();
+        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+    }
+
+    public interface IViewSheetSet
+    {
+        ViewSet Views { get; set; }
+    }
+
+    /// <summary>A print set saved in the project.</summary>
+    public class ViewSheetSet : Element, IViewSheetSet
+    {
+        public ViewSet Views { get; set; } = new ViewSet();
+    }
+
+    public class InSessionViewSheetSet : IViewSheetSet
+    {
+        public ViewSet Views { get; set; } = new ViewSet();
+    }
+
+    public class PrintManager
+    {
+        internal PrintManager(Document document) { ViewSheetSetting = new ViewSheetSetting(document); }
+        public ViewSheetSetting ViewSheetSetting { get; }
+    }
+
+    /// <summary>The print set being edited: the in-session one, or a saved one made current.</summary>
+    public class ViewSheetSetting
+    {
+        private readonly Document _document;
+
+        internal ViewSheetSetting(Document document) { _document = document; }
+
+        public IViewSheetSet CurrentViewSheetSet { get; set; } = new InSessionViewSheetSet();
+
+        /// <summary>Saves the current set's views as a new saved set of that name.</summary>
+        public bool SaveAs(string newName)
+        {
+            if (_document.Elements.OfType<ViewSheetSet>().Any(s => s.Name == newName))
+                throw new Exceptions.ArgumentException("A view sheet set named \"" + newName + "\" exists already.");
+            var views = new ViewSet();
+            foreach (View view in CurrentViewSheetSet.Views) views.Insert(view);
+            CurrentViewSheetSet = _document.Add(new ViewSheetSet { Name = newName, Views = views });
+            return true;
+        }
+
+        /// <summary>Keeps the current saved set's views.</summary>
+        public bool Save()
+        {
+            if (!(CurrentViewSheetSet is ViewSheetSet)) throw new InvalidOperationException("The in-session set cannot be saved; use SaveAs.");
+            _document.RequireTransaction();
+            return true;
         }
     }
 
@@ -70,13 +203,36 @@ namespace Autodesk.Revit.DB
             return this;
         }
 
-        public FilteredElementCollector WhereElementIsNotElementType()
+        public FilteredElementCollector OfCategory(BuiltInCategory category)
         {
-            _items = _items.Where(e => !(e is ViewFamilyType));
+            _items = _items.Where(e => e.Category?.BuiltInCategory == category);
             return this;
         }
 
+        /// <summary>The annotations and other elements the view owns.</summary>
+        public FilteredElementCollector OwnedByView(ElementId viewId)
+        {
+            _items = _items.Where(e => e.OwnerViewId.Equals(viewId));
+            return this;
+        }
+
+        public FilteredElementCollector WhereElementIsNotElementType()
+        {
+            _items = _items.Where(e => !(e is ElementType) && !(e is ViewFamilyType));
+            return this;
+        }
+
+        public FilteredElementCollector WhereElementIsElementType()
+        {
+            _items = _items.Where(e => e is ElementType || e is ViewFamilyType);
+            return this;
+        }
+
+        public Element FirstElement() => _items.FirstOrDefault();
+
         public IList<Element> ToElements() => _items.ToList();
+
+        public ICollection<ElementId> ToElementIds() => _items.Select(e => e.Id).ToList();
 
         public IEnumerator<Element> GetEnumerator() => _items.GetEnumerator();
 
@@ -90,9 +246,10 @@ namespace Autodesk.Revit.DB.Structure
     public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
 }
 
-namespace Autodesk.Revit.DB.Architecture
+namespace Autodesk.Revit.Exceptions
 {
-    public class Room : Element
+    public class ArgumentException : System.ArgumentException
     {
+        public ArgumentException(string message) : base(message) { }
     }
 }

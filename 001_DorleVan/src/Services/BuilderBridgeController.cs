@@ -49,10 +49,14 @@ namespace DorleVan.Services
         /// The DorleVan server's check of a package's bridge grant, made within the signed-in
         /// protected session. While none is set, every package is released undrawn.
         /// </summary>
-        public Func<ValidateBridgeGrantRequest, Task<ValidateBridgeGrantResponse>> ValidateGrantAsync { get; set; }
+        public Func<ValidateBridgeGrantRequest, Task<ValidateBridgeGrantResponse>> ValidateGrantAsync { get; set; } = DefaultValidateGrantAsync;
 
         /// <summary>Writes an accepted package into the open Revit document.</summary>
-        public Func<BuilderImportData, BuilderImportReport> DrawPackage { get; set; }
+        public Func<BuilderImportData, BuilderImportReport> DrawPackage { get; set; } = DefaultDrawPackage;
+
+        /// <summary>What new controllers start with; the add-in's start sets them.</summary>
+        public static Func<ValidateBridgeGrantRequest, Task<ValidateBridgeGrantResponse>> DefaultValidateGrantAsync { get; set; }
+        public static Func<BuilderImportData, BuilderImportReport> DefaultDrawPackage { get; set; }
 
         public sealed class ImportResult
         {
@@ -80,27 +84,45 @@ namespace DorleVan.Services
         /// <summary>Fetches Builder's current project and, once the package is accepted, draws it.</summary>
         public async Task<ImportResult> RequestImportAsync()
         {
+            var (data, warnings, failure) = await FetchAcceptedPackageAsync();
+            if (failure != null)
+                return failure;
+
+            if (DrawPackage == null)
+                return Fail("No Revit document is open to draw the Builder project in.");
+            BuilderImportReport report = DrawPackage(data);
+            report.Warnings.InsertRange(0, warnings);
+            ImportCompleted?.Invoke(report);
+            return new ImportResult { Success = true };
+        }
+
+        /// <summary>
+        /// Fetches Builder's current project and accepts its package: the data and Builder's
+        /// warnings, or the failure (reported through ImportFailed or ImportReleased) and no data.
+        /// </summary>
+        public async Task<(BuilderImportData Data, List<string> Warnings, ImportResult Failure)> FetchAcceptedPackageAsync()
+        {
             Reply reply = await ExchangeAsync();
             if (reply == null)
-                return Fail("DorleVan Builder could not be reached.");
+                return (null, null, Fail("DorleVan Builder could not be reached."));
 
             if (!reply.Success)
-                return Refuse(string.Join("; ", reply.Errors ?? new List<string>()));
+                return (null, null, Refuse(string.Join("; ", reply.Errors ?? new List<string>())));
 
             // An envelope of another protocol version is refused before anything in it is read.
             if (reply.BridgeProtocolVersion != ProtocolVersion)
             {
                 VersionRefused?.Invoke();
-                return Refuse($"DorleVan Builder speaks bridge protocol {reply.BridgeProtocolVersion}; this add-in needs {ProtocolVersion}. Install matching versions.");
+                return (null, null, Refuse($"DorleVan Builder speaks bridge protocol {reply.BridgeProtocolVersion}; this add-in needs {ProtocolVersion}. Install matching versions."));
             }
 
             if (reply.BridgeSecurityMode != SecurityMode || reply.SourceApp != SourceApp
                 || reply.TargetApp != TargetApp || reply.FeatureKey != FeatureKey
                 || string.IsNullOrEmpty(reply.BridgeGrantToken))
-                return Refuse("The package from DorleVan Builder is not sealed for this add-in.");
+                return (null, null, Refuse("The package from DorleVan Builder is not sealed for this add-in."));
 
             if (!string.Equals(Sha256Hex(reply.ProjectPackageJson ?? string.Empty), reply.PackageHashSha256, StringComparison.Ordinal))
-                return Refuse("The package from DorleVan Builder does not match its seal.");
+                return (null, null, Refuse("The package from DorleVan Builder does not match its seal."));
 
             BuilderImportData data;
             try
@@ -109,7 +131,7 @@ namespace DorleVan.Services
             }
             catch (Exception ex)
             {
-                return Refuse("The package from DorleVan Builder could not be read: " + ex.Message);
+                return (null, null, Refuse("The package from DorleVan Builder could not be read: " + ex.Message));
             }
 
             // The grant is checked with the server last, so it is spent only on a sound package.
@@ -133,15 +155,10 @@ namespace DorleVan.Services
                 released.Errors.Add(reason);
                 released.Warnings.AddRange(reply.Warnings ?? new List<string>());
                 ImportReleased?.Invoke(released);
-                return new ImportResult { Success = false, ErrorMessage = reason };
+                return (null, null, new ImportResult { Success = false, ErrorMessage = reason });
             }
 
-            if (DrawPackage == null)
-                return Fail("No Revit document is open to draw the Builder project in.");
-            BuilderImportReport report = DrawPackage(data);
-            report.Warnings.InsertRange(0, reply.Warnings ?? new List<string>());
-            ImportCompleted?.Invoke(report);
-            return new ImportResult { Success = true };
+            return (data, reply.Warnings ?? new List<string>(), null);
         }
 
         private ImportResult Refuse(string error)

@@ -1,0 +1,253 @@
+// Stand-in for the Revit API (Autodesk.Revit.DB): not the real library. The model elements and
+// annotations the add-in makes or reads: grids, walls, floors, family types and instances,
+// openings, rooms, detail lines, tags and dimensions.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Autodesk.Revit.DB.Architecture;
+using Autodesk.Revit.DB.Structure;
+
+namespace Autodesk.Revit.DB
+{
+    public enum BuiltInCategory
+    {
+        INVALID = -1,
+        OST_Levels = -2000240,
+        OST_Grids = -2000220,
+        OST_Views = -2000279,
+        OST_Walls = -2000011,
+        OST_Floors = -2000032,
+        OST_Rooms = -2000160,
+        OST_RoomTags = -2000480,
+        OST_StructuralColumns = -2001330,
+        OST_StructuralFraming = -2001320,
+        OST_StructuralFoundation = -2001300,
+        OST_ShaftOpening = -2000996,
+        OST_Lines = -2000051,
+        OST_Dimensions = -2000260,
+        OST_SpotSlopes = -2000263,
+        OST_VolumeOfInterest = -2006000,
+        OST_GenericAnnotation = -2000150,
+    }
+
+    public class Category
+    {
+        internal Category(BuiltInCategory builtIn) { BuiltInCategory = builtIn; }
+        public BuiltInCategory BuiltInCategory { get; }
+        public ElementId Id => new ElementId((long)BuiltInCategory);
+        public string Name => BuiltInCategory.ToString().Replace("OST_", "");
+
+        public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.CategoryOf(categoryId);
+    }
+
+    public class ElementType : Element
+    {
+        public string FamilyName { get; set; }
+    }
+
+    public class FloorType : ElementType
+    {
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Floors;
+    }
+
+    /// <summary>A loaded family type; it must be active before instances of it are placed.</summary>
+    public class FamilySymbol : ElementType
+    {
+        public bool IsActive { get; private set; }
+        public void Activate()
+        {
+            Document.RequireTransaction();
+            IsActive = true;
+        }
+    }
+
+    public class FamilyInstance : Element
+    {
+        public FamilySymbol Symbol { get; internal set; }
+        public StructuralType StructuralType { get; internal set; }
+        /// <summary>Where a point-placed instance stands, or the axis of a line-placed one.</summary>
+        public XYZ Point { get; internal set; }
+        public Curve Curve { get; internal set; }
+        public override ElementId GetTypeId() => Symbol.Id;
+    }
+
+    public class Grid : Element
+    {
+        public Curve Curve { get; private set; }
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Grids;
+
+        public static Grid Create(Document document, Line line)
+        {
+            var grid = document.Add(new Grid { Curve = line });
+            grid.Name = (document.Elements.OfType<Grid>().Count()).ToString();
+            return grid;
+        }
+    }
+
+    public class Wall : Element
+    {
+        public Curve Curve { get; private set; }
+        public bool Structural { get; private set; }
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Walls;
+
+        public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural)
+        {
+            if (!(document.GetElement(levelId) is Level)) throw new Exceptions.ArgumentException("levelId is not a level.");
+            return document.Add(new Wall { Curve = curve, LevelId = levelId, Structural = structural });
+        }
+    }
+
+    public class Floor : Element
+    {
+        public IList<CurveLoop> Profile { get; private set; }
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Floors;
+        public override ElementId GetTypeId() => TypeId;
+        private ElementId TypeId { get; set; }
+
+        public static Floor Create(Document document, IList<CurveLoop> profile, ElementId floorTypeId, ElementId levelId)
+        {
+            if (!(document.GetElement(floorTypeId) is FloorType)) throw new Exceptions.ArgumentException("floorTypeId is not a floor type.");
+            if (!(document.GetElement(levelId) is Level)) throw new Exceptions.ArgumentException("levelId is not a level.");
+            return document.Add(new Floor { Profile = profile, TypeId = floorTypeId, LevelId = levelId });
+        }
+    }
+
+    /// <summary>A shaft opening between two levels.</summary>
+    public class Opening : Element
+    {
+        public CurveArray BoundaryCurves { get; internal set; }
+        public ElementId TopLevelId { get; internal set; }
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_ShaftOpening;
+    }
+
+    public abstract class CurveElement : Element
+    {
+        public Curve GeometryCurve { get; internal set; }
+    }
+
+    /// <summary>A line drawn in one view only.</summary>
+    public class DetailCurve : CurveElement
+    {
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Lines;
+    }
+
+    public class Reference
+    {
+        public Reference(Element element) { ElementId = element.Id; }
+        public ElementId ElementId { get; }
+    }
+
+    public class ReferenceArray
+    {
+        private readonly List<Reference> _references = new List<Reference>();
+        public int Size => _references.Count;
+        public void Append(Reference reference) => _references.Add(reference);
+        internal IEnumerable<Reference> Items => _references;
+    }
+
+    public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
+
+    public enum TagOrientation { Horizontal, Vertical, AnyModelDirection }
+
+    public class IndependentTag : Element, IRefersTo
+    {
+        private ElementId _tagged;
+
+        public XYZ TagHeadPosition { get; set; }
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_GenericAnnotation;
+        IEnumerable<ElementId> IRefersTo.RefersTo => new[] { _tagged };
+
+        /// <summary>The tagged elements that are still in the document.</summary>
+        public ISet<ElementId> GetTaggedLocalElementIds() =>
+            Document.GetElement(_tagged) == null ? new HashSet<ElementId>() : new HashSet<ElementId> { _tagged };
+
+        public static IndependentTag Create(Document document, ElementId ownerViewId, Reference referenceToTag,
+            bool addLeader, TagMode tagMode, TagOrientation tagOrientation, XYZ point)
+        {
+            if (!(document.GetElement(ownerViewId) is View)) throw new Exceptions.ArgumentException("ownerViewId is not a view.");
+            return document.Add(new IndependentTag { OwnerViewId = ownerViewId, _tagged = referenceToTag.ElementId, TagHeadPosition = point });
+        }
+    }
+
+    public enum DimensionShape { Linear, Angular, Radial, Diameter, ArcLength, SpotElevation, SpotCoordinate, SpotSlope }
+
+    public class Dimension : Element
+    {
+        public DimensionShape DimensionShape { get; internal set; }
+        public ReferenceArray References { get; internal set; } = new ReferenceArray();
+        /// <summary>The line a linear dimension measures along; null for the others.</summary>
+        public Curve Curve { get; internal set; }
+        protected override BuiltInCategory? DefaultCategory =>
+            DimensionShape == DimensionShape.SpotSlope ? BuiltInCategory.OST_SpotSlopes : BuiltInCategory.OST_Dimensions;
+    }
+
+    public class LinkElementId
+    {
+        public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; }
+        public ElementId HostElementId { get; }
+    }
+}
+
+namespace Autodesk.Revit.DB.Architecture
+{
+    public class Room : Element
+    {
+        public UV Location { get; internal set; }
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Rooms;
+    }
+
+    public class RoomTag : Element, IRefersTo
+    {
+        public Room Room { get; internal set; }
+        public UV Point { get; internal set; }
+        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_RoomTags;
+        IEnumerable<ElementId> IRefersTo.RefersTo => new[] { Room.Id };
+    }
+}
+
+namespace Autodesk.Revit.Creation
+{
+    /// <summary>The document's creation methods (Document.Create).</summary>
+    public class Document
+    {
+        private readonly DB.Document _document;
+
+        internal Document(DB.Document document) { _document = document; }
+
+        public DB.DetailCurve NewDetailCurve(DB.View view, DB.Curve geometryCurve) =>
+            _document.Add(new DB.DetailCurve { OwnerViewId = view.Id, GeometryCurve = geometryCurve });
+
+        /// <summary>A linear dimension along the line between the references.</summary>
+        public DB.Dimension NewDimension(DB.View view, DB.Line line, DB.ReferenceArray references) =>
+            _document.Add(new DB.Dimension { OwnerViewId = view.Id, DimensionShape = DB.DimensionShape.Linear, Curve = line, References = references });
+
+        public DB.FamilyInstance NewFamilyInstance(DB.XYZ location, DB.FamilySymbol symbol, DB.Level level, StructuralType structuralType) =>
+            Place(symbol, level, structuralType, location, null);
+
+        public DB.FamilyInstance NewFamilyInstance(DB.Curve curve, DB.FamilySymbol symbol, DB.Level level, StructuralType structuralType) =>
+            Place(symbol, level, structuralType, null, curve);
+
+        private DB.FamilyInstance Place(DB.FamilySymbol symbol, DB.Level level, StructuralType type, DB.XYZ point, DB.Curve curve)
+        {
+            if (!symbol.IsActive) throw new InvalidOperationException("The family symbol is not active.");
+            return _document.Add(new DB.FamilyInstance
+            {
+                Symbol = symbol, StructuralType = type, LevelId = level.Id, Point = point, Curve = curve,
+                Category = symbol.Category, Name = symbol.Name,
+            });
+        }
+
+        public DB.Opening NewOpening(DB.Level bottomLevel, DB.Level topLevel, DB.CurveArray profile) =>
+            _document.Add(new DB.Opening { LevelId = bottomLevel.Id, TopLevelId = topLevel.Id, BoundaryCurves = profile });
+
+        public Room NewRoom(DB.Level level, DB.UV point) =>
+            _document.Add(new Room { LevelId = level.Id, Location = point, Name = "Room" });
+
+        public RoomTag NewRoomTag(DB.LinkElementId roomId, DB.UV point, DB.ElementId viewId)
+        {
+            if (!(_document.GetElement(roomId.HostElementId) is Room room)) throw new Exceptions.ArgumentException("roomId is not a room.");
+            if (!(_document.GetElement(viewId) is DB.View)) throw new Exceptions.ArgumentException("viewId is not a view.");
+            return _document.Add(new RoomTag { Room = room, Point = point, OwnerViewId = viewId });
+        }
+    }
+}
