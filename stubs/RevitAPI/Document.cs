@@ -58,6 +58,22 @@ namespace Autodesk.Revit.DB
             return deleted;
         }
 
+        /// <summary>
+        /// Loads the family file as a family of its file's name with one type of that name (the
+        /// stand-in reads no family content); false when the file is missing or the family is loaded.
+        /// </summary>
+        public bool LoadFamily(string filename, out Family family)
+        {
+            RequireTransaction();
+            string name = System.IO.Path.GetFileNameWithoutExtension(filename);
+            family = null;
+            if (!System.IO.File.Exists(filename) || Elements.OfType<Family>().Any(f => f.Name == name)) return false;
+            family = Add(new Family { Name = name });
+            var symbol = Add(new FamilySymbol { Name = name, FamilyName = name, Family = family, Category = CategoryOf(BuiltInCategory.OST_GenericModel) });
+            family.Symbols.Add(symbol);
+            return true;
+        }
+
         internal IEnumerable<Element> Elements => _elements.Values;
 
         internal T Add<T>(T element) where T : Element

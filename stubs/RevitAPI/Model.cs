@@ -28,6 +28,7 @@ namespace Autodesk.Revit.DB
         OST_SpotSlopes = -2000263,
         OST_VolumeOfInterest = -2006000,
         OST_GenericAnnotation = -2000150,
+        OST_GenericModel = -2000151,
     }
 
     public class Category
@@ -50,9 +51,26 @@ namespace Autodesk.Revit.DB
         protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Floors;
     }
 
+    /// <summary>A loaded family: the types it brings.</summary>
+    public class Family : Element
+    {
+        public List<FamilySymbol> Symbols { get; } = new List<FamilySymbol>();
+    }
+
+    public class Material : Element
+    {
+        public static ElementId Create(Document document, string name)
+        {
+            if (document.Elements.OfType<Material>().Any(m => m.Name == name))
+                throw new Exceptions.ArgumentException("A material named \"" + name + "\" exists already.");
+            return document.Add(new Material { Name = name }).Id;
+        }
+    }
+
     /// <summary>A loaded family type; it must be active before instances of it are placed.</summary>
     public class FamilySymbol : ElementType
     {
+        public Family Family { get; set; }
         public bool IsActive { get; private set; }
         public void Activate()
         {

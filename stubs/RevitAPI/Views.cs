@@ -17,9 +17,9 @@ namespace Autodesk.Revit.DB
             document.Add(new Level { Elevation = elevation, Name = "Level " + elevation });
     }
 
-    public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, StructuralPlan, Section, Elevation, Detail, Schedule }
+    public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, StructuralPlan, Section, Elevation, Detail, Drafting, Schedule }
 
-    public enum ViewType { Undefined, FloorPlan, CeilingPlan, EngineeringPlan, Section, Elevation, Detail, Schedule, DrawingSheet }
+    public enum ViewType { Undefined, FloorPlan, CeilingPlan, EngineeringPlan, Section, Elevation, Detail, DraftingView, Schedule, DrawingSheet }
 
     public class ViewFamilyType : Element
     {
@@ -53,6 +53,14 @@ namespace Autodesk.Revit.DB
         }
 
         public override ElementId GetTypeId() => ViewFamilyTypeId;
+
+        /// <summary>A view template made from this view's settings, named after it.</summary>
+        public View CreateViewTemplate()
+        {
+            var template = Document.Add(new View { IsTemplate = true, ViewType = ViewType, Scale = Scale, ViewFamilyTypeId = ViewFamilyTypeId });
+            template.Name = FreeName(Document, Name + " Template");
+            return template;
+        }
 
         /// <summary>The first free name of the form "base", "base(1)", "base(2)", … as Revit names new views.</summary>
         internal static string FreeName(Document document, string baseName)
@@ -121,6 +129,19 @@ namespace Autodesk.Revit.DB
             });
             callout.Name = FreeName(document, "Callout of " + parent.Name);
             return callout;
+        }
+    }
+
+    /// <summary>A view of 2D drawing only, not of the model.</summary>
+    public class ViewDrafting : View
+    {
+        public static ViewDrafting Create(Document document, ElementId viewFamilyTypeId)
+        {
+            if (TypeOf(document, viewFamilyTypeId).ViewFamily != ViewFamily.Drafting)
+                throw new Exceptions.ArgumentException("The view family type is not a drafting type.");
+            var view = document.Add(new ViewDrafting { ViewFamilyTypeId = viewFamilyTypeId, ViewType = ViewType.DraftingView });
+            view.Name = FreeName(document, "Drafting 1");
+            return view;
         }
     }
 
