@@ -38,13 +38,11 @@ namespace Autodesk.Revit.DB
 
         public PrintManager PrintManager { get; }
 
-        /// <summary>How many times the model was regenerated (each commit regenerates too).</summary>
-        public int RegenerationCount { get; private set; }
-
         public Element GetElement(ElementId id) =>
             id != null && _elements.TryGetValue(id.Value, out var e) ? e : null;
 
-        public void Regenerate() => RegenerationCount++;
+        /// <summary>The stand-in keeps no derived geometry, so there is nothing to bring up to date.</summary>
+        public void Regenerate() { }
 
         /// <summary>Deletes the element and what it owns (a view's annotations); gives the deleted ids.</summary>
         public ICollection<ElementId> Delete(ElementId id)
@@ -69,8 +67,7 @@ namespace Autodesk.Revit.DB
             family = null;
             if (!System.IO.File.Exists(filename) || Elements.OfType<Family>().Any(f => f.Name == name)) return false;
             family = Add(new Family { Name = name });
-            var symbol = Add(new FamilySymbol { Name = name, FamilyName = name, Family = family, Category = CategoryOf(BuiltInCategory.OST_GenericModel) });
-            family.Symbols.Add(symbol);
+            Add(new FamilySymbol { Name = name, FamilyName = name, Family = family, Category = CategoryOf(BuiltInCategory.OST_GenericModel) });
             return true;
         }
 
@@ -185,8 +182,6 @@ namespace Autodesk.Revit.DB
     {
     }
 
-    public enum StorageType { None, Integer, Double, String, ElementId }
-
     public class Parameter
     {
         private object _value;
@@ -199,21 +194,11 @@ namespace Autodesk.Revit.DB
 
         public Element Element { get; }
         public Definition Definition { get; }
-        public bool IsReadOnly => false;
-        public bool HasValue => _value != null;
-
-        public StorageType StorageType =>
-            _value is string ? StorageType.String : _value is double ? StorageType.Double
-            : _value is ElementId ? StorageType.ElementId : _value is int ? StorageType.Integer : StorageType.None;
-
         public string AsString() => _value as string;
         public double AsDouble() => _value is double d ? d : 0;
-        public int AsInteger() => _value is int i ? i : 0;
-        public ElementId AsElementId() => _value as ElementId ?? ElementId.InvalidElementId;
 
         public bool Set(string value) => Store(value);
         public bool Set(double value) => Store(value);
-        public bool Set(int value) => Store(value);
         public bool Set(ElementId value) => Store(value);
 
         private bool Store(object value)

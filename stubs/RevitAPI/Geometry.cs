@@ -116,7 +116,6 @@ namespace Autodesk.Revit.DB
 
     public static class UnitTypeId
     {
-        public static ForgeTypeId Feet { get; } = new ForgeTypeId("autodesk.unit.unit:feet");
         public static ForgeTypeId Meters { get; } = new ForgeTypeId("autodesk.unit.unit:meters");
         public static ForgeTypeId Centimeters { get; } = new ForgeTypeId("autodesk.unit.unit:centimeters");
         public static ForgeTypeId Millimeters { get; } = new ForgeTypeId("autodesk.unit.unit:millimeters");
@@ -143,7 +142,6 @@ namespace Autodesk.Revit.DB
         {
             switch (unit.TypeId)
             {
-                case "autodesk.unit.unit:feet": return 1;
                 case "autodesk.unit.unit:meters": return 1 / 0.3048;
                 case "autodesk.unit.unit:centimeters": return 1 / 30.48;
                 case "autodesk.unit.unit:millimeters": return 1 / 304.8;

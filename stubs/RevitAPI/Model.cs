@@ -51,10 +51,9 @@ namespace Autodesk.Revit.DB
         protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Floors;
     }
 
-    /// <summary>A loaded family: the types it brings.</summary>
+    /// <summary>A loaded family; its types name it as their Family.</summary>
     public class Family : Element
     {
-        public List<FamilySymbol> Symbols { get; } = new List<FamilySymbol>();
     }
 
     public class Material : Element
@@ -117,7 +116,6 @@ namespace Autodesk.Revit.DB
 
     public class Floor : Element
     {
-        public IList<CurveLoop> Profile { get; private set; }
         protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Floors;
         public override ElementId GetTypeId() => TypeId;
         private ElementId TypeId { get; set; }
@@ -126,15 +124,13 @@ namespace Autodesk.Revit.DB
         {
             if (!(document.GetElement(floorTypeId) is FloorType)) throw new Exceptions.ArgumentException("floorTypeId is not a floor type.");
             if (!(document.GetElement(levelId) is Level)) throw new Exceptions.ArgumentException("levelId is not a level.");
-            return document.Add(new Floor { Profile = profile, TypeId = floorTypeId, LevelId = levelId });
+            return document.Add(new Floor { TypeId = floorTypeId, LevelId = levelId });
         }
     }
 
     /// <summary>A shaft opening between two levels.</summary>
     public class Opening : Element
     {
-        public CurveArray BoundaryCurves { get; internal set; }
-        public ElementId TopLevelId { get; internal set; }
         protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_ShaftOpening;
     }
 
@@ -256,7 +252,7 @@ namespace Autodesk.Revit.Creation
         }
 
         public DB.Opening NewOpening(DB.Level bottomLevel, DB.Level topLevel, DB.CurveArray profile) =>
-            _document.Add(new DB.Opening { LevelId = bottomLevel.Id, TopLevelId = topLevel.Id, BoundaryCurves = profile });
+            _document.Add(new DB.Opening { LevelId = bottomLevel.Id });
 
         public Room NewRoom(DB.Level level, DB.UV point) =>
             _document.Add(new Room { LevelId = level.Id, Location = point, Name = "Room" });

@@ -85,7 +85,6 @@ namespace Autodesk.Revit.UI
     {
         public RibbonItem(string name) { Name = name; }
         public string Name { get; }
-        public string ToolTip { get; set; }
     }
 
     public class PushButtonData
@@ -98,7 +97,6 @@ namespace Autodesk.Revit.UI
         public string Text { get; }
         public string AssemblyName { get; }
         public string ClassName { get; }
-        public string ToolTip { get; set; }
     }
 
     public static class TaskDialog

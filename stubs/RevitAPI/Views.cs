@@ -98,9 +98,6 @@ namespace Autodesk.Revit.DB
 
     public class ViewSection : View
     {
-        /// <summary>The view a callout was drawn in; InvalidElementId for a section.</summary>
-        public ElementId ParentViewId { get; private set; } = ElementId.InvalidElementId;
-
         /// <summary>A section whose box gives its extent and, through its transform, its direction.</summary>
         public static ViewSection CreateSection(Document document, ElementId viewFamilyTypeId, BoundingBoxXYZ sectionBox)
         {
@@ -124,7 +121,7 @@ namespace Autodesk.Revit.DB
             };
             var callout = document.Add(new ViewSection
             {
-                ParentViewId = parentViewId, ViewFamilyTypeId = viewFamilyTypeId, ViewType = parent.ViewType,
+                ViewFamilyTypeId = viewFamilyTypeId, ViewType = parent.ViewType,
                 LevelId = parent.LevelId, CropBox = box, CropBoxActive = true,
             });
             callout.Name = FreeName(document, "Callout of " + parent.Name);
@@ -236,24 +233,6 @@ namespace Autodesk.Revit.DB
             _items = _items.Where(e => e.OwnerViewId.Equals(viewId));
             return this;
         }
-
-        public FilteredElementCollector WhereElementIsNotElementType()
-        {
-            _items = _items.Where(e => !(e is ElementType) && !(e is ViewFamilyType));
-            return this;
-        }
-
-        public FilteredElementCollector WhereElementIsElementType()
-        {
-            _items = _items.Where(e => e is ElementType || e is ViewFamilyType);
-            return this;
-        }
-
-        public Element FirstElement() => _items.FirstOrDefault();
-
-        public IList<Element> ToElements() => _items.ToList();
-
-        public ICollection<ElementId> ToElementIds() => _items.Select(e => e.Id).ToList();
 
         public IEnumerator<Element> GetEnumerator() => _items.GetEnumerator();
 
