@@ -6,10 +6,44 @@ public sealed class cStory
 {
     private readonly ModelData model;
 
+    /// <summary>The name ETABS gives the base of the stories.</summary>
+    private const string BaseStory = "Base";
+
     internal cStory(ModelData model) => this.model = model;
 
     public int GetNameList(ref int count, ref string[] names)
         => ModelData.NameList(model.Stories.Select(s => s.Name), ref count, ref names);
+
+    /// <summary>
+    /// Defines the stories, bottom up, above a base at baseElevation; GetStories then lists the
+    /// base (named "Base") and the stories. Refused while the model holds any object, as ETABS
+    /// redefines stories only in an empty model.
+    /// </summary>
+    public int SetStories_2(double baseElevation, int numberStories, ref string[] storyNames, ref double[] storyHeights,
+        ref bool[] isMasterStory, ref string[] similarToStory, ref bool[] spliceAbove, ref double[] spliceHeight,
+        ref int[] color)
+    {
+        var names = storyNames;
+        if (numberStories < 1 || model.Points.Count > 0 || names == null || storyHeights == null
+            || isMasterStory == null || similarToStory == null || spliceAbove == null || spliceHeight == null
+            || new[] { names.Length, storyHeights.Length, isMasterStory.Length, similarToStory.Length,
+                spliceAbove.Length, spliceHeight.Length }.Any(length => length < numberStories)
+            || names.Take(numberStories).Any(string.IsNullOrEmpty)
+            || names.Take(numberStories).Distinct(StringComparer.OrdinalIgnoreCase).Count() < numberStories
+            || storyHeights.Take(numberStories).Any(height => height <= 0))
+            return 1;
+
+        model.Stories.Clear();
+        model.Stories.Add(new StoryData(BaseStory, baseElevation, 0, false, "", false, 0));
+        double elevation = baseElevation;
+        for (int i = 0; i < numberStories; i++)
+        {
+            elevation += storyHeights[i];
+            model.Stories.Add(new StoryData(names[i], elevation, storyHeights[i], isMasterStory[i], similarToStory[i],
+                spliceAbove[i], spliceHeight[i]));
+        }
+        return 0;
+    }
 
     public int GetStories(ref int count, ref string[] names, ref double[] elevations, ref double[] heights,
         ref bool[] isMasterStory, ref string[] similarTo, ref bool[] spliceAbove, ref double[] spliceHeights)

@@ -21,6 +21,8 @@ public enum eFramePropType
 
 public enum eMatType
 {
+    Steel = 1,
+    Concrete = 2,
     Rebar = 6,
 }
 

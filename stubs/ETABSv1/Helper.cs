@@ -71,8 +71,17 @@ public sealed class cSapModel
         return 0;
     }
 
-    /// <summary>ETABS locks a model when it is analysed; this stand-in does no analysis.</summary>
-    public bool GetModelIsLocked() => false;
+    /// <summary>
+    /// ETABS locks a model when it is analysed; this stand-in does no analysis, so the model is
+    /// locked only through SetModelIsLocked, and the stand-in keeps just the flag.
+    /// </summary>
+    public bool GetModelIsLocked() => model.IsLocked;
+
+    public int SetModelIsLocked(bool locked)
+    {
+        model.IsLocked = locked;
+        return 0;
+    }
 
     /// <summary>The model has never been saved, so it has no file.</summary>
     public string GetModelFilepath() => "";

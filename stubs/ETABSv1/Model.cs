@@ -10,6 +10,7 @@ internal sealed class ModelData
     private static readonly StringComparer Names = StringComparer.OrdinalIgnoreCase;
 
     public eUnits Units = eUnits.kN_m_C;
+    public bool IsLocked;
     public readonly List<StoryData> Stories = new();
     public readonly Dictionary<string, PointData> Points = new(Names);
     public readonly Dictionary<string, ObjectData> Frames = new(Names);
@@ -18,7 +19,7 @@ internal sealed class ModelData
     public readonly Dictionary<string, FramePropData> FrameProps = new(Names);
     public readonly Dictionary<string, AreaPropData> AreaProps = new(Names);
     public readonly Dictionary<string, LinkPropData> LinkProps = new(Names);
-    public readonly Dictionary<string, eMatType> Materials = new(Names);
+    public readonly Dictionary<string, MaterialData> Materials = new(Names);
     public readonly List<string> PierLabels = new();
     public readonly Dictionary<string, PatternData> Patterns = new(Names);
     public readonly Dictionary<string, CaseData> Cases = new(Names);
@@ -154,6 +155,16 @@ internal sealed class LinkPropData
     public double Weight;
     public double Mass;
     public double[] RotationalInertia = new double[3];
+}
+
+/// <summary>A material: its type, isotropic properties, weight per volume and design strengths.</summary>
+internal sealed class MaterialData
+{
+    public MaterialData(eMatType type) => Type = type;
+
+    public eMatType Type { get; }
+    public double E, U, A, WeightPerVolume;
+    public double Fc, Fy, Fu;
 }
 
 internal sealed record PatternData(eLoadPatternType Type, double SelfWeightMultiplier);

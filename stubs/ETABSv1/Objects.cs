@@ -44,6 +44,10 @@ public sealed class cFrameObj
         return ObjectCalls.AddLoad(model, model.Frames, name, load, replace);
     }
 
+    public int SetLoadTemperature(string name, string loadPattern, int myType, double value, string jointPattern,
+        bool replace, eItemType itemType)
+        => ObjectCalls.AddTemperatureLoad(model, model.Frames, name, loadPattern, myType, value, jointPattern, replace);
+
     public int GetLoadTemperature(string name, ref int count, ref string[] objectNames, ref string[] loadPatterns,
         ref int[] myTypes, ref double[] values, ref string[] jointPatterns, eItemType itemType)
         => ObjectCalls.GetLoadTemperature(model.Frames, name, ref count, ref objectNames, ref loadPatterns, ref myTypes,
@@ -113,6 +117,10 @@ public sealed class cAreaObj
         var load = new LoadData(LoadKind.Uniform, loadPattern, 1, direction, new[] { value }, coordinateSystem, false);
         return ObjectCalls.AddLoad(model, model.Areas, name, load, replace);
     }
+
+    public int SetLoadTemperature(string name, string loadPattern, int myType, double value, string jointPattern,
+        bool replace, eItemType itemType)
+        => ObjectCalls.AddTemperatureLoad(model, model.Areas, name, loadPattern, myType, value, jointPattern, replace);
 
     public int GetLoadTemperature(string name, ref int count, ref string[] objectNames, ref string[] loadPatterns,
         ref int[] myTypes, ref double[] values, ref string[] jointPatterns, eItemType itemType)
@@ -220,6 +228,19 @@ internal static class ObjectCalls
             item.Loads.RemoveAll(l => l.Kind == load.Kind && string.Equals(l.Pattern, load.Pattern, StringComparison.OrdinalIgnoreCase));
         item.Loads.Add(load);
         return 0;
+    }
+
+    /// <summary>
+    /// A temperature load: MyType 1 is a uniform temperature change. The stand-in keeps no joint
+    /// pattern, so only a uniform change with an empty joint pattern is taken.
+    /// </summary>
+    public static int AddTemperatureLoad(ModelData model, Dictionary<string, ObjectData> objects, string name,
+        string loadPattern, int myType, double value, string jointPattern, bool replace)
+    {
+        if (myType != 1 || !string.IsNullOrEmpty(jointPattern))
+            return 1;
+        return AddLoad(model, objects, name,
+            new LoadData(LoadKind.Temperature, loadPattern, myType, 0, new[] { value }, Global, false), replace);
     }
 
     public static int GetLoadTemperature(Dictionary<string, ObjectData> objects, string name, ref int count,

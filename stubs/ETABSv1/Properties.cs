@@ -163,5 +163,43 @@ public sealed class cPropMaterial
     internal cPropMaterial(ModelData model) => this.model = model;
 
     public int GetNameList(ref int count, ref string[] names, eMatType materialType)
-        => ModelData.NameList(model.Materials.Where(m => m.Value == materialType).Select(m => m.Key), ref count, ref names);
+        => ModelData.NameList(model.Materials.Where(m => m.Value.Type == materialType).Select(m => m.Key), ref count, ref names);
+
+    /// <summary>Defines a material of the type, or redefines one of that name with no properties.</summary>
+    public int SetMaterial(string name, eMatType materialType, int color, string notes, string guid)
+    {
+        if (string.IsNullOrEmpty(name))
+            return 1;
+        model.Materials[name] = new MaterialData(materialType);
+        return 0;
+    }
+
+    public int SetMPIsotropic(string name, double e, double u, double a, double temp)
+        => Set(name, m => e > 0, m => (m.E, m.U, m.A) = (e, u, a));
+
+    /// <summary>Option 1 gives the weight per unit volume (the only option the stand-in keeps).</summary>
+    public int SetWeightAndMass(string name, int option, double value)
+        => Set(name, m => option == 1 && value >= 0, m => m.WeightPerVolume = value);
+
+    public int SetOConcrete_1(string name, double fc, bool isLightweight, double fcsFactor, int ssType, int ssHysType,
+        double strainAtFc, double strainUltimate, double finalSlope, double frictionAngle, double dilatationalAngle,
+        double temp)
+        => Set(name, m => m.Type == eMatType.Concrete && fc > 0, m => m.Fc = fc);
+
+    public int SetORebar_1(string name, double fy, double fu, double eFy, double eFu, int ssType, int ssHysType,
+        double strainAtHardening, double strainUltimate, double finalSlope, bool useCaltransSSDefaults, double temp)
+        => Set(name, m => m.Type == eMatType.Rebar && fy > 0, m => (m.Fy, m.Fu) = (fy, fu));
+
+    public int SetOSteel_1(string name, double fy, double fu, double eFy, double eFu, int ssType, int ssHysType,
+        double strainAtHardening, double strainAtMaxStress, double strainAtRupture, double finalSlope, double temp)
+        => Set(name, m => m.Type == eMatType.Steel && fy > 0, m => (m.Fy, m.Fu) = (fy, fu));
+
+    /// <summary>Sets properties of an existing material; refused when it is missing or the values do not fit it.</summary>
+    private int Set(string name, Func<MaterialData, bool> accepts, Action<MaterialData> apply)
+    {
+        if (!model.Materials.TryGetValue(name, out var material) || !accepts(material))
+            return 1;
+        apply(material);
+        return 0;
+    }
 }

@@ -369,11 +369,10 @@ public static partial class EtabsExporter
         var ws = workbook.Worksheets.FirstOrDefault(s => s.Name.Equals("Frame Assigns - Local Axes", StringComparison.OrdinalIgnoreCase))
                  ?? workbook.Worksheets.Add("Frame Assigns - Local Axes");
 
-        // Clears columns 5–7 of a reused sheet because this table fills only four columns. Data
-        // types are kept.
-        ws.Column(5).Clear(XLClearOptions.All & ~XLClearOptions.DataType);
-        ws.Column(6).Clear(XLClearOptions.All & ~XLClearOptions.DataType);
-        ws.Column(7).Clear(XLClearOptions.All & ~XLClearOptions.DataType);
+        // Clears columns 5–7 of a reused sheet because this table fills only four columns.
+        ws.Column(5).Clear(XLClearOptions.All);
+        ws.Column(6).Clear(XLClearOptions.All);
+        ws.Column(7).Clear(XLClearOptions.All);
 
         ws.Cell(1,1).Value = "TABLE:  Frame Assigns - Local Axes Angles";
         ws.Cell(2,1).Value = "Story";

@@ -34,7 +34,7 @@ public static partial class TemperatureLoadService
 
         // User-edited row's dT wins, else the seeded default.
         var settingsDat = new Dictionary<string, double>(StringComparer.OrdinalIgnoreCase);
-        foreach (var r in settings?.Rows ?? Array.Empty<TemperatureLoadRow>())
+        foreach (var r in (IEnumerable<TemperatureLoadRow>?)settings?.Rows ?? Array.Empty<TemperatureLoadRow>())
         {
             string p = r.LoadPattern?.Trim();
             if (string.IsNullOrEmpty(p)) continue;
