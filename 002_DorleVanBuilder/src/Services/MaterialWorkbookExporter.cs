@@ -316,7 +316,9 @@ public class MaterialWorkbookExporter
         IReadOnlyList<ConcreteMaterial> concrete,
         IReadOnlyList<RebarMaterial> rebar, IReadOnlyList<SteelMaterial> steel)
     {
-        var ws = wb.Worksheets.Add("Material Display Color Assignments");
+        // Excel (and so ClosedXML) takes sheet names of at most 31 characters, so the longer tables
+        // get a shorter sheet name; the table's own name is the title in row 1.
+        var ws = wb.Worksheets.Add("Material Display Colors");
         ws.Cell(1, 1).Value = "TABLE:  Material Display Color Assignments";
         ws.Cell(2, 1).Value = "Material";
         ws.Cell(2, 2).Value = "Count";
@@ -399,7 +401,7 @@ public class MaterialWorkbookExporter
     /// </summary>
     private static void BuildRebarProps(XLWorkbook wb, IReadOnlyList<RebarMaterial> rebar)
     {
-        var ws = wb.Worksheets.Add("Material Property 03a - Steel Data");
+        var ws = wb.Worksheets.Add("Material Prop 03a - Steel Data");
         ws.Cell(1, 1).Value = "TABLE:  Material Property 03a - Steel Data";
         ws.Cell(2, 1).Value = "Material";
         ws.Cell(2, 2).Value = "Fy";
@@ -439,7 +441,7 @@ public class MaterialWorkbookExporter
 
     private static void BuildSteelProps(XLWorkbook wb, IReadOnlyList<SteelMaterial> steel)
     {
-        var ws = wb.Worksheets.Add("Material Property 03b - Steel Data");
+        var ws = wb.Worksheets.Add("Material Prop 03b - Steel Data");
         ws.Cell(1, 1).Value = "TABLE:  Material Property 03b - Steel Data";
         ws.Cell(2, 1).Value = "Material";
         ws.Cell(2, 2).Value = "Fy";
@@ -484,7 +486,7 @@ public class MaterialWorkbookExporter
     /// </summary>
     private static void BuildTCMaterials(XLWorkbook wb)
     {
-        var ws = wb.Worksheets.Add("Temperature Dependent Material Data - Materials");
+        var ws = wb.Worksheets.Add("Temp Dependent Material Data");
         ws.Cell(1, 1).Value = "TABLE:  Temperature Dependent Material Data - Materials";
         ws.Cell(2, 1).Value = "Material";
         ws.Cell(2, 2).Value = "PropType";
@@ -502,7 +504,7 @@ public class MaterialWorkbookExporter
     /// </summary>
     private static void BuildTSACodes(XLWorkbook wb)
     {
-        var ws = wb.Worksheets.Add("Temperature Dependent Material Data - Add-on Codes");
+        var ws = wb.Worksheets.Add("Temp Dependent Add-on Codes");
         ws.Cell(1, 1).Value = "TABLE:  Temperature Dependent Material Data - Add-on Codes";
         ws.Cell(2, 1).Value = "SteelCode";
         ws.Cell(2, 2).Value = "Column2";

@@ -1,0 +1,89 @@
+using ClosedXML.Excel;
+using DorleVan.Builder.Models;
+using DorleVan.Builder.Services;
+using Xunit;
+
+namespace DorleVan.Builder.Tests.Etabs;
+
+/// <summary>The workbook jobs: materials, grids and stories, and the ETABS database import.</summary>
+public class WorkbookJobTests
+{
+    private static string TempXlsx() => Path.Combine(Path.GetTempPath(), $"etabs-{Guid.NewGuid():N}.xlsx");
+
+    [Fact]
+    public void MaterialWorkbook_IsWrittenAndReadsBack_AndAnEmptyOrDuplicateListIsRefused()
+    {
+        var b = new SmallBuilding();
+        var exporter = new MaterialWorkbookExporter();
+        var path = TempXlsx();
+        try
+        {
+            Assert.Equal(new MaterialWorkbookExporter.ValidationResult(true, ""), exporter.ValidateMaterials(b.Concrete, b.Rebar, b.Steel));
+            Assert.Equal((1, 1, 1), exporter.ExportWorkbook(b.Concrete, b.Rebar, b.Steel, b.RebarSizes, path));
+
+            using var wb = new XLWorkbook(path);
+            var materials = wb.Worksheet("Materials");
+            Assert.Equal(new[] { ("C30", "Concrete"), ("A615Gr60", "Rebar"), ("S275", "Steel") },
+                Enumerable.Range(4, 3).Select(r => (materials.Cell(r, 1).GetString(), materials.Cell(r, 2).GetString())));
+            Assert.True(materials.Cell(7, 1).IsEmpty());
+            Assert.Equal(30000, wb.Worksheet("Concrete Materials 01 - General").Cell(4, 2).GetDouble());
+            var sizes = wb.Worksheet("Rebar Sizes");
+            Assert.Equal(new[] { ("T12", 1.13), ("T16", 2.01) },
+                Enumerable.Range(4, 2).Select(r => (sizes.Cell(r, 1).GetString(), sizes.Cell(r, 3).GetDouble())));
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+
+        Assert.Equal("ExcelNoGeometry", exporter.ValidateMaterials(new List<ConcreteMaterial>(), new List<RebarMaterial>(), new List<SteelMaterial>()).Message);
+        var twin = new List<SteelMaterial> { new() { EtabsName = "C30" } };
+        Assert.Equal("ExcelNameDuplicate'C30'", exporter.ValidateMaterials(b.Concrete, b.Rebar, twin).Message);
+    }
+
+    /// <summary>
+    /// The grids/stories workbook names its sheets with hidden text: the first sheet's name is
+    /// empty, which ClosedXML refuses, so no file is written. The validation messages are hidden
+    /// too, so a refusal carries an empty message.
+    /// </summary>
+    [Fact]
+    public void GridsAndStoriesWorkbook_StopsAtItsHiddenSheetName_AndRefusesAModelWithoutLevels()
+    {
+        var b = new SmallBuilding();
+        var service = new BuilderReportService();
+        var path = TempXlsx();
+
+        Assert.Equal(new BuilderReportService.ValidationResult(false, ""), service.ValidateInputs(b.XGrids, b.YGrids, new List<BuilderLevel>()));
+        Assert.True(service.ValidateInputs(b.XGrids, b.YGrids, b.Levels).IsValid);
+        var error = Assert.Throws<ArgumentException>(() => service.ExportWorkbook(b.XGrids, b.YGrids, b.Levels, path));
+        Assert.Contains("sheetName", error.Message);
+        Assert.False(File.Exists(path));
+    }
+
+    /// <summary>
+    /// The database-import export collects the whole model in memory, then opens its embedded
+    /// template, whose resource name is hidden (empty): the runtime refuses an empty resource
+    /// name, so the export stops there with or without loads and writes no file.
+    /// </summary>
+    [Fact]
+    public void EtabsDatabaseExport_BuildsItsModel_ThenStopsAtTheHiddenTemplateName()
+    {
+        var b = new SmallBuilding();
+        var path = TempXlsx();
+        foreach (bool withLoads in new[] { false, true })
+        {
+            var error = Assert.Throws<ArgumentException>(() => EtabsExporter.ExportToWorkbook(
+                "C30", b.XGrids, b.YGrids, b.Levels, b.Columns, b.Beams, b.Walls, new List<RetainingWallElement>(),
+                new Dictionary<string, List<DorleVan.Builder.Elements.Slabs.SlabElement>> { ["L1"] = b.Slabs },
+                new Dictionary<string, List<FoundationElement>>(), b.Concrete, path, withLoads,
+                slabUsages: b.Usages, loadPatterns: b.Patterns, rebarSizes: b.RebarSizes, rebarMaterials: b.Rebar));
+            Assert.Contains("zero length", error.Message);
+        }
+        Assert.False(File.Exists(path));
+        // A model with no level never reaches the template: the base level is the lowest one.
+        Assert.Throws<ArgumentOutOfRangeException>(() => EtabsExporter.ExportToWorkbook(
+            "C30", b.XGrids, b.YGrids, new List<BuilderLevel>(), b.Columns, b.Beams, b.Walls, new List<RetainingWallElement>(),
+            new Dictionary<string, List<DorleVan.Builder.Elements.Slabs.SlabElement>>(), new Dictionary<string, List<FoundationElement>>(),
+            b.Concrete, path));
+    }
+}
