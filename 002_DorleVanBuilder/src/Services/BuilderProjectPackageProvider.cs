@@ -1,4 +1,3 @@
-using DorleVan.Builder.Core;
 using DorleVan.Builder.Services;
 using DorleVan.Builder.ViewModels;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ namespace DorleVan.Builder.Services;
 
 public static class FoundationRefusalRules
 {
-    public static string RefusalMessage => BuilderRevitFoundationRefusalMessage.Message;
+    public static string RefusalMessage => FoundationGuard.RefusalMessage;
 
     public static string? ExportRefusalMessage(BuilderRevitExportModel? model)
     {
@@ -34,5 +34,5 @@ public static class FoundationRefusalRules
     }
 
     public static readonly IReadOnlyList<string> RestrictedFoundationTypes =
-        BuilderRevitFoundationTypeContract.Roles;
+        FoundationGuard.RefusedFoundationTypes.Select(static t => t.ToString()).ToArray();
 }

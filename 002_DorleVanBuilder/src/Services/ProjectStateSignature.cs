@@ -12,7 +12,7 @@ namespace DorleVan.Builder.Services;
 /// Stable structural fingerprint of a Builder project configuration.
 ///
 /// <para>The project is serialized to JSON and canonicalized: object keys are
-/// ordered ordinally, two top-level properties are skipped, and the elements
+/// ordered ordinally, three top-level properties are skipped, and the elements
 /// of order-independent arrays are sorted by their own canonical form. The
 /// result is a hex-encoded SHA-256 string.</para>
 /// </summary>
@@ -20,9 +20,11 @@ public static class ProjectStateSignature
 {
     private static readonly JsonSerializerOptions JsonOptions = new() { WriteIndented = false };
 
-    // Top-level properties excluded from the signature.
+    // Top-level properties excluded from the signature. Both dates are stamped afresh on every
+    // snapshot of the live project, so they never tell an edit.
     private static readonly HashSet<string> TopLevelExcludedProperties = new(StringComparer.Ordinal)
     {
+        nameof(DorleVanBuilderProject.CreatedDate),
         nameof(DorleVanBuilderProject.LastModifiedDate),
         nameof(DorleVanBuilderProject.OpenParameterDefinitionIdForEdit),
     };

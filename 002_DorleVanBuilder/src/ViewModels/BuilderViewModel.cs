@@ -1274,6 +1274,172 @@ namespace DorleVan.Builder.ViewModels
             return project;
         }
 
+        /// <summary>
+        /// Loads an opened project file into the live view-model: the counterpart of ToProject. The
+        /// current project is emptied first, so nothing of it survives. Lists are what the file
+        /// holds. The fixed tables (element materials, property modifiers, ETABS naming templates,
+        /// drawing outputs) keep their rows and take the file's values, and the Revit mapping and
+        /// legacy bar ids go through the same migrations as older files. The path names the project.
+        /// As in NewProject, the preview is rebuilt and ProjectReloaded fires last.
+        /// </summary>
+        public void ApplyProject(DorleVanBuilderProject project, string path)
+        {
+            ClearAll();
+            CurrentProjectId = project.ProjectId;
+            if (string.IsNullOrWhiteSpace(CurrentProjectId))
+                AssignNewProjectId();
+            SetCurrentFilePath(path);
+            Show3DSlabs = project.Show3DSlabs; Show3DColumns = project.Show3DColumns; Show3DBeams = project.Show3DBeams; Show3DWalls = project.Show3DWalls;
+            Show3DOpenings = project.Show3DOpenings; Show3DLevels = project.Show3DLevels; Show3DPiles = project.Show3DPiles;
+
+            foreach (var g in project.XGrids) XGrids.Add(ProjectReader.Grid(g, GridDirection.X));
+            foreach (var g in project.YGrids) YGrids.Add(ProjectReader.Grid(g, GridDirection.Y));
+            foreach (var l in project.Levels) Levels.Add(ProjectReader.Level(l));
+            foreach (var st in project.SlabTypes) SlabTypes.Add(new SlabTypeDefinition { Name = st.Name, ThicknessMm = st.ThicknessMm });
+            foreach (var u in project.UsageDefinitions)
+                UsageDefinitions.Add(new SlabUsageDefinition { Name = u.Name, SuperDeadLoadKNPerM2 = u.SDL, LiveLoadKNPerM2 = u.LL, SuperDeadLoadPatternName = u.SdlPattern, LiveLoadPatternName = u.LlPattern });
+            foreach (var m in project.ConcreteMaterials)
+                ConcreteMaterials.Add(new ConcreteMaterial { DorleVanName = m.DorleVanName, RevitName = m.RevitName, EtabsName = m.EtabsName, Fc = m.Fc, ElasticModulus = m.ElasticModulus, PoissonRatio = m.PoissonRatio, UnitWeight = m.UnitWeight, ThermalCoeff = m.ThermalCoeff });
+            foreach (var m in project.RebarMaterials)
+                RebarMaterials.Add(new RebarMaterial { DorleVanName = m.DorleVanName, RevitName = m.RevitName, EtabsName = m.EtabsName, Fy = m.Fy, Fu = m.Fu, ElasticModulus = m.ElasticModulus, UnitWeight = m.UnitWeight, ThermalCoeff = m.ThermalCoeff });
+            foreach (var m in project.SteelMaterials)
+                SteelMaterials.Add(new SteelMaterial { DorleVanName = m.DorleVanName, RevitName = m.RevitName, EtabsName = m.EtabsName, Fy = m.Fy, Fu = m.Fu, ElasticModulus = m.ElasticModulus, PoissonRatio = m.PoissonRatio, UnitWeight = m.UnitWeight, ThermalCoeff = m.ThermalCoeff });
+
+            // The rows carry their labels, so they are seeded and take the saved names; an old
+            // single "Slab" or "Wall" row fills both of the rows it was split into.
+            SeedElementMaterialSettings();
+            foreach (var e in project.ElementMaterialSettings)
+                foreach (var key in ResolveLegacyElementMaterialKeys(e.ElementType))
+                    if (ElementMaterialSettings.FirstOrDefault(r => r.ElementType == key) is { } row)
+                    {
+                        row.ConcreteMaterialName = e.ConcreteMaterialName; row.Rebar1MaterialName = e.Rebar1MaterialName;
+                        row.Rebar2MaterialName = e.Rebar2MaterialName; row.SteelMaterialName = e.SteelMaterialName;
+                    }
+
+            string? BarId(string? id) => id is null ? null : MigrateLegacyRebarBarId(id);
+            foreach (var r in project.RebarSizes)
+                RebarSizes.Add(new RebarSize { BarId = MigrateLegacyRebarBarId(r.BarId), BarArea = r.BarArea, BarDiameter = r.BarDiameter, CanBeUsedAsMainBar = r.CanBeUsedAsMainBar ?? true, CanBeUsedAsTie = r.CanBeUsedAsTie ?? true });
+            SelectedColumnTieBarId = BarId(project.SelectedColumnTieBarId);
+            foreach (var cg in project.ColumnGroupSolutions ?? [])
+            {
+                ColumnGroupSelectedSolutions[cg.GroupKey] = cg.SelectedSolution;
+                if (cg.GenerationSignature is not null)
+                    ColumnGroupSelectionSignatures[cg.GroupKey] = cg.GenerationSignature;
+                // Only a valid accepted design is written, with its main bar. The tie diameter is
+                // not written; it is the tie bar's own diameter.
+                if (cg.MainBarId is not null)
+                {
+                    var tieBarId = BarId(cg.TieBarId);
+                    ColumnGroupAcceptedReinf[cg.GroupKey] = new ReinforcementDesign(
+                        cg.IsCircular ?? false, BarId(cg.MainBarId)!, cg.MainBarDiameterMm ?? 0, cg.TotalBarCount ?? 0,
+                        cg.BarsAlongWidth ?? 0, cg.BarsAlongDepth ?? 0, tieBarId,
+                        RebarSizes.FirstOrDefault(r => r.BarId == tieBarId)?.BarDiameter, cg.ActualRatio ?? 0, true);
+                }
+                if (cg is { UserBarsWidth: { } barsWidth, UserBarsDepth: { } barsDepth, UserTotalBars: { } totalBars, UserMainBarId: { } mainBarId })
+                    ColumnGroupUserDefined[cg.GroupKey] = new ColumnGroupCardViewModel.UserDefinedSelection(barsWidth, barsDepth, totalBars, BarId(mainBarId)!);
+            }
+            foreach (var g in project.ColumnGroups ?? [])
+                ColumnGroupRecords.Add(new ColumnGroupRecord
+                {
+                    GroupKey = g.GroupKey, Shape = Enum.TryParse<ColumnShape>(g.Shape, out var shape) ? shape : default,
+                    DimA = g.DimA, DimB = g.DimB, BaseLevelName = g.BaseLevelName, TopLevelName = g.TopLevelName,
+                    GroupName = g.GroupName, GroupIndex = g.GroupIndex,
+                });
+
+            foreach (var lp in project.LoadPatterns) LoadPatterns.Add(new LoadPatternDefinition { Name = lp.Name, Type = lp.Type });
+            foreach (var m in project.UsageLoadMappings)
+                UsageLoadMappings.Add(new UsageLoadPatternMapping { UsageName = m.UsageName, LoadComponent = m.LoadComponent, Value = m.Value, AssignedLoadPatternName = m.AssignedLoadPatternName });
+            foreach (var c in project.LoadCombinations) LoadCombinations.Add(ProjectReader.LoadCombination(c));
+            foreach (var l in project.LineLoads)
+                LineLoads.Add(new LineLoadDefinition { Name = l.Name, LoadPatternName = l.LoadPatternName, Value = l.Value, Unit = l.Unit, Direction = l.Direction, MomentValue = l.MomentValue });
+
+            if (project.SeismicWind is { } seismicWind) ProjectReader.ApplySeismicWind(seismicWind, SeismicWind);
+            if (project.ProjectParameters is { } parameters) ProjectReader.ApplyProjectParameters(parameters, ProjectParameters);
+
+            foreach (var r in project.RevitModelFamilies)
+                RevitMapping.ModelFamilies.Add(new RevitModelFamilyMapping { BuilderElement = r.BuilderElement, RevitCategory = r.RevitCategory, FamilyName = r.FamilyName, RevitType = r.RevitType });
+            foreach (var r in project.RevitAnnotationFamilies)
+                RevitMapping.AnnotationFamilies.Add(new RevitAnnotationFamilyMapping { AnnotationItem = r.AnnotationItem, FamilyTypeName = r.FamilyTypeName, Notes = r.Notes });
+            foreach (var r in project.RevitViewMappings)
+                RevitMapping.ViewMappings.Add(new RevitViewMapping { BuilderViewPurpose = r.BuilderViewPurpose, RevitViewType = r.RevitViewType, ViewTemplateName = r.ViewTemplateName, Scale = r.Scale, Discipline = r.Discipline, DetailLevel = r.DetailLevel, Notes = r.Notes });
+            foreach (var r in project.RevitTypeNamingConventions)
+                RevitMapping.TypeNamingConventions.Add(new RevitTypeNamingConvention { BuilderElement = r.BuilderElement, NamingConvention = r.NamingConvention });
+            foreach (var r in project.RevitParameterMappings)
+                RevitMapping.ParameterMappings.Add(new RevitParameterMapping { BuilderElement = r.BuilderElement, BuilderProperty = r.BuilderProperty, RevitParameterName = r.RevitParameterName, Unit = r.Unit });
+            MigrateLegacyMappingDefaults();
+            EnsureShapeColumnRows();
+            EnsureFoundationTypeRows();
+            MigrateLegacyNamingConventions();
+            EnsureNamingConventionRows();
+
+            foreach (var c in project.CoverSettings) CoverSettings.Items.Add(new CoverSetting { Key = c.Key, ElementName = c.ElementName, CoverMm = c.CoverMm });
+            ProjectReader.ApplyEtabsNaming(project.EtabsNamingTemplates, EtabsNaming);
+            if (project.WallLabelNaming is { } wallLabels) ProjectReader.ApplyWallLabelNaming(wallLabels, WallLabelNaming);
+            if (project.PropertyModifiers is { } modifiers)
+            {
+                PropertyModifiers.AssignmentMethod = Enum.TryParse<ModifierAssignmentMethod>(modifiers.AssignmentMethod, out var method) ? method : default;
+                // A modifier keeps the default good values of the built-in one of its element; the
+                // saved factors are its user values.
+                foreach (var f in modifiers.FrameModifiers ?? [])
+                {
+                    var m = new[] { MakeDefaultColumnModifier(), MakeDefaultBeamModifier() }.FirstOrDefault(d => d.ElementName == f.ElementName)
+                        ?? new FramePropertyModifier(f.ElementName, f.AxialArea, f.ShearArea2, f.ShearArea3, f.TorsionalConstant, f.MomentOfInertia2, f.MomentOfInertia3, f.Mass, f.Weight);
+                    m.Mode = Enum.TryParse<ModifierMode>(f.Mode, out var mode) ? mode : default;
+                    m.AxialArea = f.AxialArea; m.ShearArea2 = f.ShearArea2; m.ShearArea3 = f.ShearArea3; m.TorsionalConstant = f.TorsionalConstant;
+                    m.MomentOfInertia2 = f.MomentOfInertia2; m.MomentOfInertia3 = f.MomentOfInertia3; m.Mass = f.Mass; m.Weight = f.Weight;
+                    PropertyModifiers.FrameModifiers.Add(m);
+                }
+                foreach (var a in modifiers.AreaModifiers ?? [])
+                {
+                    var m = new[] { MakeDefaultSlabRCModifier(), MakeDefaultSlabPTModifier(), MakeDefaultWallModifier(), MakeDefaultRetainingWallModifier() }.FirstOrDefault(d => d.ElementName == a.ElementName)
+                        ?? new AreaPropertyModifier(a.ElementName, a.MembraneF11, a.MembraneF22, a.MembraneF12, a.BendingM11, a.BendingM22, a.BendingM12, a.ShearV13, a.ShearV23, a.Mass, a.Weight);
+                    m.Mode = Enum.TryParse<ModifierMode>(a.Mode, out var mode) ? mode : default;
+                    m.MembraneF11 = a.MembraneF11; m.MembraneF22 = a.MembraneF22; m.MembraneF12 = a.MembraneF12; m.BendingM11 = a.BendingM11;
+                    m.BendingM22 = a.BendingM22; m.BendingM12 = a.BendingM12; m.ShearV13 = a.ShearV13; m.ShearV23 = a.ShearV23; m.Mass = a.Mass; m.Weight = a.Weight;
+                    PropertyModifiers.AreaModifiers.Add(m);
+                }
+            }
+
+            // Elements are filed per level as the plans file them. Openings are written inside
+            // their slab and come back under their own level.
+            foreach (var sd in project.Slabs)
+            {
+                AddToDict(SlabsByLevel, sd.LevelName, ProjectReader.Slab(sd));
+                foreach (var o in sd.Openings ?? [])
+                {
+                    var opening = ProjectReader.Opening(o, sd);
+                    opening.BottomOffsetMm = NormalizeLegacyOpeningBottomOffsetMm(opening.BottomOffsetMm);
+                    AddToDict(OpeningsByLevel, opening.LevelName, opening);
+                }
+            }
+            foreach (var c in project.Columns) AddToDict(ColumnsByLevel, c.BaseLevelName, ProjectReader.Column(c));
+            foreach (var b in project.Beams) AddToDict(BeamsByLevel, b.LevelName, ProjectReader.Beam(b));
+            foreach (var w in project.Walls) AddToDict(WallsByLevel, w.BaseLevelName, ProjectReader.Wall(w));
+            foreach (var f in project.Foundations) AddToDict(FoundationsByLevel, f.LevelName, ProjectReader.Foundation(f));
+            foreach (var rw in project.RetainingWalls) AddToDict(RetainingWallsByLevel, rw.BaseLevelName, ProjectReader.RetainingWall(rw));
+            foreach (var p in project.Piles) AddToDict(PilesByLevel, p.LevelName, ProjectReader.Pile(p));
+            foreach (var d in project.DrawnGrids) DrawnGrids.Add(ProjectReader.DrawnGrid(d));
+            foreach (var dl in project.DetailLines) AddToDict(DetailLinesByLevel, dl.LevelName, ProjectReader.DetailLine(dl));
+            foreach (var pl in project.LineLoadPlacements) AddToDict(LineLoadPlacementsByLevel, pl.LevelName, ProjectReader.LineLoadPlacement(pl));
+
+            if (project.PdfBackground is { } pdf) ProjectReader.ApplyPdfBackground(pdf, PdfState);
+            if (project.CadReference is { } cad) ProjectReader.ApplyCadReference(cad, CadState);
+            if (project.DiaphragmSettings is { } diaphragms) ProjectReader.ApplyDiaphragms(diaphragms, DiaphragmSettings);
+            if (project.PDeltaSettings is { } pDelta) ProjectReader.ApplyPDelta(pDelta, PDeltaSettings);
+            if (project.MassSourceSettings is { } massSource) ProjectReader.ApplyMassSource(massSource, MassSourceSettings);
+            if (project.BeamColumnModeling is { } modeling)
+                BeamColumnModeling.Method = Enum.TryParse<BeamColumnModelingMethod>(modeling.Method, out var modelingMethod) ? modelingMethod : default;
+            foreach (var r in project.TemperatureLoad?.Rows ?? []) TemperatureLoad.Rows.Add(new TemperatureLoadRow { LoadPattern = r.LoadPattern, TemperatureChange = r.TemperatureChange });
+            foreach (var r in project.WallReinforcement?.Rows ?? []) WallReinforcement.Rows.Add(new WallReinforcementRow { ThicknessMm = r.ThicknessMm, BarId = r.BarId, SpacingMm = r.SpacingMm });
+            ProjectReader.ApplyDrawingOutputs(project.DrawingOutputs, DrawingOutputs);
+            if (project.ExportSettings is { } export) ProjectReader.ApplyExportSettings(export, ExportSettings);
+            if (project.DrawingOutputSettings is { } drawingOutput) ProjectReader.ApplyDrawingOutputSettings(drawingOutput, ExportSettings.DrawingOutput);
+            if (project.BaseRestraint is { } baseRestraint) ProjectReader.ApplyBaseRestraint(baseRestraint, BaseRestraintSettings);
+
+            UpdatePreview();
+            ProjectReloaded?.Invoke();
+        }
+
         private const double LegacyWrongOpeningBottomOffsetMm = 500;
 
         /// <summary>

@@ -258,6 +258,7 @@ namespace DorleVan.Builder.Views.Shell
             yield return (TemperatureLoadHost, TemperatureLoadHost.CancelPendingEdit);
             yield return (MaterialLibraryHost, MaterialLibraryHost.CancelPendingEdit);
             yield return (RevitMappingHost, null);
+            yield return (DrawingOutputSetupHost, null);
         }
 
         /// <summary>
@@ -766,7 +767,7 @@ namespace DorleVan.Builder.Views.Shell
 
             switch (Nav.CurrentPage)
             {
-                // Pages from here to RevitMapping are rebuilt on each entry. Unsaved state on them
+                // Pages from here to DrawingOutputSetup are rebuilt on each entry. Unsaved state on them
                 // does not survive navigation.
                 case ShellPage.UsageManager:
                     Swap(UsageHost, UsageHost.CancelPendingEdit, _bvm.CreateUsageManagerViewModel);
@@ -815,6 +816,9 @@ namespace DorleVan.Builder.Views.Shell
                     break;
                 case ShellPage.RevitMapping:
                     Swap(RevitMappingHost, null, _bvm.CreateRevitMappingViewModel);
+                    break;
+                case ShellPage.DrawingOutputSetup:
+                    Swap(DrawingOutputSetupHost, null, _bvm.CreateDrawingOutputSetupViewModel);
                     break;
                 // ---- staged-edit sessions (build on first entry, kept across navigation) ----
                 case ShellPage.BaseRestraint:
@@ -874,7 +878,6 @@ namespace DorleVan.Builder.Views.Shell
                     break;
                 // These pages have nothing to build on entry.
                 case ShellPage.ReinforcementRatio:
-                case ShellPage.DrawingOutputSetup:
                 case ShellPage.ColumnGrouping:
                     break;
             }
