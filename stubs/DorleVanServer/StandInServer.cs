@@ -143,9 +143,6 @@ public sealed class StandInServer : IAsyncDisposable
             _ => Results.Json(new { success = false, message = "No ETABS session is reserved under this run." }),
             "runId", "projectId"));
 
-        api.MapPost("/license/consume", (HttpRequest request) => Protected(request,
-            _ => Results.Json(new { allowed = false, reasonCode = "LicenseNotFound" })));
-
         api.MapPost("/bridge/grants/create", (HttpRequest request) => Protected(request, _ => Results.Json(new
         {
             allowed = false,
