@@ -38,30 +38,31 @@ namespace DorleVan.Builder.ViewModels
     /// <summary>One drawing output type, edited in place on its <see cref="DrawingOutputDefinition"/>.</summary>
     public class DrawingOutputRow : INotifyPropertyChanged
     {
+        private readonly DrawingOutputDefinition _definition;
+
         public DrawingOutputRow(DrawingOutputDefinition definition, IEnumerable<BuilderLevel> levels)
         {
-            Definition = definition;
+            _definition = definition;
             Levels = levels.Select(l => new DrawingOutputLevelChoice(definition, l.Name)).ToList();
         }
 
-        public DrawingOutputDefinition Definition { get; }
-        public DrawingOutputType Type => Definition.Type;
+        public DrawingOutputType Type => _definition.Type;
         public IReadOnlyList<DrawingOutputLevelChoice> Levels { get; }
 
-        public bool Enabled { get => Definition.Enabled; set { Definition.Enabled = value; OnPropertyChanged(); } }
+        public bool Enabled { get => _definition.Enabled; set { _definition.Enabled = value; OnPropertyChanged(); } }
 
         /// <summary>While set, the output covers every level and the level ticks are not used.</summary>
         public bool AllLevels
         {
-            get => Definition.AllLevels;
-            set { Definition.AllLevels = value; OnPropertyChanged(); OnPropertyChanged(nameof(PicksLevels)); }
+            get => _definition.AllLevels;
+            set { _definition.AllLevels = value; OnPropertyChanged(); OnPropertyChanged(nameof(PicksLevels)); }
         }
 
         public bool PicksLevels => !AllLevels;
 
-        public string ViewNamePrefix { get => Definition.ViewNamePrefix; set { Definition.ViewNamePrefix = value; OnPropertyChanged(); } }
-        public string SheetGroup { get => Definition.SheetGroup; set { Definition.SheetGroup = value; OnPropertyChanged(); } }
-        public string Notes { get => Definition.Notes; set { Definition.Notes = value; OnPropertyChanged(); } }
+        public string ViewNamePrefix { get => _definition.ViewNamePrefix; set { _definition.ViewNamePrefix = value; OnPropertyChanged(); } }
+        public string SheetGroup { get => _definition.SheetGroup; set { _definition.SheetGroup = value; OnPropertyChanged(); } }
+        public string Notes { get => _definition.Notes; set { _definition.Notes = value; OnPropertyChanged(); } }
 
         public event PropertyChangedEventHandler? PropertyChanged;
         private void OnPropertyChanged([CallerMemberName] string? name = null)

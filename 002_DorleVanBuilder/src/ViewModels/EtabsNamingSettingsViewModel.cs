@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using System.Globalization;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using DorleVan.Builder.Models;
@@ -10,8 +9,8 @@ using DorleVan.Builder.Models;
 namespace DorleVan.Builder.ViewModels
 {
     /// <summary>
-    /// One section type's ETABS naming template, edited in place, with a sample name and the
-    /// concrete material its sections are made of.
+    /// One section type's ETABS naming template, edited in place, with the concrete material its
+    /// sections are made of.
     /// </summary>
     public class EtabsNamingTemplateRow : INotifyPropertyChanged
     {
@@ -33,12 +32,8 @@ namespace DorleVan.Builder.ViewModels
             {
                 _template.Template = value;
                 PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Template)));
-                PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(Preview)));
             }
         }
-
-        /// <summary>The template with the sample sizes of <see cref="EtabsNamingSettingsViewModel.SampleSizes"/> filled in.</summary>
-        public string Preview => EtabsNamingSettingsViewModel.FillSample(Template);
 
         public event PropertyChangedEventHandler? PropertyChanged;
     }
@@ -52,12 +47,6 @@ namespace DorleVan.Builder.ViewModels
     {
         private EtabsNamingTemplateRow? _selectedTemplate;
 
-        /// <summary>The size tokens of the default templates, with the sample value each previews as (mm).</summary>
-        public static IReadOnlyList<(string Token, int SampleMm)> SampleSizes { get; } = new[]
-        {
-            ("{Width}", 300), ("{Depth}", 600), ("{Diameter}", 500), ("{Thickness}", 200),
-        };
-
         public EtabsNamingSettingsViewModel(
             EtabsNamingSettings naming,
             ObservableCollection<ConcreteMaterial> concreteMaterials,
@@ -70,7 +59,8 @@ namespace DorleVan.Builder.ViewModels
         }
 
         public IReadOnlyList<EtabsNamingTemplateRow> Templates { get; }
-        public IReadOnlyList<string> Parameters { get; } = SampleSizes.Select(s => s.Token).ToList();
+        /// <summary>The size tokens of the default templates.</summary>
+        public IReadOnlyList<string> Parameters { get; } = new[] { "{Width}", "{Depth}", "{Diameter}", "{Thickness}" };
 
         public EtabsNamingTemplateRow? SelectedTemplate
         {
@@ -83,14 +73,6 @@ namespace DorleVan.Builder.ViewModels
         {
             if (SelectedTemplate is null) return;
             SelectedTemplate.Template += token;
-        }
-
-        public static string FillSample(string template)
-        {
-            string name = template ?? string.Empty;
-            foreach (var (token, sample) in SampleSizes)
-                name = name.Replace(token, sample.ToString(CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
-            return name;
         }
 
         /// <summary>

@@ -9,7 +9,7 @@ using DorleVan.Builder.Models;
 namespace DorleVan.Builder.ViewModels;
 
 /// <summary>
-/// Holds the loading-plan state. The collections are the project's own, stored as passed, so a
+/// Holds the loading-plan state. The collections it keeps are the project's own, stored as passed, so a
 /// line-load placement the plan commits into <see cref="LineLoadPlacementsByLevel"/> is the one
 /// the exports read. ViewChanged fires for level and visibility changes only, as on the
 /// structure plans.
@@ -26,9 +26,7 @@ public partial class LoadingPlansViewModel : INotifyPropertyChanged
     public ObservableCollection<BuilderLevel> Levels { get; }
     public ObservableCollection<BuilderGrid> XGrids { get; }
     public ObservableCollection<BuilderGrid> YGrids { get; }
-    public ObservableCollection<DrawnGrid> DrawnGrids { get; }
     public Dictionary<string, List<SlabElement>> SlabsByLevel { get; }
-    public ObservableCollection<SlabUsageDefinition> UsageDefinitions { get; }
     public Dictionary<string, List<SlabOpening>> OpeningsByLevel { get; }
     public Dictionary<string, List<ColumnElement>> ColumnsByLevel { get; }
     public Dictionary<string, List<BeamElement>> BeamsByLevel { get; }
@@ -103,8 +101,8 @@ public partial class LoadingPlansViewModel : INotifyPropertyChanged
         Dictionary<string, List<RetainingWallElement>> retainingWallsByLevel, ObservableCollection<LineLoadDefinition> lineLoads,
         Dictionary<string, List<LineLoadPlacement>> lineLoadPlacementsByLevel)
     {
-        Levels = levels; XGrids = xGrids; YGrids = yGrids; DrawnGrids = drawnGrids; SlabsByLevel = slabsByLevel;
-        UsageDefinitions = usageDefinitions; OpeningsByLevel = openingsByLevel; ColumnsByLevel = columnsByLevel;
+        Levels = levels; XGrids = xGrids; YGrids = yGrids; SlabsByLevel = slabsByLevel;
+        OpeningsByLevel = openingsByLevel; ColumnsByLevel = columnsByLevel;
         BeamsByLevel = beamsByLevel; WallsByLevel = wallsByLevel; FoundationsByLevel = foundationsByLevel;
         RetainingWallsByLevel = retainingWallsByLevel; LineLoads = lineLoads; LineLoadPlacementsByLevel = lineLoadPlacementsByLevel;
         // Set on the fields, so no events fire during construction.

@@ -19,8 +19,8 @@ namespace DorleVan.Builder.ViewModels
     public class QuickStartViewModel : INotifyPropertyChanged
     {
         /// <summary>Size of the preview canvas the grid lines are laid out for, in pixels.</summary>
-        public const double PreviewWidth = 360;
-        public const double PreviewHeight = 260;
+        private const double PreviewWidth = 360;
+        private const double PreviewHeight = 260;
         private const double PreviewPad = 42;
         private const double DefaultSpacing = 5.0;
         private const double DefaultStoryHeight = 4.0;

@@ -1,12 +1,10 @@
-using System;
 using System.Windows;
 using DorleVan.Builder.Views.Settings;
 
 namespace DorleVan.Builder.Views
 {
     /// <summary>
-    /// Hosts <see cref="LevelManagerView"/> as a dialog. The page closes this window, and the
-    /// window's data context is disposed when it closes.
+    /// Hosts <see cref="LevelManagerView"/> as a dialog; the page closes this window.
     /// </summary>
     public partial class LevelManagerWindow : Window
     {
@@ -14,7 +12,6 @@ namespace DorleVan.Builder.Views
         {
             InitializeComponent();
             PageHost.CloseAction = Close;
-            Closed += (_, _) => (DataContext as IDisposable)?.Dispose();
         }
     }
 }

@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 
 namespace DorleVan.Builder.Views
@@ -13,8 +12,6 @@ namespace DorleVan.Builder.Views
         {
             InitializeComponent();
             PageHost.CloseAction = Close;
-            // On close, disposes the DataContext if it implements IDisposable.
-            Closed += (_, _) => (DataContext as IDisposable)?.Dispose();
         }
     }
 }

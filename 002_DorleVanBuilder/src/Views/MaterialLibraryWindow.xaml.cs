@@ -1,4 +1,3 @@
-using System;
 using System.Windows;
 using DorleVan.Builder.ViewModels;
 using DorleVan.Builder.Views.Settings;
@@ -6,8 +5,8 @@ using DorleVan.Builder.Views.Settings;
 namespace DorleVan.Builder.Views
 {
     /// <summary>
-    /// Hosts <see cref="MaterialLibraryView"/> as a dialog bound to the given view model, which is
-    /// disposed when the window closes if it is disposable.
+    /// Hosts <see cref="MaterialLibraryView"/> as a dialog bound to the given view model; the page
+    /// closes this window.
     /// </summary>
     public partial class MaterialLibraryWindow : Window
     {
@@ -16,7 +15,6 @@ namespace DorleVan.Builder.Views
             InitializeComponent();
             DataContext = vm;
             PageHost.CloseAction = Close;
-            Closed += (_, _) => (DataContext as IDisposable)?.Dispose();
         }
     }
 }

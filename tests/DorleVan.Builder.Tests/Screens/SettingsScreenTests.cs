@@ -75,8 +75,7 @@ public class SettingsScreenTests
         vm.SelectedTemplate.Template = "W";
         vm.InsertParameter("{Thickness}");
 
-        Assert.Equal(("W{Thickness}", "W200", "C40"), (naming.GetTemplate("wall"), vm.SelectedTemplate.Preview, vm.SelectedTemplate.MaterialName));
-        Assert.Equal("VCOL-300X600", vm.Templates[0].Preview);
+        Assert.Equal(("W{Thickness}", "C40"), (naming.GetTemplate("wall"), vm.SelectedTemplate.MaterialName));
     }
 
     [Fact]
@@ -111,6 +110,6 @@ public class SettingsScreenTests
 
         Assert.Equal(new[] { "Base" }, outputs[0].SelectedLevelNames);
         Assert.Equal((true, false), (outputs[0].Enabled, outputs[0].AllLevels));
-        Assert.Equal((true, true), (row.PicksLevels, vm.Outputs[1].Definition.AllLevels));
+        Assert.Equal((true, true), (row.PicksLevels, outputs[1].AllLevels));
     }
 }
