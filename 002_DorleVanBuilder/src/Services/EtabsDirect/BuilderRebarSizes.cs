@@ -35,7 +35,7 @@ internal static class BuilderRebarSizes
             if (!defined.Add(id))
                 continue;
             double areaMm2 = size.BarArea > 0 ? size.BarArea : Math.PI * size.BarDiameter * size.BarDiameter / 4.0;
-            rows.Add(new[] { id, EtabsTableEditor.Number(size.BarDiameter / 1000.0), EtabsTableEditor.Number(areaMm2 / 1e6) });
+            rows.Add(new[] { id, LateralLoadTables.FormatInvariant(size.BarDiameter / 1000.0), LateralLoadTables.FormatInvariant(areaMm2 / 1e6) });
             added.Add(id);
         }
 
@@ -84,8 +84,8 @@ internal static class BuilderRebarSizes
             return new[]
             {
                 row.Story, row.Pier, pierMaterial.GetValueOrDefault(row.Pier, ""), bar, bar,
-                EtabsTableEditor.Number(pierSpacingMm.GetValueOrDefault(row.Pier, defaultSpacingMm) / 1000.0),
-                EtabsTableEditor.Number(pierCoverMm.GetValueOrDefault(row.Pier, defaultCoverMm) / 1000.0),
+                LateralLoadTables.FormatInvariant(pierSpacingMm.GetValueOrDefault(row.Pier, defaultSpacingMm) / 1000.0),
+                LateralLoadTables.FormatInvariant(pierCoverMm.GetValueOrDefault(row.Pier, defaultCoverMm) / 1000.0),
             };
         }).ToList();
 

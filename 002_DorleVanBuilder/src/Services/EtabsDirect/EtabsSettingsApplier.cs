@@ -39,10 +39,8 @@ public static class EtabsSettingsApplier
         }
 
         var sap = (cSapModel)sapModel;
-        var definitions = settings.Definitions.Count > 0
-            ? settings.Definitions.Select(d => (d.Name, d.Rigidity)).ToList()
-            : new List<(string Name, DiaphragmRigidity Rigidity)> { (string.IsNullOrWhiteSpace(settings.Name) ? "D1" : settings.Name.Trim(), settings.Rigidity) };
-        var definitionRows = definitions.Select(d => new[] { d.Name, d.Rigidity == DiaphragmRigidity.SemiRigid ? "Semi-Rigid" : "Rigid" }).ToList();
+        settings.EnsurePrimaryDefinition();
+        var definitionRows = settings.Definitions.Select(d => new[] { d.Name, d.Rigidity == DiaphragmRigidity.SemiRigid ? "Semi-Rigid" : "Rigid" }).ToList();
         if (!WriteTable(sap, DiaphragmTable, DiaphragmFields, definitionRows, "Diaphragm definitions", log))
             return;
 
@@ -54,7 +52,7 @@ public static class EtabsSettingsApplier
         {
             if (!areaResult.SlabObjectMap.TryGetValue(slab.DorleVanId, out var area) || string.IsNullOrEmpty(area))
                 continue;
-            string diaphragm = byStory.TryGetValue(slab.LevelName, out var name) ? name : definitions[0].Name;
+            string diaphragm = byStory.TryGetValue(slab.LevelName, out var name) ? name : settings.Definitions[0].Name;
             if (diaphragm.Length > 0)
                 assignmentRows.Add(new[] { slab.LevelName, slab.EtabsUserName, area, diaphragm });
         }
@@ -87,7 +85,7 @@ public static class EtabsSettingsApplier
             Flag(settings.LumpLateralMassAtStoryLevels), pattern, multiplier,
         };
         var rows = patterns.Count > 0
-            ? patterns.Select(p => Row(p.Pattern, EtabsTableEditor.Number(p.Factor))).ToList()
+            ? patterns.Select(p => Row(p.Pattern, LateralLoadTables.FormatInvariant(p.Factor))).ToList()
             : new List<string[]> { Row("", "") };
         WriteTable((cSapModel)sapModel, MassSourceTable, MassSourceFields, rows, "Mass source", log);
     }
@@ -108,7 +106,7 @@ public static class EtabsSettingsApplier
 
         bool iterative = settings.Method == PDeltaMethod.IterativeBasedOnLoads;
         string method = iterative ? "Iterative - Based on Loads" : "None";
-        string tolerance = EtabsTableEditor.Number(settings.RelativeConvergenceTolerance);
+        string tolerance = LateralLoadTables.FormatInvariant(settings.RelativeConvergenceTolerance);
         var patterns = iterative
             ? WrittenRows(settings.LoadPatternRows.Select(r => (r.LoadPattern, r.ScaleFactor)), writtenPatterns, "P-Delta", log)
             : new List<(string Pattern, double Factor)>();
@@ -119,7 +117,7 @@ public static class EtabsSettingsApplier
         }
 
         var rows = patterns.Count > 0
-            ? patterns.Select(p => new[] { method, "10", tolerance, p.Pattern, EtabsTableEditor.Number(p.Factor) }).ToList()
+            ? patterns.Select(p => new[] { method, "10", tolerance, p.Pattern, LateralLoadTables.FormatInvariant(p.Factor) }).ToList()
             : new List<string[]> { new[] { method, "10", tolerance, "", "" } };
         WriteTable((cSapModel)sapModel, PDeltaTable, PDeltaFields, rows, "P-Delta", log);
     }

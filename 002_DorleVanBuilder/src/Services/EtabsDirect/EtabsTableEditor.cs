@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Runtime.CompilerServices;
 using ETABSv1;
 
@@ -67,7 +66,4 @@ internal static class EtabsTableEditor
             rows.Add(data.Skip(r * fields.Length).Take(fields.Length).ToArray());
         return true;
     }
-
-    /// <summary>A number as table cells hold it: invariant, round-trip.</summary>
-    internal static string Number(double value) => value.ToString("R", CultureInfo.InvariantCulture);
 }

@@ -178,7 +178,7 @@ public static class EtabsWriter
                 return;
             }
 
-            rows.Add(new[] { GridSystemName, lineType, id, EtabsTableEditor.Number(grid.Position), "", "", "", "", "End", "Yes" });
+            rows.Add(new[] { GridSystemName, lineType, id, LateralLoadTables.FormatInvariant(grid.Position), "", "", "", "", "End", "Yes" });
         }
 
         report.GridXAttempted = plan.XGrids.Count;
@@ -197,8 +197,8 @@ public static class EtabsWriter
                 continue;
             }
 
-            rows.Add(new[] { GridSystemName, "General (Cartesian)", id, "", EtabsTableEditor.Number(line.X1), EtabsTableEditor.Number(line.Y1),
-                EtabsTableEditor.Number(line.X2), EtabsTableEditor.Number(line.Y2), "End", "Yes" });
+            rows.Add(new[] { GridSystemName, "General (Cartesian)", id, "", LateralLoadTables.FormatInvariant(line.X1), LateralLoadTables.FormatInvariant(line.Y1),
+                LateralLoadTables.FormatInvariant(line.X2), LateralLoadTables.FormatInvariant(line.Y2), "End", "Yes" });
         }
 
         if (rows.Count == 0)
