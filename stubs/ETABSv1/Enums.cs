@@ -65,5 +65,4 @@ public enum eFrameDesignOrientation
     Beam = 2,
     Brace = 3,
     Null = 4,
-    Other = 5,
 }

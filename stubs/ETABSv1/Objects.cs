@@ -11,7 +11,7 @@ public sealed class cFrameObj
     internal cFrameObj(ModelData model) => this.model = model;
 
     /// <summary>Every frame object here is of one kind, so the count is of all of them.</summary>
-    public int Count(string mainType = "") => model.Frames.Count;
+    public int Count(string mainType) => model.Frames.Count;
 
     public int AddByCoord(double xi, double yi, double zi, double xj, double yj, double zj, ref string name,
         string propertyName, string userName, string coordinateSystem)

@@ -1,22 +1,5 @@
 namespace DorleVan.Builder.Services.ColumnReinforcement;
 
-/// <summary>Which face's bars a link layout holds: the width face (horizontal) or the depth face (vertical).</summary>
-public enum LinkDirection
-{
-    Horizontal,
-    Vertical,
-}
-
-/// <summary>
-/// How the restrained intermediate bars of a face are paired into links: neighbours together
-/// (Nearest), or each bar with its mirror across the centre (Mirror).
-/// </summary>
-public enum InternalLinksPairingMode
-{
-    Nearest,
-    Mirror,
-}
-
 /// <summary>
 /// One internal link between two bars of a face, by one-based bar index along the face. A link on a
 /// single bar (a cross-tie) has both indices equal.
