@@ -21,7 +21,7 @@ public static class EtabsSettingsApplier
         { "Name", "IsDefault", "IncludeElements", "IncludeAddedMass", "IncludeLoads", "IncludeLateral",
           "IncludeVertical", "LumpMass", "LoadPattern", "Multiplier" };
     private const string PDeltaTable = "P-Delta Options";
-    private static readonly string[] PDeltaFields = { "Method", "MaxIterations", "RelTolerance", "LoadPattern", "ScaleFactor" };
+    private static readonly string[] PDeltaFields = { "Method", "RelTolerance", "LoadPattern", "ScaleFactor" };
 
     /// <summary>
     /// Defines every diaphragm (the settings' primary one when it has no list) and assigns each
@@ -80,7 +80,7 @@ public static class EtabsSettingsApplier
         var patterns = WrittenRows(settings.LoadPatternRows.Select(r => (r.LoadPattern, r.Multiplier)), writtenPatterns, "Mass source", log);
         string[] Row(string pattern, string multiplier) => new[]
         {
-            string.IsNullOrWhiteSpace(settings.Name) ? "MsSrc1" : settings.Name.Trim(), "Yes", "Yes", "No",
+            settings.Name, "Yes", "Yes", "No",
             patterns.Count > 0 ? "Yes" : "No", Flag(settings.IncludeLateralMass), Flag(settings.IncludeVerticalMass),
             Flag(settings.LumpLateralMassAtStoryLevels), pattern, multiplier,
         };
@@ -117,8 +117,8 @@ public static class EtabsSettingsApplier
         }
 
         var rows = patterns.Count > 0
-            ? patterns.Select(p => new[] { method, "10", tolerance, p.Pattern, LateralLoadTables.FormatInvariant(p.Factor) }).ToList()
-            : new List<string[]> { new[] { method, "10", tolerance, "", "" } };
+            ? patterns.Select(p => new[] { method, tolerance, p.Pattern, LateralLoadTables.FormatInvariant(p.Factor) }).ToList()
+            : new List<string[]> { new[] { method, tolerance, "", "" } };
         WriteTable((cSapModel)sapModel, PDeltaTable, PDeltaFields, rows, "P-Delta", log);
     }
 
