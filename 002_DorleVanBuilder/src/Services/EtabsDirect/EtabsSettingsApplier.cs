@@ -21,7 +21,7 @@ public static class EtabsSettingsApplier
         { "Name", "IsDefault", "IncludeElements", "IncludeAddedMass", "IncludeLoads", "IncludeLateral",
           "IncludeVertical", "LumpMass", "LoadPattern", "Multiplier" };
     private const string PDeltaTable = "P-Delta Options";
-    private static readonly string[] PDeltaFields = { "Method", "MaxIterations", "RelTolerance", "LoadPattern", "ScaleFactor" };
+    private static readonly string[] PDeltaFields = { "Method", "RelTolerance", "LoadPattern", "ScaleFactor" };
 
     /// <summary>
     /// Defines every diaphragm (the settings' primary one when it has no list) and assigns each
@@ -39,10 +39,8 @@ public static class EtabsSettingsApplier
         }
 
         var sap = (cSapModel)sapModel;
-        var definitions = settings.Definitions.Count > 0
-            ? settings.Definitions.Select(d => (d.Name, d.Rigidity)).ToList()
-            : new List<(string Name, DiaphragmRigidity Rigidity)> { (string.IsNullOrWhiteSpace(settings.Name) ? "D1" : settings.Name.Trim(), settings.Rigidity) };
-        var definitionRows = definitions.Select(d => new[] { d.Name, d.Rigidity == DiaphragmRigidity.SemiRigid ? "Semi-Rigid" : "Rigid" }).ToList();
+        settings.EnsurePrimaryDefinition();
+        var definitionRows = settings.Definitions.Select(d => new[] { d.Name, d.Rigidity == DiaphragmRigidity.SemiRigid ? "Semi-Rigid" : "Rigid" }).ToList();
         if (!WriteTable(sap, DiaphragmTable, DiaphragmFields, definitionRows, "Diaphragm definitions", log))
             return;
 
@@ -54,7 +52,7 @@ public static class EtabsSettingsApplier
         {
             if (!areaResult.SlabObjectMap.TryGetValue(slab.DorleVanId, out var area) || string.IsNullOrEmpty(area))
                 continue;
-            string diaphragm = byStory.TryGetValue(slab.LevelName, out var name) ? name : definitions[0].Name;
+            string diaphragm = byStory.TryGetValue(slab.LevelName, out var name) ? name : settings.Definitions[0].Name;
             if (diaphragm.Length > 0)
                 assignmentRows.Add(new[] { slab.LevelName, slab.EtabsUserName, area, diaphragm });
         }
@@ -82,12 +80,12 @@ public static class EtabsSettingsApplier
         var patterns = WrittenRows(settings.LoadPatternRows.Select(r => (r.LoadPattern, r.Multiplier)), writtenPatterns, "Mass source", log);
         string[] Row(string pattern, string multiplier) => new[]
         {
-            string.IsNullOrWhiteSpace(settings.Name) ? "MsSrc1" : settings.Name.Trim(), "Yes", "Yes", "No",
+            settings.Name, "Yes", "Yes", "No",
             patterns.Count > 0 ? "Yes" : "No", Flag(settings.IncludeLateralMass), Flag(settings.IncludeVerticalMass),
             Flag(settings.LumpLateralMassAtStoryLevels), pattern, multiplier,
         };
         var rows = patterns.Count > 0
-            ? patterns.Select(p => Row(p.Pattern, EtabsTableEditor.Number(p.Factor))).ToList()
+            ? patterns.Select(p => Row(p.Pattern, LateralLoadTables.FormatInvariant(p.Factor))).ToList()
             : new List<string[]> { Row("", "") };
         WriteTable((cSapModel)sapModel, MassSourceTable, MassSourceFields, rows, "Mass source", log);
     }
@@ -108,7 +106,7 @@ public static class EtabsSettingsApplier
 
         bool iterative = settings.Method == PDeltaMethod.IterativeBasedOnLoads;
         string method = iterative ? "Iterative - Based on Loads" : "None";
-        string tolerance = EtabsTableEditor.Number(settings.RelativeConvergenceTolerance);
+        string tolerance = LateralLoadTables.FormatInvariant(settings.RelativeConvergenceTolerance);
         var patterns = iterative
             ? WrittenRows(settings.LoadPatternRows.Select(r => (r.LoadPattern, r.ScaleFactor)), writtenPatterns, "P-Delta", log)
             : new List<(string Pattern, double Factor)>();
@@ -119,8 +117,8 @@ public static class EtabsSettingsApplier
         }
 
         var rows = patterns.Count > 0
-            ? patterns.Select(p => new[] { method, "10", tolerance, p.Pattern, EtabsTableEditor.Number(p.Factor) }).ToList()
-            : new List<string[]> { new[] { method, "10", tolerance, "", "" } };
+            ? patterns.Select(p => new[] { method, tolerance, p.Pattern, LateralLoadTables.FormatInvariant(p.Factor) }).ToList()
+            : new List<string[]> { new[] { method, tolerance, "", "" } };
         WriteTable((cSapModel)sapModel, PDeltaTable, PDeltaFields, rows, "P-Delta", log);
     }
 
