@@ -75,10 +75,7 @@ namespace DorleVan
         public double EndY { get; set; }
         public double WidthMm { get; set; }
         public double DepthMm { get; set; }
-        public double LengthMm { get; set; }
-        public double ThicknessMm { get; set; }
         public string Usage { get; set; }
-        public string HostSlabId { get; set; }
         public List<BuilderImportPoint> BoundaryPoints { get; set; }
     }
 

@@ -70,7 +70,7 @@ namespace DorleVan
             // while disconnected and with a version selected.
             OpenEtabsBtn.IsEnabled = !connected && EtabsVersionCombo.SelectedItem != null;
 
-            (Window.GetWindow(this) as IEtabsStatusHost)?.RefreshEtabsFooterStatus();
+            (Window.GetWindow(this) as MainWindow)?.RefreshEtabsFooterStatus();
         }
 
         private void EtabsVersionCombo_SelectionChanged(object sender, SelectionChangedEventArgs e)

@@ -12,11 +12,10 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class ControlledApplication
     {
-        public string VersionNumber { get; set; } = "2026";
         public string SubVersionNumber { get; set; } = "2026.3";
     }
 
-    public class Application : ControlledApplication
+    public class Application
     {
         public Creation.Application Create { get; } = new Creation.Application();
 
@@ -60,7 +59,6 @@ namespace Autodesk.Revit.DB
         public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType) { Name = name; Type = dataType; }
         public string Name { get; }
         public ForgeTypeId Type { get; }
-        public Guid? GUID { get; set; }
     }
 
     /// <summary>
@@ -153,7 +151,7 @@ namespace Autodesk.Revit.DB
         {
             if (get_Item(options.Name) != null) throw new Exceptions.ArgumentException("A definition named \"" + options.Name + "\" exists already.");
             string dataType = options.Type.TypeId == SpecTypeId.Length.TypeId ? "LENGTH" : "TEXT";
-            var definition = new ExternalDefinition(options.Name, options.GUID ?? Guid.NewGuid(), dataType);
+            var definition = new ExternalDefinition(options.Name, Guid.NewGuid(), dataType);
             _definitions.Add(definition);
             _file.Write();
             return definition;
@@ -165,10 +163,9 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class CategorySet : IEnumerable<Category>
+    public class CategorySet
     {
         private readonly List<Category> _categories = new List<Category>();
-        public int Size => _categories.Count;
         public bool Insert(Category category)
         {
             if (Contains(category)) return false;
@@ -176,8 +173,6 @@ namespace Autodesk.Revit.DB
             return true;
         }
         public bool Contains(Category category) => _categories.Any(c => c.BuiltInCategory == category.BuiltInCategory);
-        public IEnumerator<Category> GetEnumerator() => _categories.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public abstract class Binding

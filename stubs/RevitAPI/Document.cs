@@ -67,7 +67,7 @@ namespace Autodesk.Revit.DB
             family = null;
             if (!System.IO.File.Exists(filename) || Elements.OfType<Family>().Any(f => f.Name == name)) return false;
             family = Add(new Family { Name = name });
-            Add(new FamilySymbol { Name = name, FamilyName = name, Family = family, Category = CategoryOf(BuiltInCategory.OST_GenericModel) });
+            Add(new FamilySymbol { Name = name, FamilyName = name, Family = family });
             return true;
         }
 
@@ -163,7 +163,7 @@ namespace Autodesk.Revit.DB
         private Parameter ParameterNamed(string name, bool create)
         {
             if (!_parameters.TryGetValue(name, out var parameter) && create)
-                _parameters[name] = parameter = new Parameter(this, name);
+                _parameters[name] = parameter = new Parameter(this);
             return parameter;
         }
 
@@ -186,14 +186,10 @@ namespace Autodesk.Revit.DB
     {
         private object _value;
 
-        internal Parameter(Element element, string name)
-        {
-            Element = element;
-            Definition = new Definition(name);
-        }
+        private readonly Element _element;
 
-        public Element Element { get; }
-        public Definition Definition { get; }
+        internal Parameter(Element element) { _element = element; }
+
         public string AsString() => _value as string;
         public double AsDouble() => _value is double d ? d : 0;
 
@@ -203,7 +199,7 @@ namespace Autodesk.Revit.DB
 
         private bool Store(object value)
         {
-            Element.Document?.RequireTransaction();
+            _element.Document?.RequireTransaction();
             _value = value;
             return true;
         }
@@ -211,7 +207,6 @@ namespace Autodesk.Revit.DB
 
     public enum BuiltInParameter
     {
-        INVALID = -1,
         VIEWER_VOLUME_OF_INTEREST_CROP,
         FAMILY_TOP_LEVEL_PARAM,
         WALL_HEIGHT_TYPE,

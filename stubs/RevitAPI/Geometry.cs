@@ -34,9 +34,7 @@ namespace Autodesk.Revit.DB
 
     public class UV
     {
-        public UV(double u, double v) { U = u; V = v; }
-        public double U { get; }
-        public double V { get; }
+        public UV(double u, double v) { }
     }
 
     public abstract class Curve
@@ -81,13 +79,10 @@ namespace Autodesk.Revit.DB
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    public class CurveArray : IEnumerable<Curve>
+    public class CurveArray
     {
         private readonly List<Curve> _curves = new List<Curve>();
-        public int Size => _curves.Count;
         public void Append(Curve curve) => _curves.Add(curve);
-        public IEnumerator<Curve> GetEnumerator() => _curves.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
     public class Transform
@@ -104,7 +99,6 @@ namespace Autodesk.Revit.DB
         public XYZ Min { get; set; } = XYZ.Zero;
         public XYZ Max { get; set; } = XYZ.Zero;
         public Transform Transform { get; set; } = Transform.Identity;
-        public bool Enabled { get; set; } = true;
     }
 
     /// <summary>A unit, spec or parameter group, by its type id.</summary>

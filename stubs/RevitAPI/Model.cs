@@ -11,32 +11,17 @@ namespace Autodesk.Revit.DB
 {
     public enum BuiltInCategory
     {
-        INVALID = -1,
-        OST_Levels = -2000240,
-        OST_Grids = -2000220,
         OST_Views = -2000279,
-        OST_Walls = -2000011,
-        OST_Floors = -2000032,
-        OST_Rooms = -2000160,
-        OST_RoomTags = -2000480,
         OST_StructuralColumns = -2001330,
         OST_StructuralFraming = -2001320,
         OST_StructuralFoundation = -2001300,
-        OST_ShaftOpening = -2000996,
-        OST_Lines = -2000051,
-        OST_Dimensions = -2000260,
-        OST_SpotSlopes = -2000263,
         OST_VolumeOfInterest = -2006000,
-        OST_GenericAnnotation = -2000150,
-        OST_GenericModel = -2000151,
     }
 
     public class Category
     {
         internal Category(BuiltInCategory builtIn) { BuiltInCategory = builtIn; }
         public BuiltInCategory BuiltInCategory { get; }
-        public ElementId Id => new ElementId((long)BuiltInCategory);
-        public string Name => BuiltInCategory.ToString().Replace("OST_", "");
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.CategoryOf(categoryId);
     }
@@ -48,7 +33,6 @@ namespace Autodesk.Revit.DB
 
     public class FloorType : ElementType
     {
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Floors;
     }
 
     /// <summary>A loaded family; its types name it as their Family.</summary>
@@ -82,8 +66,7 @@ namespace Autodesk.Revit.DB
     {
         public FamilySymbol Symbol { get; internal set; }
         public StructuralType StructuralType { get; internal set; }
-        /// <summary>Where a point-placed instance stands, or the axis of a line-placed one.</summary>
-        public XYZ Point { get; internal set; }
+        /// <summary>The axis of a line-placed instance.</summary>
         public Curve Curve { get; internal set; }
         public override ElementId GetTypeId() => Symbol.Id;
     }
@@ -91,7 +74,6 @@ namespace Autodesk.Revit.DB
     public class Grid : Element
     {
         public Curve Curve { get; private set; }
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Grids;
 
         public static Grid Create(Document document, Line line)
         {
@@ -103,20 +85,15 @@ namespace Autodesk.Revit.DB
 
     public class Wall : Element
     {
-        public Curve Curve { get; private set; }
-        public bool Structural { get; private set; }
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Walls;
-
         public static Wall Create(Document document, Curve curve, ElementId levelId, bool structural)
         {
             if (!(document.GetElement(levelId) is Level)) throw new Exceptions.ArgumentException("levelId is not a level.");
-            return document.Add(new Wall { Curve = curve, LevelId = levelId, Structural = structural });
+            return document.Add(new Wall { LevelId = levelId });
         }
     }
 
     public class Floor : Element
     {
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Floors;
         public override ElementId GetTypeId() => TypeId;
         private ElementId TypeId { get; set; }
 
@@ -131,7 +108,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A shaft opening between two levels.</summary>
     public class Opening : Element
     {
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_ShaftOpening;
     }
 
     public abstract class CurveElement : Element
@@ -142,7 +118,6 @@ namespace Autodesk.Revit.DB
     /// <summary>A line drawn in one view only.</summary>
     public class DetailCurve : CurveElement
     {
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Lines;
     }
 
     public class Reference
@@ -156,19 +131,17 @@ namespace Autodesk.Revit.DB
         private readonly List<Reference> _references = new List<Reference>();
         public int Size => _references.Count;
         public void Append(Reference reference) => _references.Add(reference);
-        internal IEnumerable<Reference> Items => _references;
     }
 
-    public enum TagMode { TM_ADDBY_CATEGORY, TM_ADDBY_MULTICATEGORY, TM_ADDBY_MATERIAL }
+    public enum TagMode { TM_ADDBY_CATEGORY }
 
-    public enum TagOrientation { Horizontal, Vertical, AnyModelDirection }
+    public enum TagOrientation { Horizontal }
 
     public class IndependentTag : Element, IRefersTo
     {
         private ElementId _tagged;
 
         public XYZ TagHeadPosition { get; set; }
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_GenericAnnotation;
         IEnumerable<ElementId> IRefersTo.RefersTo => new[] { _tagged };
 
         /// <summary>The tagged elements that are still in the document.</summary>
@@ -191,8 +164,6 @@ namespace Autodesk.Revit.DB
         public ReferenceArray References { get; internal set; } = new ReferenceArray();
         /// <summary>The line a linear dimension measures along; null for the others.</summary>
         public Curve Curve { get; internal set; }
-        protected override BuiltInCategory? DefaultCategory =>
-            DimensionShape == DimensionShape.SpotSlope ? BuiltInCategory.OST_SpotSlopes : BuiltInCategory.OST_Dimensions;
     }
 
     public class LinkElementId
@@ -206,15 +177,11 @@ namespace Autodesk.Revit.DB.Architecture
 {
     public class Room : Element
     {
-        public UV Location { get; internal set; }
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Rooms;
     }
 
     public class RoomTag : Element, IRefersTo
     {
         public Room Room { get; internal set; }
-        public UV Point { get; internal set; }
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_RoomTags;
         IEnumerable<ElementId> IRefersTo.RefersTo => new[] { Room.Id };
     }
 }
@@ -236,17 +203,17 @@ namespace Autodesk.Revit.Creation
             _document.Add(new DB.Dimension { OwnerViewId = view.Id, DimensionShape = DB.DimensionShape.Linear, Curve = line, References = references });
 
         public DB.FamilyInstance NewFamilyInstance(DB.XYZ location, DB.FamilySymbol symbol, DB.Level level, StructuralType structuralType) =>
-            Place(symbol, level, structuralType, location, null);
+            Place(symbol, level, structuralType, null);
 
         public DB.FamilyInstance NewFamilyInstance(DB.Curve curve, DB.FamilySymbol symbol, DB.Level level, StructuralType structuralType) =>
-            Place(symbol, level, structuralType, null, curve);
+            Place(symbol, level, structuralType, curve);
 
-        private DB.FamilyInstance Place(DB.FamilySymbol symbol, DB.Level level, StructuralType type, DB.XYZ point, DB.Curve curve)
+        private DB.FamilyInstance Place(DB.FamilySymbol symbol, DB.Level level, StructuralType type, DB.Curve curve)
         {
             if (!symbol.IsActive) throw new InvalidOperationException("The family symbol is not active.");
             return _document.Add(new DB.FamilyInstance
             {
-                Symbol = symbol, StructuralType = type, LevelId = level.Id, Point = point, Curve = curve,
+                Symbol = symbol, StructuralType = type, LevelId = level.Id, Curve = curve,
                 Category = symbol.Category, Name = symbol.Name,
             });
         }
@@ -255,13 +222,13 @@ namespace Autodesk.Revit.Creation
             _document.Add(new DB.Opening { LevelId = bottomLevel.Id });
 
         public Room NewRoom(DB.Level level, DB.UV point) =>
-            _document.Add(new Room { LevelId = level.Id, Location = point, Name = "Room" });
+            _document.Add(new Room { LevelId = level.Id, Name = "Room" });
 
         public RoomTag NewRoomTag(DB.LinkElementId roomId, DB.UV point, DB.ElementId viewId)
         {
             if (!(_document.GetElement(roomId.HostElementId) is Room room)) throw new Exceptions.ArgumentException("roomId is not a room.");
             if (!(_document.GetElement(viewId) is DB.View)) throw new Exceptions.ArgumentException("viewId is not a view.");
-            return _document.Add(new RoomTag { Room = room, Point = point, OwnerViewId = viewId });
+            return _document.Add(new RoomTag { Room = room, OwnerViewId = viewId });
         }
     }
 }

@@ -8,7 +8,7 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI
 {
-    public enum Result { Cancelled = -1, Succeeded = 0, Failed = 1 }
+    public enum Result { Succeeded = 0, Failed = 1 }
 
     public interface IExternalApplication
     {
@@ -35,7 +35,6 @@ namespace Autodesk.Revit.UI
     public class UIApplication
     {
         public UIDocument ActiveUIDocument { get; set; }
-        public ApplicationServices.Application Application => ActiveUIDocument?.Document.Application;
         /// <summary>The handle of Revit's main window; windows opened by the add-in are owned by it.</summary>
         public IntPtr MainWindowHandle { get; set; }
     }
@@ -69,63 +68,40 @@ namespace Autodesk.Revit.UI
 
     public class RibbonPanel
     {
-        public RibbonPanel(string tabName, string name) { TabName = tabName; Name = name; }
-        public string TabName { get; }
+        public RibbonPanel(string tabName, string name) { Name = name; }
         public string Name { get; }
         public List<PushButtonData> Items { get; } = new List<PushButtonData>();
 
-        public RibbonItem AddItem(PushButtonData data)
-        {
-            Items.Add(data);
-            return new RibbonItem(data.Name);
-        }
-    }
-
-    public class RibbonItem
-    {
-        public RibbonItem(string name) { Name = name; }
-        public string Name { get; }
+        public void AddItem(PushButtonData data) => Items.Add(data);
     }
 
     public class PushButtonData
     {
-        public PushButtonData(string name, string text, string assemblyName, string className)
-        {
-            Name = name; Text = text; AssemblyName = assemblyName; ClassName = className;
-        }
-        public string Name { get; }
+        public PushButtonData(string name, string text, string assemblyName, string className) { Text = text; }
         public string Text { get; }
-        public string AssemblyName { get; }
-        public string ClassName { get; }
     }
 
     public static class TaskDialog
     {
-        /// <summary>What the dialogs showed, oldest first (the stand-in has no screen).</summary>
-        public static readonly List<string> Shown = new List<string>();
-
-        public static void Show(string title, string mainInstruction)
-        {
-            lock (Shown) Shown.Add(title + ": " + mainInstruction);
-        }
+        /// <summary>The stand-in has no screen: the dialog's text goes to the console.</summary>
+        public static void Show(string title, string mainInstruction) => Console.WriteLine(title + ": " + mainInstruction);
     }
 }
 
 namespace Autodesk.Revit.Attributes
 {
-    public enum TransactionMode { Manual, ReadOnly }
+    public enum TransactionMode { Manual }
 
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class TransactionAttribute : Attribute
     {
-        public TransactionAttribute(TransactionMode mode) { Mode = mode; }
-        public TransactionMode Mode { get; }
+        public TransactionAttribute(TransactionMode mode) { }
     }
 }
 
 namespace Autodesk.Revit.UI.Selection
 {
-    public enum ObjectType { Nothing, Element, PointOnElement, Edge, Face }
+    public enum ObjectType { Element }
 
     public interface ISelectionFilter
     {

@@ -11,15 +11,13 @@ namespace Autodesk.Revit.DB
     {
         public double Elevation { get; set; }
 
-        protected override BuiltInCategory? DefaultCategory => BuiltInCategory.OST_Levels;
-
         public static Level Create(Document document, double elevation) =>
             document.Add(new Level { Elevation = elevation, Name = "Level " + elevation });
     }
 
-    public enum ViewFamily { Invalid, FloorPlan, CeilingPlan, StructuralPlan, Section, Elevation, Detail, Drafting, Schedule }
+    public enum ViewFamily { Invalid, FloorPlan, StructuralPlan, Section, Drafting }
 
-    public enum ViewType { Undefined, FloorPlan, CeilingPlan, EngineeringPlan, Section, Elevation, Detail, DraftingView, Schedule, DrawingSheet }
+    public enum ViewType { Undefined, FloorPlan, EngineeringPlan, Section, DraftingView }
 
     public class ViewFamilyType : Element
     {
@@ -87,7 +85,6 @@ namespace Autodesk.Revit.DB
             if (!(document.GetElement(levelId) is Level level))
                 throw new Exceptions.ArgumentException("levelId is not a level of this document.");
             ViewType viewType = vft.ViewFamily == ViewFamily.StructuralPlan ? ViewType.EngineeringPlan
-                : vft.ViewFamily == ViewFamily.CeilingPlan ? ViewType.CeilingPlan
                 : vft.ViewFamily == ViewFamily.FloorPlan ? ViewType.FloorPlan
                 : throw new Exceptions.ArgumentException("The view family type is not a plan type.");
             var plan = document.Add(new ViewPlan { LevelId = levelId, ViewFamilyTypeId = viewFamilyTypeId, ViewType = viewType });
@@ -243,7 +240,7 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Structure
 {
     /// <summary>How a placed family instance takes part in the structure.</summary>
-    public enum StructuralType { NonStructural, Beam, Brace, Column, Footing, UnknownFraming }
+    public enum StructuralType { Beam, Column, Footing }
 }
 
 namespace Autodesk.Revit.Exceptions

@@ -41,8 +41,8 @@ public class DorleVanApp : IExternalApplication
     public Result OnStartup(UIControlledApplication application)
     {
         BuildContext.RevitSubVersion = application.ControlledApplication.SubVersionNumber;
-        BuilderBridgeController.DefaultValidateGrantAsync = IDM.ControlID.ValidateBridgeGrantAsync;
-        BuilderBridgeController.DefaultDrawPackage = BuilderImportWriter.DrawIntoActiveDocument;
+        BuilderBridgeController.ValidateGrantAsync = IDM.ControlID.ValidateBridgeGrantAsync;
+        BuilderBridgeController.DrawPackage = BuilderImportWriter.DrawIntoActiveDocument;
 
         application.CreateRibbonTab(TabName);
         string assembly = typeof(DorleVanApp).Assembly.Location;

@@ -47,16 +47,13 @@ namespace DorleVan.Services
 
         /// <summary>
         /// The DorleVan server's check of a package's bridge grant, made within the signed-in
-        /// protected session. While none is set, every package is released undrawn.
+        /// protected session; the add-in's start sets it. While none is set, every package is
+        /// released undrawn.
         /// </summary>
-        public Func<ValidateBridgeGrantRequest, Task<ValidateBridgeGrantResponse>> ValidateGrantAsync { get; set; } = DefaultValidateGrantAsync;
+        public static Func<ValidateBridgeGrantRequest, Task<ValidateBridgeGrantResponse>> ValidateGrantAsync { get; set; }
 
-        /// <summary>Writes an accepted package into the open Revit document.</summary>
-        public Func<BuilderImportData, BuilderImportReport> DrawPackage { get; set; } = DefaultDrawPackage;
-
-        /// <summary>What new controllers start with; the add-in's start sets them.</summary>
-        public static Func<ValidateBridgeGrantRequest, Task<ValidateBridgeGrantResponse>> DefaultValidateGrantAsync { get; set; }
-        public static Func<BuilderImportData, BuilderImportReport> DefaultDrawPackage { get; set; }
+        /// <summary>Writes an accepted package into the open Revit document; the add-in's start sets it.</summary>
+        public static Func<BuilderImportData, BuilderImportReport> DrawPackage { get; set; }
 
         public sealed class ImportResult
         {

@@ -55,9 +55,7 @@ public sealed class UpdateDecision
     {
         Kind = kind,
         Text = kind == UpdateNoticeKind.UpdateRequired
-                ? "This version of DorleVan is no longer supported by the server. Install the current version from the downloads page."
-            : kind == UpdateNoticeKind.UpdateAvailable
-                ? "A newer version of DorleVan is available on the downloads page."
+            ? "This version of DorleVan is no longer supported by the server. Install the current version from the downloads page."
             : string.Empty,
     };
 }

@@ -69,13 +69,13 @@ namespace DorleVan.Tests.Bridge
         {
             var controller = new BuilderBridgeController();
             ValidateBridgeGrantRequest asked = null;
-            controller.ValidateGrantAsync = r =>
+            BuilderBridgeController.ValidateGrantAsync = r =>
             {
                 asked = r;
                 return Task.FromResult(new ValidateBridgeGrantResponse { Allowed = false, Message = "No protected session." });
             };
             bool drawn = false;
-            controller.DrawPackage = d => { drawn = true; return new BuilderImportReport(); };
+            BuilderBridgeController.DrawPackage = d => { drawn = true; return new BuilderImportReport(); };
             BuilderImportReport released = null;
             controller.ImportReleased += r => released = r;
             var waits = new List<string>();
@@ -106,7 +106,7 @@ namespace DorleVan.Tests.Bridge
                 var controller = new BuilderBridgeController();
                 bool asked = false, refused = false;
                 string failed = null;
-                controller.ValidateGrantAsync = r => { asked = true; return Task.FromResult(new ValidateBridgeGrantResponse { Allowed = true }); };
+                BuilderBridgeController.ValidateGrantAsync = r => { asked = true; return Task.FromResult(new ValidateBridgeGrantResponse()); };
                 controller.ImportFailed += e => failed = e;
                 controller.VersionRefused += () => refused = true;
                 BuilderBridgeController.ImportResult result = null;
