@@ -77,8 +77,14 @@ namespace Autodesk.Revit.UI
 
     public class PushButtonData
     {
-        public PushButtonData(string name, string text, string assemblyName, string className) { Text = text; }
+        public PushButtonData(string name, string text, string assemblyName, string className)
+        {
+            Name = name; Text = text; AssemblyName = assemblyName; ClassName = className;
+        }
+        public string Name { get; }
         public string Text { get; }
+        public string AssemblyName { get; }
+        public string ClassName { get; }
     }
 
     public static class TaskDialog

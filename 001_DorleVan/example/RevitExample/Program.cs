@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using DorleVan;
@@ -24,8 +25,9 @@ namespace RevitExample
                 Console.WriteLine($"  {panel.Name}: {string.Join(", ", panel.Items.Select(b => b.Text))}");
 
             string name = args.Length > 0 ? args[0] : "FramingPlans";
-            var button = DorleVanApp.Buttons.FirstOrDefault(b => string.Equals(b.Name, name, StringComparison.OrdinalIgnoreCase));
-            if (button.Command == null)
+            PushButtonData button = ribbon.Panels.SelectMany(p => p.Items)
+                .FirstOrDefault(b => string.Equals(b.Name, name, StringComparison.OrdinalIgnoreCase));
+            if (button == null)
             {
                 Console.WriteLine("No button named " + name + ".");
                 return 2;
@@ -33,7 +35,7 @@ namespace RevitExample
 
             Document doc = Project();
             var data = new ExternalCommandData(new UIApplication { ActiveUIDocument = new UIDocument(doc) });
-            var command = (IExternalCommand)Activator.CreateInstance(button.Command);
+            var command = (IExternalCommand)Assembly.LoadFrom(button.AssemblyName).CreateInstance(button.ClassName);
             string message = string.Empty;
             Result result = command.Execute(data, ref message, new ElementSet());
             Console.WriteLine($"{button.Text}: {result} {message}");

@@ -15,7 +15,7 @@ public class DorleVanApp : IExternalApplication
     public const string TabName = "DorleVan";
 
     /// <summary>The ribbon: panel, button name, button text and the command the button runs.</summary>
-    public static readonly (string Panel, string Name, string Text, Type Command)[] Buttons =
+    private static readonly (string Panel, string Name, string Text, Type Command)[] Buttons =
     {
         ("DorleVan", "Main", "DorleVan", typeof(MainWindowCommand)),
         ("DorleVan", "Settings", "Settings", typeof(SettingsCommand)),
