@@ -31,17 +31,7 @@ public static class UpdateChecker
     public static void CheckAsync(Action<UpdateDecision> callback) =>
         EnsureCheckedAsync().ContinueWith(t => callback(t.Result), TaskScheduler.Default);
 
-    public static void OpenDownloadsPage()
-    {
-        try
-        {
-            Process.Start(new ProcessStartInfo(DownloadsUrl) { UseShellExecute = true });
-        }
-        catch (Exception)
-        {
-            // No browser could be started; the notice names the page.
-        }
-    }
+    public static void OpenDownloadsPage() => Process.Start(new ProcessStartInfo(DownloadsUrl) { UseShellExecute = true });
 }
 
 /// <summary>Whether the windows show an update notice, and its text.</summary>
