@@ -15,7 +15,7 @@ public class DorleVanApp : IExternalApplication
     public const string TabName = "DorleVan";
 
     /// <summary>The ribbon: panel, button name, button text and the command the button runs.</summary>
-    public static readonly (string Panel, string Name, string Text, Type Command)[] Buttons =
+    private static readonly (string Panel, string Name, string Text, Type Command)[] Buttons =
     {
         ("DorleVan", "Main", "DorleVan", typeof(MainWindowCommand)),
         ("DorleVan", "Settings", "Settings", typeof(SettingsCommand)),
@@ -41,8 +41,8 @@ public class DorleVanApp : IExternalApplication
     public Result OnStartup(UIControlledApplication application)
     {
         BuildContext.RevitSubVersion = application.ControlledApplication.SubVersionNumber;
-        BuilderBridgeController.DefaultValidateGrantAsync = IDM.ControlID.ValidateBridgeGrantAsync;
-        BuilderBridgeController.DefaultDrawPackage = BuilderImportWriter.DrawIntoActiveDocument;
+        BuilderBridgeController.ValidateGrantAsync = IDM.ControlID.ValidateBridgeGrantAsync;
+        BuilderBridgeController.DrawPackage = BuilderImportWriter.DrawIntoActiveDocument;
 
         application.CreateRibbonTab(TabName);
         string assembly = typeof(DorleVanApp).Assembly.Location;
