@@ -114,10 +114,10 @@ public sealed class Spline : EntityObject
 {
     public Spline() : base(EntityType.Spline) { }
     public Vector3[] ControlPoints { get; internal set; } = Array.Empty<Vector3>();
-    public double[] Knots { get; internal set; } = Array.Empty<double>();
-    public double[] Weights { get; internal set; } = Array.Empty<double>();
-    public Vector3[] FitPoints { get; internal set; } = Array.Empty<Vector3>();
-    public short Degree { get; internal set; } = 3;
+    internal double[] Knots { get; set; } = Array.Empty<double>();
+    internal double[] Weights { get; set; } = Array.Empty<double>();
+    internal Vector3[] FitPoints { get; set; } = Array.Empty<Vector3>();
+    internal short Degree { get; set; } = 3;
 
     /// <summary>
     /// The curve sampled at <paramref name="precision"/> equal parameter steps (precision + 1 vertices), as an open
@@ -268,7 +268,7 @@ public sealed class Text : EntityObject
 public sealed class MText : EntityObject
 {
     public MText() : base(EntityType.MText) { }
-    public string Value { get; internal set; } = "";
+    internal string Value { get; set; } = "";
     public Vector3 Position { get; internal set; }
     public double Height { get; internal set; }
     public double Rotation { get; internal set; }

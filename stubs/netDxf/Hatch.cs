@@ -28,8 +28,6 @@ public sealed class HatchPattern
 /// <summary>One family of pattern lines.</summary>
 public sealed class HatchPatternLineDefinition
 {
-    /// <summary>Degrees.</summary>
-    public double Angle { get; internal set; }
     /// <summary>
     /// Offset from one line to the next in the line's own frame (x along the line, y across it) at pattern scale 1;
     /// the file stores it rotated and scaled.

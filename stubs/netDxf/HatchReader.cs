@@ -149,7 +149,6 @@ internal static class HatchReader
         double s = scale > 0 ? scale : 1.0;
         return new HatchPatternLineDefinition
         {
-            Angle = angle,
             Delta = new Vector2((ox * cos + oy * sin) / s, (-ox * sin + oy * cos) / s),
         };
     }

@@ -27,23 +27,12 @@ namespace netDxf.Blocks
 
 namespace netDxf.Units
 {
-    /// <summary>The $INSUNITS codes.</summary>
+    /// <summary>The $INSUNITS codes the import tells apart; any other code reads as its number.</summary>
     public enum DrawingUnits
     {
         Unitless = 0,
-        Inches = 1,
-        Feet = 2,
-        Miles = 3,
         Millimeters = 4,
         Centimeters = 5,
         Meters = 6,
-        Kilometers = 7,
-        Microinches = 8,
-        Mils = 9,
-        Yards = 10,
-        Angstroms = 11,
-        Nanometers = 12,
-        Microns = 13,
-        Decimeters = 14,
     }
 }

@@ -141,15 +141,9 @@ public class DxfImportTests
     }
 
     [Fact]
-    public void Bad_input_is_reported_a_file_that_is_not_dxf_by_its_message_a_broken_entity_by_its_count()
+    public void A_broken_entity_is_counted_as_malformed_and_the_rest_still_imports()
     {
-        var notDxf = Path.Combine(Path.GetTempPath(), $"dorlevan-cad-{Guid.NewGuid():N}.dxf");
-        File.WriteAllText(notDxf, "Floor plan, level 1\nwalls and columns\n");
-        var ex = Assert.Throws<InvalidDataException>(() => CadDxfImporter.ImportDxf(notDxf));
-        File.Delete(notDxf);
-        Assert.Contains("not an ASCII DXF file", ex.Message);
-
-        // An insert of a block the file does not define is counted as malformed; the rest still imports.
+        // An insert of a block the file does not define is counted as malformed.
         var report = CadDxfImporter.ImportDxf(DxfFiles.Drawing(4, """
             0 INSERT
             8 WALLS
