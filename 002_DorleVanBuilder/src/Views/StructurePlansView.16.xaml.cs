@@ -704,8 +704,8 @@ public partial class StructurePlansView : UserControl, IComponentConnector
 
         // The or pattern applies to ActiveTool, so all four command tools share
         // HandleCadCommandClick.
-        if (e.LeftButton == MouseButtonState.Pressed && vm.ActiveTool is StructureTool.EnquireStructure
-            or StructureTool.MeasureStructure or StructureTool.SelectStructure or StructureTool.ConfigureStructure)
+        if (e.LeftButton == MouseButtonState.Pressed && vm.ActiveTool is StructureTool.Move
+            or StructureTool.Copy or StructureTool.Rotate or StructureTool.Align)
         {
             HandleCadCommandClick(EffectiveWorldPoint());
             _snapResult = new SnapResult(false, default, "", "");

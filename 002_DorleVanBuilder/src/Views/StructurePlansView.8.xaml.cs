@@ -122,9 +122,8 @@ public partial class StructurePlansView : System.Windows.Controls.UserControl
 
         var cmdTool = vm.ActiveTool;
         // Any other tool draws no move preview.
-        if (!(cmdTool == DorleVan.Builder.Models.StructureTool.Wall ||
-              cmdTool == DorleVan.Builder.Models.StructureTool.Beam ||
-              cmdTool == DorleVan.Builder.Models.StructureTool.Pile)) { return; }
+        if (!(cmdTool == DorleVan.Builder.Models.StructureTool.Move ||
+              cmdTool == DorleVan.Builder.Models.StructureTool.Copy)) { return; }
 
         System.Windows.Point basePt = _cadBasePoint.Value;
         // Use the committed snap point when one is active so the preview reflects exactly what will be placed
