@@ -91,9 +91,9 @@ public static partial class EtabsExporter
         int colSeq = 0;
         foreach (var col in columns)
         {
-            // Only ColumnSystem.ConcreteRound columns are exported, whatever their shape; any
+            // Only ColumnSystem.Concrete columns are exported, whatever their shape; any
             // other system is skipped with a warning.
-            if (col.ColumnSystem != ColumnSystem.ConcreteRound)
+            if (col.ColumnSystem != ColumnSystem.Concrete)
                 warnings.Add(StringLookup.Resolve(ConstantTables.Block16_60.Data16_60, ConstantTables.Block8_02.Data8_02, ConstantTables.Block8_01.Data8_01) + col.Identity.InternalId
                     + StringLookup.Resolve(ConstantTables.Block32_61.Data32_61, ConstantTables.Block8_02.Data8_02, ConstantTables.Block8_01.Data8_01) + col.ColumnSystem
                     + StringLookup.Resolve(ConstantTables.Block48_62.Data48_62, ConstantTables.Block8_02.Data8_02, ConstantTables.Block8_01.Data8_01));

@@ -91,7 +91,7 @@ public static class RevitJsonExportService
             var columnId = column.Identity.InternalId ?? string.Empty;
             // Only single columns are exported. Other systems are rejected before their geometry
             // is read.
-            if (column.ColumnSystem != ColumnSystem.SingleColumn)
+            if (column.ColumnSystem != ColumnSystem.Concrete)
             {
                 issues.Add($"Skipped {columnId}: {column.ColumnSystem} layout framework can't export to Revit. Click Dissolve in the Place Columns panel to expand it into individual columns first.");
                 skippedColumns++;
