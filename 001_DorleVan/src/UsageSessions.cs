@@ -62,10 +62,6 @@ public enum UsageSessionReserveStatus
     EmailNotConfirmed = 5,
     TooManyUnfinishedOperations = 6,
     AttemptAlreadyUsed = 7,
-    ChromeTokensRequired = 8,
-    InsufficientTokens = 9,
-    InvalidInput = 10,
-    AccountStateChanged = 11,
     /// <summary>What the tolerant converter reads for a status it cannot map.</summary>
     Error = 99,
 }

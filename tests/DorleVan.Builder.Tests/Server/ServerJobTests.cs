@@ -68,12 +68,12 @@ public sealed class ServerJobTests(StandInFixture fx)
 
     /// <summary>
     /// The reconcile the startup recovery runs with the stored token. The replayed reserve of the
-    /// old intent is refused (no sessions): not a no-hold answer, so the intent stays for a later
-    /// pass. The earned receipt's finalize answers NotReserved: terminal, so it is moved aside,
+    /// old intent is refused (InsufficientBalance): nothing is held, so the intent is cleared.
+    /// The earned receipt's finalize answers NotReserved: terminal, so it is moved aside,
     /// never deleted.
     /// </summary>
     [Fact]
-    public async Task Startup_reconcile_keeps_a_refused_intent_and_sets_aside_an_unreserved_earned_run()
+    public async Task Startup_reconcile_clears_a_refused_intent_and_sets_aside_an_unreserved_earned_run()
     {
         var root = fx.FreshReceiptRoot();
         var token = await fx.SignInAsync();
@@ -84,8 +84,7 @@ public sealed class ServerJobTests(StandInFixture fx)
 
         await EtabsSessionReconciler.RunAsync(token);
 
-        var left = Assert.Single(EtabsSessionReceiptStore.ReadAll());
-        Assert.Equal((ReceiptState.Intent, intentKey), (left.State, left.AttemptKey));
+        Assert.Empty(EtabsSessionReceiptStore.ReadAll());
         Assert.True(File.Exists(Path.Combine(root,
             EtabsSessionReceiptStore.FileNameFor(account, runId) + ".quarantined-NotReserved")));
     }

@@ -940,10 +940,10 @@ public static class EtabsSessionReconciler
         }
         // A denied reserve with one of these statuses drops the intent without any release call.
         if (!reserved.Allowed
-            && reserved.Status is UsageSessionReserveStatus.ChromeTokensRequired
-                or UsageSessionReserveStatus.InsufficientTokens
-                or UsageSessionReserveStatus.InvalidInput
-                or UsageSessionReserveStatus.AccountStateChanged)
+            && reserved.Status is UsageSessionReserveStatus.TooManyUnfinishedOperations
+                or UsageSessionReserveStatus.InsufficientBalance
+                or UsageSessionReserveStatus.InvalidRequest
+                or UsageSessionReserveStatus.EmailNotConfirmed)
         {
             EtabsSessionReceiptStore.ClearIntent(receipt);
         }
