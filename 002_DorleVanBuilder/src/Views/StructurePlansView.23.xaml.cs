@@ -446,18 +446,32 @@ public partial class StructurePlansView : UserControl
             {
                 foreach (var sub in path)
                 {
+                    // The subpath's start and current point: a Close ('h', or the end of 're')
+                    // draws the segment from the current point back to the start.
+                    UglyToad.PdfPig.Core.PdfPoint start = default, at = default;
                     foreach (var cmd in sub.Commands)
                     {
                         // The 50000-line cap bounds memory and snapping cost. A break here leaves
                         // only the command loop, so the two checks below stop the outer loops.
                         if (result.Count >= 50000) break;
-                        if (cmd is UglyToad.PdfPig.Core.PdfSubpath.Line line)
+                        if (cmd is UglyToad.PdfPig.Core.PdfSubpath.Move move)
+                        {
+                            start = at = move.Location;
+                        }
+                        else if (cmd is UglyToad.PdfPig.Core.PdfSubpath.Line line)
                         {
                             result.Add(new PdfLocalLine(line.From.X, line.From.Y, line.To.X, line.To.Y));
+                            at = line.To;
                         }
                         else if (cmd is UglyToad.PdfPig.Core.PdfSubpath.BezierCurve bc)
                         {
                             AppendBezierChords(result, bc, 50000);
+                            at = bc.EndPoint;
+                        }
+                        else if (cmd is UglyToad.PdfPig.Core.PdfSubpath.Close && !at.Equals(start))
+                        {
+                            result.Add(new PdfLocalLine(at.X, at.Y, start.X, start.Y));
+                            at = start;
                         }
                     }
                     if (result.Count >= 50000) break;

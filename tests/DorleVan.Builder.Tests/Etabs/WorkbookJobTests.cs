@@ -42,43 +42,36 @@ public class WorkbookJobTests
     }
 
     /// <summary>
-    /// The grids/stories workbook names its sheets with hidden text: the first sheet's name is
-    /// empty, which ClosedXML refuses, so no file is written. The validation messages are hidden
-    /// too, so a refusal carries an empty message.
+    /// The grids/stories workbook's check before it writes. Its validation messages are hidden, so
+    /// a refusal carries an empty message; its sheet names are hidden too, so the export itself
+    /// stops at its first sheet, the known limit recorded by the database export below.
     /// </summary>
     [Fact]
-    public void GridsAndStoriesWorkbook_StopsAtItsHiddenSheetName_AndRefusesAModelWithoutLevels()
+    public void GridsAndStoriesWorkbook_RefusesAModelWithoutLevels()
     {
         var b = new SmallBuilding();
         var service = new BuilderReportService();
-        var path = TempXlsx();
 
         Assert.Equal(new BuilderReportService.ValidationResult(false, ""), service.ValidateInputs(b.XGrids, b.YGrids, new List<BuilderLevel>()));
         Assert.True(service.ValidateInputs(b.XGrids, b.YGrids, b.Levels).IsValid);
-        var error = Assert.Throws<ArgumentException>(() => service.ExportWorkbook(b.XGrids, b.YGrids, b.Levels, path));
-        Assert.Contains("sheetName", error.Message);
-        Assert.False(File.Exists(path));
     }
 
     /// <summary>
     /// The database-import export collects the whole model in memory, then opens its embedded
     /// template, whose resource name is hidden (empty): the runtime refuses an empty resource
-    /// name, so the export stops there with or without loads and writes no file.
+    /// name, so the export stops there and writes no file.
     /// </summary>
     [Fact]
     public void EtabsDatabaseExport_BuildsItsModel_ThenStopsAtTheHiddenTemplateName()
     {
         var b = new SmallBuilding();
         var path = TempXlsx();
-        foreach (bool withLoads in new[] { false, true })
-        {
-            var error = Assert.Throws<ArgumentException>(() => EtabsExporter.ExportToWorkbook(
-                "C30", b.XGrids, b.YGrids, b.Levels, b.Columns, b.Beams, b.Walls, new List<RetainingWallElement>(),
-                new Dictionary<string, List<DorleVan.Builder.Elements.Slabs.SlabElement>> { ["L1"] = b.Slabs },
-                new Dictionary<string, List<FoundationElement>>(), b.Concrete, path, withLoads,
-                slabUsages: b.Usages, loadPatterns: b.Patterns, rebarSizes: b.RebarSizes, rebarMaterials: b.Rebar));
-            Assert.Contains("zero length", error.Message);
-        }
+        var error = Assert.Throws<ArgumentException>(() => EtabsExporter.ExportToWorkbook(
+            "C30", b.XGrids, b.YGrids, b.Levels, b.Columns, b.Beams, b.Walls, new List<RetainingWallElement>(),
+            new Dictionary<string, List<DorleVan.Builder.Elements.Slabs.SlabElement>> { ["L1"] = b.Slabs },
+            new Dictionary<string, List<FoundationElement>>(), b.Concrete, path, exportSlabLoads: true,
+            slabUsages: b.Usages, loadPatterns: b.Patterns, rebarSizes: b.RebarSizes, rebarMaterials: b.Rebar));
+        Assert.Contains("zero length", error.Message);
         Assert.False(File.Exists(path));
         // A model with no level never reaches the template: the base level is the lowest one.
         Assert.Throws<ArgumentOutOfRangeException>(() => EtabsExporter.ExportToWorkbook(

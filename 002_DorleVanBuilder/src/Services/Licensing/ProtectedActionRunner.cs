@@ -670,9 +670,10 @@ namespace DorleVan.Builder.Services.Licensing
         internal static bool OffersDownloads(MessageKey key) => key == MessageKey.ClientVersionUnsupported;
 
         /// <summary>Shows the unsupported-version message and opens the downloads page when
-        /// the user chooses to.</summary>
+        /// the user chooses to; the shell's update notice shows from then on.</summary>
         internal static void ShowVersionUnsupported()
         {
+            UpdateNoticeState.Current.Require();
             var message = LicensingErrorMessages.For(MessageKey.ClientVersionUnsupported);
 
             MessageBoxButton buttons = MessageBoxButton.YesNo;

@@ -71,6 +71,8 @@ namespace DorleVan.Builder.Views.Shell
                 TryAgainInteractiveAsync);
 
             InitializeComponent();
+            // The banner shows in test builds only.
+            TestBuildBanner.Visibility = ServerOriginIdentity.CurrentBuildFlavor == BuildFlavor.Test ? Visibility.Visible : Visibility.Collapsed;
 
             // 120 ms lets the mouse cross the gap between the account toggle and the popup without
             // closing it.
@@ -113,6 +115,8 @@ namespace DorleVan.Builder.Views.Shell
             _appliedPage = Nav.CurrentPage;
 
             UpdateNoticeState.Current.StartOnce(Dispatcher);
+            UpdateNoticeState.Current.Changed += ApplyUpdateNotice;
+            ApplyUpdateNotice();
 
             // Prompt for sign-in whenever the auth state changes or a protected
             // action completes.
@@ -131,6 +135,13 @@ namespace DorleVan.Builder.Views.Shell
 
         private void UpdateNoticeDismiss_Click(object sender, RoutedEventArgs e)
             => UpdateNoticeState.Current.Dismiss();
+
+        // The notice shows only after a server reply refused this client's version, until dismissed.
+        private void ApplyUpdateNotice()
+        {
+            UpdateNoticeText.Text = LicensingErrorMessages.For(MessageKey.ClientVersionUnsupported);
+            UpdateNoticeBar.Visibility = UpdateNoticeState.Current.IsShown ? Visibility.Visible : Visibility.Collapsed;
+        }
 
         // Keep the sidebar mini preview framed after the model changes or the
         // viewport becomes visible.
@@ -188,6 +199,7 @@ namespace DorleVan.Builder.Views.Shell
 
             AuthSessionContext.Instance.AuthStateChanged -= OnAuthStateChangedForSignInPrompt;
             ProtectedActionRunner.ActionCompleted -= OnProtectedActionCompleted;
+            UpdateNoticeState.Current.Changed -= ApplyUpdateNotice;
 
             if (_bvm is not null)
             {
