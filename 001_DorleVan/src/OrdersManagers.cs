@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Threading;
 using System.ServiceModel;
@@ -15,8 +16,8 @@ namespace DorleVan
         /// </summary>
         public ConvertetOrder OrderConverter(int Type, string SL, string TP, string Lot, string Range = "0")
         {
-            // Turns the first "." into "," before the lot is parsed, so "0.1" is read as "0,1"
-            // under the current culture.
+            // Turns the first "," into "." before the lot is parsed, so "0,1" and "0.1" are both
+            // read as 0.1 on every machine.
             Lot = Textbox_converter_point(Lot);
             ConvertetOrder order = new ConvertetOrder();
             if (Range == "0")
@@ -25,7 +26,7 @@ namespace DorleVan
                 {
                     order._SL = Convert.ToInt32(SL);
                     order._TP = Convert.ToInt32(TP);
-                    order._LOT = Convert.ToDouble(Lot);
+                    order._LOT = Convert.ToDouble(Lot, CultureInfo.InvariantCulture);
                 }
             }
             else
@@ -34,7 +35,7 @@ namespace DorleVan
                 {
                     order._SL = Convert.ToInt32(SL);
                     order._TP = Convert.ToInt32(TP);
-                    order._LOT = Convert.ToDouble(Lot);
+                    order._LOT = Convert.ToDouble(Lot, CultureInfo.InvariantCulture);
                     order._Range = Convert.ToInt32(Range);
                 }
             }
@@ -62,7 +63,7 @@ namespace DorleVan
         {
             try
             {
-                Double a = Convert.ToDouble(text);
+                Double a = Convert.ToDouble(text, CultureInfo.InvariantCulture);
             }
             catch
             {
@@ -72,15 +73,15 @@ namespace DorleVan
             return true;
         }
         /// <summary>
-        /// Replaces only the first dot; "1.2.3" becomes "1,2.3".
+        /// Replaces only the first comma; "1,2,3" becomes "1.2,3".
         /// </summary>
         public string Textbox_converter_point(string text)
         {
-            if (text.IndexOf(".") >= 0)
+            if (text.IndexOf(",") >= 0)
             {
-                int del_p = text.IndexOf(".");
+                int del_p = text.IndexOf(",");
                 string t2 = text.Substring(text.IndexOf(".") + 1);
-                text = text.Remove(del_p, 1).Insert(del_p, ",");
+                text = text.Remove(del_p, 1).Insert(del_p, ".");
                 return text;
             }
             else

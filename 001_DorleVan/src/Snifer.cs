@@ -279,7 +279,8 @@ namespace DorleVan
                     return 1;
                 }
             }
-            return 0;
+            // The panel's SaveAndExit removes its entry: a symbol with no entry has been closed.
+            return BS == -1 ? 1 : 0;
         }
 
         [System.Reflection.Obfuscation(Feature = "DllExport")]
@@ -298,7 +299,6 @@ namespace DorleVan
                             shutDown = delegate
                             {
                                 SBase[BS].Window.SaveAndExit();
-                                SBase.RemoveAt(BS);
                             };
                         disp.Invoke(shutDown, DispatcherPriority.ApplicationIdle);
                     }

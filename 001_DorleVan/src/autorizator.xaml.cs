@@ -85,7 +85,7 @@ namespace DorleVan
         }
         private void Autoriz_OK()
         {
-            string HTTP = "http://asp.service.example/";
+            string HTTP = DorleVan.Properties.Settings.Default.ServiceAddress;
             try
             {
                 Uri address = new Uri(HTTP + "Service.svc");

@@ -14,6 +14,7 @@ for (var i = 0; i + 1 < args.Length; i += 2)
 var settings = StandInSettings.Load(settingsPath);
 await using var server = await StandInServer.StartAsync(settings, port ?? settings.Port);
 Console.WriteLine("DorleVan server stand-in listening on " + server.BaseUrl + " (account " + settings.Account.Email + ")");
+Console.WriteLine("MetaTrader panel login service (SOAP) at " + server.BaseUrl + "/Service.svc");
 Console.WriteLine("Set \"BaseUrl\": \"" + server.BaseUrl + "\" in the client's server-settings.json. Ctrl+C stops.");
 await server.WaitForShutdownAsync();
 return 0;

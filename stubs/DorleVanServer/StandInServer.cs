@@ -38,6 +38,7 @@ public sealed class StandInServer : IAsyncDisposable
         builder.WebHost.UseUrls("http://127.0.0.1:" + port);
         var server = new StandInServer(builder.Build(), settings.Account);
         server.MapRoutes();
+        LoginService.Map(server._app, settings.Account);
         await server._app.StartAsync();
         return server;
     }

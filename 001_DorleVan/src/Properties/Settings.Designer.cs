@@ -36,5 +36,17 @@ namespace DorleVan.Properties {
                 this["Password"] = value;
             }
         }
+        
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://asp.service.example/")]
+        public string ServiceAddress {
+            get {
+                return ((string)(this["ServiceAddress"]));
+            }
+            set {
+                this["ServiceAddress"] = value;
+            }
+        }
     }
 }

@@ -1,5 +1,6 @@
 // The desktop side that the linked MetaTrader files name does not run here (WPF and WinForms
-// need Windows): the windows they open are empty shells here, an error window records its
+// need Windows): the windows they open are empty shells here, except that the order panel's
+// SaveAndExit takes its entry out of Snifer's list as the panel does; an error window records its
 // message, and the WinForms start folder is a setting of the test.
 using System;
 using System.Collections.Generic;
@@ -21,10 +22,11 @@ namespace DorleVan
 
     public class DorleVanWin
     {
-        public DorleVanWin(string symbol, string symbolStatus) { }
+        private readonly string _symbol, _status;
+        public DorleVanWin(string symbol, string symbolStatus) { _symbol = symbol; _status = symbolStatus; }
         public System.Windows.Threading.Dispatcher Dispatcher { get; } = new System.Windows.Threading.Dispatcher();
         public bool? ShowDialog() => true;
-        public void SaveAndExit() { }
+        public void SaveAndExit() { int i = Snifer.BaseSearth(_symbol, _status); if (i > -1) Snifer.SBase.RemoveAt(i); }
     }
 
     public class Test

@@ -46,7 +46,7 @@ namespace DorleVan.Tests.Trading
         [Fact]
         public void PanelOrdersAndClosesReachTheExpertThroughTheExports()
         {
-            CultureInfo.CurrentCulture = new CultureInfo("ru-RU"); // the panel's lot is read with a decimal comma
+            CultureInfo.CurrentCulture = new CultureInfo("en-US"); // a decimal-point machine: the lot reads as typed, "." or ","
             Snifer.Initilize("GBPUSD", "Live");
             var book = Snifer.SBase[Snifer.BaseSearth("GBPUSD", "Live")];
 
@@ -54,6 +54,7 @@ namespace DorleVan.Tests.Trading
             book.OpenOrders.Add(new OpenOrder().OrderConverter(0, "-5", "0", "1", "0"));
             Assert.Equal(2, Snifer.OrdersOpenCount("GBPUSD", "Live"));
             Assert.Equal(0.5, Snifer.OrdersOpenLot("GBPUSD", "Live", 0));
+            Assert.Equal(0.25, new OpenOrder().OrderConverter(1, "0", "0", "0,25")._LOT);
             Assert.Equal(300, Snifer.OrdersOpenRange("GBPUSD", "Live", 0));
             Assert.Equal(200, Snifer.OrdersOpenTP("GBPUSD", "Live", 0));
             // A negative S/L is refused with a message: the order keeps its type but no values.
@@ -70,6 +71,24 @@ namespace DorleVan.Tests.Trading
             Assert.Equal(0, Snifer.CloseOrderCount("GBPUSD", "Live"));
             // An unknown symbol has no book: counts are zero and nothing throws.
             Assert.Equal(0, Snifer.OrdersOpenCount("USDJPY", "Live"));
+        }
+
+        [Fact]
+        public void ClosingOneOfTwoChartsKeepsTheOtherBookAndTellsTheClosedOne()
+        {
+            Snifer.Initilize("EURUSD", "Live");
+            Snifer.Initilize("GBPUSD", "Live");
+            var eur = Snifer.SBase[Snifer.BaseSearth("EURUSD", "Live")];
+            eur.Window = new DorleVanWin("EURUSD", "Live");
+            eur.StartWinActiv = true; // its panel is open
+            Feed("GBPUSD", "Live", 0, 3, 1, "GBPUSD");
+            Snifer.OrdersBaseUpdate("GBPUSD", "Live");
+            Assert.Equal(0, Snifer.PBDeInit("EURUSD", "Live"));
+
+            Snifer.PowerBoolShutDown("EURUSD", "Live");
+            Assert.Equal(1, Snifer.PBDeInit("EURUSD", "Live"));
+            Assert.Equal(0, Snifer.PBDeInit("GBPUSD", "Live"));
+            Assert.Equal(3, Assert.Single(Assert.Single(Snifer.SBase).OrdersAllForManagment).OrderTicket);
         }
     }
 }

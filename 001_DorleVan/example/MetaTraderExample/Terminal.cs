@@ -1,12 +1,12 @@
-// Stand-in for the MetaTrader 4 terminal (octMT4): not the real library. It keeps a terminal's
-// orders in memory so that an expert advisor written against it can hand them to DorleVan's
-// exports and carry out the orders DorleVan queues, as the terminal would.
+// The example's MetaTrader 4 terminal: a stand-in, not MetaTrader. It keeps a terminal's orders in
+// memory so that the example's expert advisor can hand them to DorleVan's exports and carry out
+// the orders DorleVan queues, as the terminal would.
 using System;
 using System.Collections.Generic;
 using octMT4.Management.Protocol;
 using octMT4.Structs;
 
-namespace octMT4
+namespace MetaTraderExample
 {
     public class Terminal
     {
