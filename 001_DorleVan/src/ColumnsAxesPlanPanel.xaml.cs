@@ -40,7 +40,7 @@ namespace DorleVan
             NamingModeComboBox.SelectedIndex = 0;
             // In default naming mode the fixed pattern is shown but locked; only custom mode
             // unlocks editing.
-            NamingPatternTextBox.Text = "[Project Number]-A-[Type Name]-[Level Extents]";
+            NamingPatternTextBox.Text = ViewCreatorService.ColumnsAxesPattern;
             NamingPatternTextBox.IsEnabled = false;
 
             // Scale and naming options are still filled without a document; levels and templates
@@ -142,7 +142,7 @@ namespace DorleVan
             // Any pattern lacking "[Type Name]", including an empty one, is replaced by the
             // default.
             if (!namingPattern.Contains("[Type Name]"))
-                namingPattern = "[Project Number]-A-[Type Name]-[Level Extents]";
+                namingPattern = ViewCreatorService.ColumnsAxesPattern;
 
             var result = CreateColumnsAxesPlans.ExecuteCreate(doc, selectedLevels, selectedScale,
                 selectedTemplate, namingPattern);

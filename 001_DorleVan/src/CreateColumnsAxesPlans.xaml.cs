@@ -199,7 +199,7 @@ namespace DorleVan
 
                 foreach (Level lv in selectedLevels)
                 {
-                    string desired = pattern.Replace("{0}", lv.Name);
+                    string desired = ViewCreatorService.PlanName(pattern, lv.Name);
                     var planResult = vcService.FindExistingPlan(lv, desired);
 
                     // Annotations are added before the subtransaction starts. They count even for

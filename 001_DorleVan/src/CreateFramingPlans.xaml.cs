@@ -288,12 +288,11 @@ namespace DorleVan
                 {
                     // Every occurrence of {Level#} is replaced with the Level name. With the
                     // pattern "L{Level#}" and Level "03", the plan is named "L03".
-                    string planName = namingPattern.Replace("{Level#}", lvl.Name);
+                    string planName = CreateFramingPlanService.PlanName(namingPattern, lvl.Name);
 
-                    // Pattern without {Level#}: append the Level name with a "-" separator.
+                    // Pattern without {Level#}: the Level name is appended with a "-" separator.
                     if (!namingPattern.Contains("{Level#}"))
                     {
-                        planName = namingPattern + "-" + lvl.Name;
                         if (!showAppendWarning)
                         {
                             result.SkipMessages.Add(

@@ -28,7 +28,7 @@ namespace DorleVan
             NamingModeComboBox.ItemsSource = new List<string> { "Use Level Name", "Custom Pattern" };
             NamingModeComboBox.SelectedIndex = 0;
 
-            NamingPatternTextBox.Text = "FlrPlan_{0}_Central";
+            NamingPatternTextBox.Text = CreateFramingPlanService.PanelNamingPattern;
             // The pattern box stays disabled while "Use Level Name" is selected;
             // NamingMode_SelectionChanged enables it only for index 1.
             NamingPatternTextBox.IsEnabled = false;
@@ -151,7 +151,7 @@ namespace DorleVan
             // The box text is passed whatever the naming mode is. Blank or whitespace text falls
             // back to the default pattern.
             string pattern = string.IsNullOrWhiteSpace(NamingPatternTextBox.Text)
-                ? "FlrPlan_{0}_Central"
+                ? CreateFramingPlanService.PanelNamingPattern
                 : NamingPatternTextBox.Text;
 
             var result = CreateFramingPlans.ExecuteCreate(doc, selectedLevels, selectedTemplate, scaleValue, pattern);

@@ -12,7 +12,7 @@ namespace Autodesk.Revit.ApplicationServices
 {
     public class ControlledApplication
     {
-        public string SubVersionNumber { get; set; } = "2026.3";
+        public string SubVersionNumber { get; } = "2026.3";
     }
 
     public class Application
@@ -44,21 +44,21 @@ namespace Autodesk.Revit.DB
     public class Definition
     {
         internal Definition(string name) { Name = name; }
-        public string Name { get; }
+        internal string Name { get; }
     }
 
     public class ExternalDefinition : Definition
     {
         internal ExternalDefinition(string name, Guid guid, string dataType) : base(name) { GUID = guid; DataType = dataType; }
-        public Guid GUID { get; }
+        internal Guid GUID { get; }
         internal string DataType { get; }
     }
 
     public class ExternalDefinitionCreationOptions
     {
         public ExternalDefinitionCreationOptions(string name, ForgeTypeId dataType) { Name = name; Type = dataType; }
-        public string Name { get; }
-        public ForgeTypeId Type { get; }
+        internal string Name { get; }
+        internal ForgeTypeId Type { get; }
     }
 
     /// <summary>
@@ -86,7 +86,7 @@ namespace Autodesk.Revit.DB
             }
         }
 
-        public string Filename { get; }
+        internal string Filename { get; }
         public DefinitionGroups Groups { get; }
 
         internal void Write()
@@ -134,7 +134,7 @@ namespace Autodesk.Revit.DB
     public class DefinitionGroup
     {
         internal DefinitionGroup(DefinitionFile file, string name) { Name = name; Definitions = new Definitions(file); }
-        public string Name { get; }
+        internal string Name { get; }
         public Definitions Definitions { get; }
     }
 
@@ -172,7 +172,7 @@ namespace Autodesk.Revit.DB
             _categories.Add(category);
             return true;
         }
-        public bool Contains(Category category) => _categories.Any(c => c.BuiltInCategory == category.BuiltInCategory);
+        internal bool Contains(Category category) => _categories.Any(c => c.BuiltInCategory == category.BuiltInCategory);
     }
 
     public abstract class Binding
@@ -182,12 +182,12 @@ namespace Autodesk.Revit.DB
     public abstract class ElementBinding : Binding
     {
         protected ElementBinding(CategorySet categories) { Categories = categories; }
-        public CategorySet Categories { get; set; }
+        internal CategorySet Categories { get; }
     }
 
     public class InstanceBinding : ElementBinding
     {
-        public InstanceBinding(CategorySet categories) : base(categories) { }
+        internal InstanceBinding(CategorySet categories) : base(categories) { }
     }
 
     /// <summary>The document's parameter bindings: which categories' elements carry each shared parameter.</summary>

@@ -14,7 +14,7 @@ namespace Autodesk.Revit.DB
         private long _nextId = 1;
         internal Transaction OpenTransaction;
 
-        public Document(string title = "Project1")
+        internal Document(string title = "Project1")
         {
             Title = title;
             Create = new Creation.Document(this);
@@ -25,12 +25,12 @@ namespace Autodesk.Revit.DB
         public string Title { get; }
 
         /// <summary>True for a family opened in the family editor, false for a project.</summary>
-        public bool IsFamilyDocument { get; set; }
+        public bool IsFamilyDocument { get; }
 
         /// <summary>Where the project was saved; empty for a project that never was.</summary>
-        public string PathName { get; set; } = string.Empty;
+        public string PathName { get; } = string.Empty;
 
-        public ApplicationServices.Application Application { get; set; } = new ApplicationServices.Application();
+        public ApplicationServices.Application Application { get; } = new ApplicationServices.Application();
 
         public Creation.Document Create { get; }
 
@@ -82,7 +82,7 @@ namespace Autodesk.Revit.DB
         }
 
         /// <summary>Adds an element that a project brings with it (a view type, a template), outside any transaction.</summary>
-        public T Seed<T>(T element) where T : Element => Register(element);
+        internal T Seed<T>(T element) where T : Element => Register(element);
 
         private T Register<T>(T element) where T : Element
         {
@@ -113,9 +113,9 @@ namespace Autodesk.Revit.DB
 
     public class ElementId : IEquatable<ElementId>
     {
-        public static readonly ElementId InvalidElementId = new ElementId(-1);
-        public ElementId(long value) { Value = value; }
-        public long Value { get; }
+        public static ElementId InvalidElementId { get; } = new ElementId(-1);
+        internal ElementId(long value) { Value = value; }
+        internal long Value { get; }
         public bool Equals(ElementId other) => other != null && other.Value == Value;
         public override bool Equals(object obj) => Equals(obj as ElementId);
         public override int GetHashCode() => Value.GetHashCode();
@@ -129,20 +129,20 @@ namespace Autodesk.Revit.DB
         private readonly Dictionary<string, Parameter> _parameters = new Dictionary<string, Parameter>();
         private Category _category;
 
-        public Document Document { get; internal set; }
+        internal Document Document { get; set; }
         public ElementId Id { get; internal set; }
         public virtual string Name { get; set; }
 
         /// <summary>The view that owns the element (an annotation), else InvalidElementId.</summary>
-        public ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
-        public ElementId LevelId { get; set; } = ElementId.InvalidElementId;
-        public ElementId GroupId { get; set; } = ElementId.InvalidElementId;
+        internal ElementId OwnerViewId { get; set; } = ElementId.InvalidElementId;
+        public ElementId LevelId { get; internal set; } = ElementId.InvalidElementId;
+        public ElementId GroupId { get; } = ElementId.InvalidElementId;
         public bool Pinned { get; set; }
 
         public Category Category
         {
             get => _category ?? (DefaultCategory is BuiltInCategory c && Document != null ? Document.CategoryOf(c) : null);
-            set => _category = value;
+            internal set => _category = value;
         }
 
         /// <summary>The category elements of this class take unless given another.</summary>
@@ -179,6 +179,11 @@ namespace Autodesk.Revit.DB
     }
 
     public class ElementFilter
+    {
+    }
+
+    /// <summary>The elements a failed command points at.</summary>
+    public class ElementSet
     {
     }
 

@@ -9,24 +9,24 @@ namespace Autodesk.Revit.DB
 {
     public class XYZ
     {
-        public static readonly XYZ Zero = new XYZ(0, 0, 0);
-        public static readonly XYZ BasisX = new XYZ(1, 0, 0);
-        public static readonly XYZ BasisY = new XYZ(0, 1, 0);
-        public static readonly XYZ BasisZ = new XYZ(0, 0, 1);
+        public static XYZ Zero { get; } = new XYZ(0, 0, 0);
+        public static XYZ BasisX { get; } = new XYZ(1, 0, 0);
+        public static XYZ BasisY { get; } = new XYZ(0, 1, 0);
+        public static XYZ BasisZ { get; } = new XYZ(0, 0, 1);
 
         public XYZ(double x, double y, double z) { X = x; Y = y; Z = z; }
 
         public double X { get; }
         public double Y { get; }
-        public double Z { get; }
+        internal double Z { get; }
 
         public static XYZ operator +(XYZ a, XYZ b) => new XYZ(a.X + b.X, a.Y + b.Y, a.Z + b.Z);
         public static XYZ operator -(XYZ a, XYZ b) => new XYZ(a.X - b.X, a.Y - b.Y, a.Z - b.Z);
         public static XYZ operator *(XYZ a, double s) => new XYZ(a.X * s, a.Y * s, a.Z * s);
 
-        public double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
-        public double DistanceTo(XYZ other) => (this - other).GetLength();
-        public XYZ Normalize() => this * (1 / GetLength());
+        internal double GetLength() => Math.Sqrt(X * X + Y * Y + Z * Z);
+        internal double DistanceTo(XYZ other) => (this - other).GetLength();
+        internal XYZ Normalize() => this * (1 / GetLength());
         public XYZ CrossProduct(XYZ o) => new XYZ(Y * o.Z - Z * o.Y, Z * o.X - X * o.Z, X * o.Y - Y * o.X);
         public bool IsAlmostEqualTo(XYZ other) => DistanceTo(other) < 1e-9;
         public override string ToString() => $"({X}, {Y}, {Z})";
@@ -104,8 +104,8 @@ namespace Autodesk.Revit.DB
     /// <summary>A unit, spec or parameter group, by its type id.</summary>
     public class ForgeTypeId
     {
-        public ForgeTypeId(string typeId) { TypeId = typeId; }
-        public string TypeId { get; }
+        internal ForgeTypeId(string typeId) { TypeId = typeId; }
+        internal string TypeId { get; }
     }
 
     public static class UnitTypeId

@@ -21,14 +21,14 @@ namespace Autodesk.Revit.DB
     public class Category
     {
         internal Category(BuiltInCategory builtIn) { BuiltInCategory = builtIn; }
-        public BuiltInCategory BuiltInCategory { get; }
+        internal BuiltInCategory BuiltInCategory { get; }
 
         public static Category GetCategory(Document document, BuiltInCategory categoryId) => document.CategoryOf(categoryId);
     }
 
     public class ElementType : Element
     {
-        public string FamilyName { get; set; }
+        public string FamilyName { get; internal set; }
     }
 
     public class FloorType : ElementType
@@ -53,7 +53,7 @@ namespace Autodesk.Revit.DB
     /// <summary>A loaded family type; it must be active before instances of it are placed.</summary>
     public class FamilySymbol : ElementType
     {
-        public Family Family { get; set; }
+        public Family Family { get; internal set; }
         public bool IsActive { get; private set; }
         public void Activate()
         {
@@ -130,7 +130,6 @@ namespace Autodesk.Revit.DB
     {
         private readonly List<Reference> _references = new List<Reference>();
         public int Size => _references.Count;
-        public void Append(Reference reference) => _references.Add(reference);
     }
 
     public enum TagMode { TM_ADDBY_CATEGORY }
@@ -169,7 +168,7 @@ namespace Autodesk.Revit.DB
     public class LinkElementId
     {
         public LinkElementId(ElementId hostElementId) { HostElementId = hostElementId; }
-        public ElementId HostElementId { get; }
+        internal ElementId HostElementId { get; }
     }
 }
 

@@ -13,11 +13,9 @@ namespace Autodesk.Revit.DB
         private TransactionStatus _status = TransactionStatus.Uninitialized;
         internal readonly List<long> Created = new List<long>();
 
-        public Transaction(Document document, string name) { _doc = document; Name = name; }
+        public Transaction(Document document, string name) { _doc = document; }
 
-        public string Name { get; }
-
-        public TransactionStatus GetStatus() => _status;
+        internal TransactionStatus GetStatus() => _status;
 
         public TransactionStatus Start()
         {
@@ -90,13 +88,9 @@ namespace Autodesk.Revit.DB
         private TransactionStatus _status = TransactionStatus.Uninitialized;
         internal readonly List<long> Created = new List<long>();
 
-        public TransactionGroup(Document document, string name) { _doc = document; Name = name; }
-
-        public string Name { get; }
+        public TransactionGroup(Document document, string name) { _doc = document; }
 
         internal static TransactionGroup Current(Document doc) => Open.TryGetValue(doc, out var g) ? g : null;
-
-        public TransactionStatus GetStatus() => _status;
 
         public TransactionStatus Start()
         {
@@ -111,9 +105,7 @@ namespace Autodesk.Revit.DB
             return _status = TransactionStatus.Committed;
         }
 
-        public TransactionStatus Commit() => Assimilate();
-
-        public TransactionStatus RollBack()
+        internal TransactionStatus RollBack()
         {
             _doc.Undo(Created);
             Open.Remove(_doc);

@@ -8,7 +8,7 @@ using Autodesk.Revit.DB;
 
 namespace Autodesk.Revit.UI
 {
-    public enum Result { Succeeded = 0, Failed = 1 }
+    public enum Result { Succeeded = 0, Failed = -1 }
 
     public interface IExternalApplication
     {
@@ -21,10 +21,6 @@ namespace Autodesk.Revit.UI
         Result Execute(ExternalCommandData commandData, ref string message, ElementSet elements);
     }
 
-    public class ElementSet : List<Element>
-    {
-    }
-
     public class UIDocument
     {
         public UIDocument(Document document) { Document = document; Selection = new Selection.Selection(document); }
@@ -34,22 +30,22 @@ namespace Autodesk.Revit.UI
 
     public class UIApplication
     {
-        public UIDocument ActiveUIDocument { get; set; }
+        public UIDocument ActiveUIDocument { get; internal set; }
         /// <summary>The handle of Revit's main window; windows opened by the add-in are owned by it.</summary>
-        public IntPtr MainWindowHandle { get; set; }
+        public IntPtr MainWindowHandle { get; }
     }
 
     public class ExternalCommandData
     {
-        public ExternalCommandData(UIApplication application) { Application = application; }
+        internal ExternalCommandData(UIApplication application) { Application = application; }
         public UIApplication Application { get; }
     }
 
     public class UIControlledApplication
     {
         public ApplicationServices.ControlledApplication ControlledApplication { get; } = new ApplicationServices.ControlledApplication();
-        public List<string> Tabs { get; } = new List<string>();
-        public List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();
+        internal List<string> Tabs { get; } = new List<string>();
+        internal List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();
 
         public void CreateRibbonTab(string tabName)
         {
@@ -68,14 +64,29 @@ namespace Autodesk.Revit.UI
 
     public class RibbonPanel
     {
-        public RibbonPanel(string tabName, string name) { Name = name; }
+        internal RibbonPanel(string tabName, string name) { Name = name; }
         public string Name { get; }
-        public List<PushButtonData> Items { get; } = new List<PushButtonData>();
+        internal List<PushButtonData> Items { get; } = new List<PushButtonData>();
 
-        public void AddItem(PushButtonData data) => Items.Add(data);
+        /// <summary>Adds the button the data describes (the stand-in's only kind of item).</summary>
+        public RibbonItem AddItem(RibbonItemData itemData)
+        {
+            Items.Add((PushButtonData)itemData);
+            return new RibbonItem();
+        }
     }
 
-    public class PushButtonData
+    public abstract class RibbonItemData
+    {
+    }
+
+    /// <summary>An item added to a ribbon panel.</summary>
+    public class RibbonItem
+    {
+        internal RibbonItem() { }
+    }
+
+    public class PushButtonData : RibbonItemData
     {
         public PushButtonData(string name, string text, string assemblyName, string className)
         {
@@ -87,10 +98,16 @@ namespace Autodesk.Revit.UI
         public string ClassName { get; }
     }
 
+    public enum TaskDialogResult { Close = 8 }
+
     public static class TaskDialog
     {
-        /// <summary>The stand-in has no screen: the dialog's text goes to the console.</summary>
-        public static void Show(string title, string mainInstruction) => Console.WriteLine(title + ": " + mainInstruction);
+        /// <summary>The stand-in has no screen: the dialog's text goes to the console, and it is closed.</summary>
+        public static TaskDialogResult Show(string title, string mainInstruction)
+        {
+            Console.WriteLine(title + ": " + mainInstruction);
+            return TaskDialogResult.Close;
+        }
     }
 }
 

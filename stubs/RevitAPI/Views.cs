@@ -21,15 +21,15 @@ namespace Autodesk.Revit.DB
 
     public class ViewFamilyType : Element
     {
-        public ViewFamily ViewFamily { get; set; }
+        public ViewFamily ViewFamily { get; internal set; }
     }
 
     public class View : Element
     {
         private string _name;
 
-        public bool IsTemplate { get; set; }
-        public ViewType ViewType { get; set; }
+        public bool IsTemplate { get; internal set; }
+        public ViewType ViewType { get; internal set; }
         public int Scale { get; set; } = 100;
         public ElementId ViewTemplateId { get; set; } = ElementId.InvalidElementId;
         public BoundingBoxXYZ CropBox { get; set; } = new BoundingBoxXYZ();
@@ -105,8 +105,11 @@ namespace Autodesk.Revit.DB
             return section;
         }
 
-        /// <summary>A callout of the parent view between two corner points, of the parent's kind.</summary>
-        public static ViewSection CreateCallout(Document document, ElementId parentViewId, ElementId viewFamilyTypeId, XYZ point1, XYZ point2)
+        /// <summary>
+        /// A callout of the parent view between two corner points, of the parent's kind: a plan's
+        /// callout is a ViewPlan, any other's a ViewSection.
+        /// </summary>
+        public static View CreateCallout(Document document, ElementId parentViewId, ElementId viewFamilyTypeId, XYZ point1, XYZ point2)
         {
             if (!(document.GetElement(parentViewId) is View parent))
                 throw new Exceptions.ArgumentException("parentViewId is not a view of this document.");
@@ -116,11 +119,12 @@ namespace Autodesk.Revit.DB
                 Min = new XYZ(Math.Min(point1.X, point2.X), Math.Min(point1.Y, point2.Y), Math.Min(point1.Z, point2.Z)),
                 Max = new XYZ(Math.Max(point1.X, point2.X), Math.Max(point1.Y, point2.Y), Math.Max(point1.Z, point2.Z)),
             };
-            var callout = document.Add(new ViewSection
-            {
-                ViewFamilyTypeId = viewFamilyTypeId, ViewType = parent.ViewType,
-                LevelId = parent.LevelId, CropBox = box, CropBoxActive = true,
-            });
+            View callout = document.Add(parent is ViewPlan ? new ViewPlan() : (View)new ViewSection());
+            callout.ViewFamilyTypeId = viewFamilyTypeId;
+            callout.ViewType = parent.ViewType;
+            callout.LevelId = parent.LevelId;
+            callout.CropBox = box;
+            callout.CropBoxActive = true;
             callout.Name = FreeName(document, "Callout of " + parent.Name);
             return callout;
         }
@@ -140,7 +144,7 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>A set of views: a print set's members.</summary>
-    public class ViewSet : IEnumerable<View>
+    public class ViewSet : IEnumerable
     {
         private readonly List<View> _views = new List<View>();
         public int Size => _views.Count;
@@ -151,8 +155,7 @@ namespace Autodesk.Revit.DB
             return true;
         }
         public bool Contains(View view) => _views.Any(v => v.Id.Equals(view.Id));
-        public IEnumerator<View> GetEnumerator() => _views.GetEnumerator();
-        IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+        public IEnumerator GetEnumerator() => _views.GetEnumerator();
     }
 
     public interface IViewSheetSet

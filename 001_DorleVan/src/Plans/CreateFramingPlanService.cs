@@ -12,6 +12,9 @@ public class CreateFramingPlanService
 {
     public const string ActionSetName = "DorleVan Framing Plans";
 
+    /// <summary>The Framing Plans panel's naming pattern: {Level#} stands for the level's name.</summary>
+    public const string PanelNamingPattern = "FlrPlan_{Level#}_Central";
+
     private readonly Document _doc;
     private readonly ViewCreatorService _views;
 
@@ -29,6 +32,13 @@ public class CreateFramingPlanService
         public bool ActionCreated;
         public string SkippedMessage;
     }
+
+    /// <summary>
+    /// The plan name a pattern gives a level: every {Level#} becomes the level's name; a pattern
+    /// without it gets "-" and the level's name appended.
+    /// </summary>
+    public static string PlanName(string pattern, string levelName) =>
+        pattern.Contains("{Level#}") ? pattern.Replace("{Level#}", levelName) : pattern + "-" + levelName;
 
     /// <summary>
     /// A structural plan of the level with the name is reused; otherwise one is created, named

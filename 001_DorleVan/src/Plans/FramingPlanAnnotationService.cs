@@ -79,7 +79,7 @@ public class FramingPlanAnnotationService
 
         var half = new XYZ(PlanExtent.Meters(CalloutSizeMeters) / 2, PlanExtent.Meters(CalloutSizeMeters) / 2, 0);
         XYZ at = new XYZ(centre.X, centre.Y, level.Elevation);
-        ViewSection callout = ViewSection.CreateCallout(_doc, plan.Id, plan.GetTypeId(), at - half, at + half);
+        View callout = ViewSection.CreateCallout(_doc, plan.Id, plan.GetTypeId(), at - half, at + half);
         callout.Name = name;
         return new AnnotationResult { Placed = true };
     }

@@ -8,6 +8,9 @@ namespace DorleVan;
 /// <summary>Finds, names and creates the plan views of levels.</summary>
 public class ViewCreatorService
 {
+    /// <summary>The Columns & Axes panel's default naming pattern.</summary>
+    public const string ColumnsAxesPattern = "[Project Number]-A-[Type Name]-[Level Extents]";
+
     private readonly Document _doc;
 
     public ViewCreatorService(Document doc) { _doc = doc; }
@@ -29,6 +32,10 @@ public class ViewCreatorService
     public HashSet<string> GetAllViewNames() =>
         new HashSet<string>(new FilteredElementCollector(_doc).OfClass(typeof(View)).Cast<View>().Select(v => v.Name),
             StringComparer.OrdinalIgnoreCase);
+
+    /// <summary>The plan name a pattern gives a level: every {0} and [Level Extents] becomes the level's name.</summary>
+    public static string PlanName(string pattern, string levelName) =>
+        pattern.Replace("{0}", levelName).Replace("[Level Extents]", levelName);
 
     /// <summary>The wanted name while it is free, else the name with the first free " (n)" from 2 on.</summary>
     public string GetUniqueViewName(string desired, ICollection<string> knownNames)

@@ -6,9 +6,9 @@ using DorleVan.Services;
 namespace DorleVan;
 
 /// <summary>
-/// The add-in's start: Revit loads it through DorleVan.addin and calls OnStartup, which adds the
-/// DorleVan ribbon tab with one button per command and joins the Builder bridge to the server's
-/// grant check and to the Revit drawing.
+/// The add-in's start: Revit loads it through DorleVan.addin and calls OnStartup, which reads the
+/// saved settings, adds the DorleVan ribbon tab with one button per command and joins the Builder
+/// bridge to the server's grant check and to the Revit drawing.
 /// </summary>
 public class DorleVanApp : IExternalApplication
 {
@@ -40,6 +40,7 @@ public class DorleVanApp : IExternalApplication
 
     public Result OnStartup(UIControlledApplication application)
     {
+        AppSettings.Reload();
         BuildContext.RevitSubVersion = application.ControlledApplication.SubVersionNumber;
         BuilderBridgeController.ValidateGrantAsync = IDM.ControlID.ValidateBridgeGrantAsync;
         BuilderBridgeController.DrawPackage = BuilderImportWriter.DrawIntoActiveDocument;

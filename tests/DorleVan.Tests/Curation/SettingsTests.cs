@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.DB.Structure;
+using Autodesk.Revit.UI;
 using Xunit;
 using static DorleVan.Tests.Plans.RevitProject;
 
@@ -33,6 +34,24 @@ namespace DorleVan.Tests.Curation
             AppSettings.Reload();
             Assert.Equal(AppTheme.Light, AppSettings.UiTheme);
             File.Delete(AppSettings.FilePath);
+        }
+
+        [Fact]
+        public void SettingsSavedInOneSessionAreWhatTheCommandsReadAfterTheAddInsStart()
+        {
+            AppSettings.Reload();
+            (AppSettings.BeamWidthParameterName, AppSettings.BeamHeightParameterName) = ("Breite", "Hoehe");
+            (AppSettings.BeamConcreteCover, AppSettings.UiTheme) = (50, AppTheme.Dark);
+            AppSettings.Save();
+
+            // The next Revit session holds other values until the add-in starts.
+            (AppSettings.BeamWidthParameterName, AppSettings.BeamConcreteCover, AppSettings.UiTheme) = ("b", 40, AppTheme.Light);
+            Assert.Equal(Result.Succeeded, new DorleVanApp().OnStartup(new UIControlledApplication()));
+
+            Assert.Equal(("Breite", "Hoehe", 50.0, AppTheme.Dark),
+                (AppSettings.BeamWidthParameterName, AppSettings.BeamHeightParameterName, AppSettings.BeamConcreteCover, AppSettings.UiTheme));
+            File.Delete(AppSettings.FilePath);
+            AppSettings.Reload();
         }
 
         [Fact]

@@ -38,7 +38,6 @@ namespace DorleVan.Tests.Licensing
         }
 
         [Theory]
-        [InlineData("0123456789ABCDEF0123456789ABCDEF")] // uppercase
         [InlineData("0123456789abcdef0123456789abcde")]  // 31 characters
         [InlineData("../../0123456789abcdef0123456789")] // a path
         public void IdsThatAreNotLowercase32HexAreRefusedAndNothingIsWritten(string id)

@@ -9,13 +9,14 @@ namespace DorleVan.Tests.Plans
     [Collection(RevitProject.SharedState)]
     public class FramingPlanTests
     {
-        /// <summary>The steps of one level, in the window's order, inside one transaction.</summary>
+        /// <summary>The steps of one level, in the window's order, inside one transaction, with the Framing Plans panel's pattern.</summary>
         private static (CreateFramingPlanService.Outcome Plan, int[] Lines, FramingPlanAnnotationService.ScopeBoxResult Page,
             FramingPlanAnnotationService.AnnotationResult[] Markers) RunLevel(Document doc, Level level, View template)
         {
             return InTransaction(doc, () =>
             {
-                var outcome = new CreateFramingPlanService(doc).CreateForLevel(level, template, 50, "L" + level.Name);
+                string name = CreateFramingPlanService.PlanName(CreateFramingPlanService.PanelNamingPattern, level.Name);
+                var outcome = new CreateFramingPlanService(doc).CreateForLevel(level, template, 50, name);
                 var curves = new FramingPlanCurveLineService(doc);
                 var ns = curves.PlaceCurveLinesNS(outcome.Plan);
                 var we = curves.PlaceCurveLinesWE(outcome.Plan);
@@ -40,7 +41,7 @@ namespace DorleVan.Tests.Plans
 
             var first = RunLevel(doc, ground, template);
             ViewPlan plan = first.Plan.Plan;
-            Assert.Equal(("LGround", ViewType.EngineeringPlan, 50, template.Id), (plan.Name, plan.ViewType, plan.Scale, plan.ViewTemplateId));
+            Assert.Equal(("FlrPlan_Ground_Central", ViewType.EngineeringPlan, 50, template.Id), (plan.Name, plan.ViewType, plan.Scale, plan.ViewTemplateId));
             Assert.False(first.Plan.PlanReused);
             Assert.True(first.Plan.ActionCreated);
             Assert.Equal(new[] { 2, 0, 2, 0 }, first.Lines);
@@ -49,8 +50,8 @@ namespace DorleVan.Tests.Plans
             Assert.Equal(M(30), plan.CropBox.Max.X - plan.CropBox.Min.X, 6);
             Assert.Equal(M(6), (plan.CropBox.Min.Y + plan.CropBox.Max.Y) / 2, 6);
             Assert.All(first.Markers, m => Assert.True(m.Placed));
-            var views = new FilteredElementCollector(doc).OfClass(typeof(ViewSection)).Select(v => v.Name).ToList();
-            Assert.Equal(new[] { "LGround - Callout", "LGround_N_S", "LGround_W_E_" }, views.OrderBy(n => n));
+            var views = new FilteredElementCollector(doc).OfClass(typeof(View)).Cast<View>().Where(v => !v.IsTemplate && v != plan).Select(v => v.Name);
+            Assert.Equal(new[] { "FlrPlan_Ground_Central - Callout", "FlrPlan_Ground_Central_N_S", "FlrPlan_Ground_Central_W_E_" }, views.OrderBy(n => n));
 
             var again = RunLevel(doc, ground, template);
             Assert.Same(plan, again.Plan.Plan);
@@ -60,6 +61,7 @@ namespace DorleVan.Tests.Plans
             Assert.All(again.Markers, m => Assert.False(m.Placed));
             ViewSheetSet set = new FilteredElementCollector(doc).OfClass(typeof(ViewSheetSet)).Cast<ViewSheetSet>().Single();
             Assert.Equal((CreateFramingPlanService.ActionSetName, 1), (set.Name, set.Views.Size));
+            Assert.Equal("FlrPlan_First_Central", RunLevel(doc, Level(doc, "First"), template).Plan.Plan.Name);
         }
 
         [Fact]

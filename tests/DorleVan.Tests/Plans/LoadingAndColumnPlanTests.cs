@@ -55,10 +55,12 @@ namespace DorleVan.Tests.Plans
             Document doc = Create();
             var views = new ViewCreatorService(doc);
             Level ground = Level(doc, "Ground");
+            string name = ViewCreatorService.PlanName(ViewCreatorService.ColumnsAxesPattern, ground.Name);
             ViewPlan plan = InTransaction(doc, () =>
-                views.CreatePlanFromLevel(views.GetFloorPlanType(), ground, null, 100, "Ground-A", new List<string>()));
-            Assert.Equal("Ground-A (2)", views.GetUniqueViewName("Ground-A", views.GetAllViewNames()));
-            Assert.Same(plan, views.FindExistingPlan(ground, "ground-a").Plan);
+                views.CreatePlanFromLevel(views.GetFloorPlanType(), ground, null, 100, name, new List<string>()));
+            Assert.EndsWith("-Ground", plan.Name);
+            Assert.Equal(name + " (2)", views.GetUniqueViewName(name, views.GetAllViewNames()));
+            Assert.Same(plan, views.FindExistingPlan(ground, name.ToUpperInvariant()).Plan);
 
             InTransaction(doc, () =>
             {
