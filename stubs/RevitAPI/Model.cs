@@ -66,8 +66,8 @@ namespace Autodesk.Revit.DB
     {
         public FamilySymbol Symbol { get; internal set; }
         public StructuralType StructuralType { get; internal set; }
-        /// <summary>The axis of a line-placed instance.</summary>
-        public Curve Curve { get; internal set; }
+        /// <summary>The axis of a line-placed instance (Revit gives it through Location, which the add-in does not read).</summary>
+        internal Curve Curve { get; set; }
         public override ElementId GetTypeId() => Symbol.Id;
     }
 

@@ -30,6 +30,7 @@ namespace Autodesk.Revit.UI
 
     public class UIApplication
     {
+        internal UIApplication() { }
         public UIDocument ActiveUIDocument { get; internal set; }
         /// <summary>The handle of Revit's main window; windows opened by the add-in are owned by it.</summary>
         public IntPtr MainWindowHandle { get; }
@@ -43,6 +44,7 @@ namespace Autodesk.Revit.UI
 
     public class UIControlledApplication
     {
+        internal UIControlledApplication() { }
         public ApplicationServices.ControlledApplication ControlledApplication { get; } = new ApplicationServices.ControlledApplication();
         internal List<string> Tabs { get; } = new List<string>();
         internal List<RibbonPanel> Panels { get; } = new List<RibbonPanel>();

@@ -15,9 +15,9 @@ namespace Autodesk.Revit.DB
             document.Add(new Level { Elevation = elevation, Name = "Level " + elevation });
     }
 
-    public enum ViewFamily { Invalid, FloorPlan, StructuralPlan, Section, Drafting }
+    public enum ViewFamily { Drafting = 108, FloorPlan = 109, Section = 112, StructuralPlan = 120 }
 
-    public enum ViewType { Undefined, FloorPlan, EngineeringPlan, Section, DraftingView }
+    public enum ViewType { Undefined = 0, FloorPlan = 1, DraftingView = 10, EngineeringPlan = 115, Section = 117 }
 
     public class ViewFamilyType : Element
     {
@@ -243,7 +243,7 @@ namespace Autodesk.Revit.DB
 namespace Autodesk.Revit.DB.Structure
 {
     /// <summary>How a placed family instance takes part in the structure.</summary>
-    public enum StructuralType { Beam, Column, Footing }
+    public enum StructuralType { Beam = 1, Column = 3, Footing = 4 }
 }
 
 namespace Autodesk.Revit.Exceptions
