@@ -162,10 +162,21 @@ namespace DorleVan
                 {
                     var importer = new BuilderImportWriter(doc);
                     report = importer.Import(_data);
-                    t.Commit();
-                    // success is set only after both Import and Commit have returned. A throw from
-                    // either lands in the catch and is rolled back.
-                    success = true;
+                    TransactionStatus status = t.Commit();
+                    // success is set only after both Import and Commit have returned and the commit
+                    // succeeded. A throw from either lands in the catch and is rolled back.
+                    if (status == TransactionStatus.Committed)
+                    {
+                        success = true;
+                    }
+                    else
+                    {
+                        MessageBox.Show(
+                            AppLocalization.T("builder_import_failed_prefix") + status.ToString(),
+                            AppLocalization.T("builder_import_failed_title"),
+                            MessageBoxButton.OK,
+                            MessageBoxImage.Error);
+                    }
                 }
                 catch (Exception ex)
                 {
