@@ -365,7 +365,11 @@ namespace DorleVan
         public static bool DeleteIntentExact(string accountKey, string attemptKey)
         {
             if (string.IsNullOrWhiteSpace(accountKey) || !DorleVanGrantBuilder.IsSafeConsumeRunId(attemptKey)) return false;
-            return DeleteEvictableReceiptAtPath(Path.Combine(StoreDirPath, DeriveReceiptAttemptKey(accountKey, StateIntent, attemptKey)));
+            string intentPath = Path.Combine(StoreDirPath, DeriveReceiptAttemptKey(accountKey, StateIntent, attemptKey));
+            var onDisk = ReadOrNull(intentPath);
+            if (onDisk == null || !string.Equals(onDisk.State, StateIntent, StringComparison.Ordinal)) return false;
+            DeleteQuiet(intentPath);
+            return true;
         }
 
         /// <summary>
