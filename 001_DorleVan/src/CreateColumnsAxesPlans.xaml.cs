@@ -146,7 +146,7 @@ namespace DorleVan
             // integer, or int.Parse throws.
             int scale = int.Parse(ScaleComboBox.SelectedItem.ToString().Split(':')[1]);
             View template = TemplateComboBox.SelectedItem as View;
-            string pattern = NamingPatternTextBox.Text.Trim();
+            string pattern = NamingModeComboBox.SelectedIndex == 1 ? NamingPatternTextBox.Text.Trim() : "ModificEstalasLuminarias";
             // Without "{0}" every level would get the same text, so a fixed base name is used
             // instead. Names then differ only through GetUniqueViewName and the known-name list.
             if (!pattern.Contains("{0}"))
