@@ -214,8 +214,8 @@ namespace DorleVan
             int scale    = int.Parse(((string)ScaleComboBox.SelectedItem).Split(':')[1]);
 
             // A blank or whitespace-only pattern falls back to "L{Level#}". The textbox text is
-            // read whatever naming mode is selected.
-            string namingPattern = string.IsNullOrWhiteSpace(NamingPatternTextBox.Text)
+            // read only when the Custom naming mode is selected.
+            string namingPattern = NamingModeComboBox.SelectedIndex != 1 || string.IsNullOrWhiteSpace(NamingPatternTextBox.Text)
                 ? "L{Level#}"
                 : NamingPatternTextBox.Text;
 
