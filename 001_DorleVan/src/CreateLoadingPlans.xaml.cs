@@ -370,8 +370,8 @@ namespace DorleVan
             // The parse relies on every item in LoadScales having this form.
             int scaleValue =
                 int.Parse(ScaleComboBox.SelectedItem.ToString().Split(':')[1]);
-            // A blank box falls back to NamePatternToken.
-            string namingPattern = string.IsNullOrWhiteSpace(NamingPatternTextBox.Text) ? DorleVan.Services.Electrical.LoadingPlanConstants.NamePatternToken : NamingPatternTextBox.Text;
+            // Original mode or a blank box falls back to NamePatternToken.
+            string namingPattern = NamingModeComboBox.SelectedIndex != 1 || string.IsNullOrWhiteSpace(NamingPatternTextBox.Text) ? DorleVan.Services.Electrical.LoadingPlanConstants.NamePatternToken : NamingPatternTextBox.Text;
 
             try
             {
