@@ -31,10 +31,16 @@ namespace DorleVan
             {
                 if (Snifer.SBase[i].Window == null)
                 {
-                    Snifer.SBase[i].Window = new DorleVanWin(Snifer.SBase[i].Symbol, Snifer.SBase[i].SymbolStatus);
-                    // ShowDialog blocks this tick until the window closes, so the symbols after it
-                    // wait too.
-                    Snifer.SBase[i].Window.ShowDialog();
+                    // A WPF window needs an STA thread, so it is made on one, as Snifer.StartWin does.
+                    // Join blocks this tick until the window closes, so the symbols after it wait too.
+                    System.Threading.Thread windowThread = new System.Threading.Thread(() =>
+                    {
+                        Snifer.SBase[i].Window = new DorleVanWin(Snifer.SBase[i].Symbol, Snifer.SBase[i].SymbolStatus);
+                        Snifer.SBase[i].Window.ShowDialog();
+                    });
+                    windowThread.SetApartmentState(System.Threading.ApartmentState.STA);
+                    windowThread.Start();
+                    windowThread.Join();
                 }
             }
             // Cleared only after every missing window has been opened and closed.
