@@ -131,6 +131,7 @@ namespace DorleVan
         public void SaveAndExit()
         {
             Save();
+            TT.Stop();
             Close();
             int Index = Snifer.BaseSearth(Symbol, SymbolStatus);
             if (Index > -1)
