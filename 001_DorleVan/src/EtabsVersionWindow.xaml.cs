@@ -24,8 +24,8 @@ namespace DorleVan
                     AppStringCatalog.EtabsDetectTitle,
                     MessageBoxButton.OK,
                     MessageBoxImage.Error);
-                DialogResult = false;
-                Close();
+                // Setting DialogResult closes the window once it is shown as a dialog.
+                Loaded += (s, e) => DialogResult = false;
                 return;
             }
 
