@@ -56,7 +56,7 @@ namespace DorleVan
                 link.RequestNavigate += Hyperlink_RequestNavigate;
                 para.Inlines.Add(link);
             }
-            if (text != "")
+            if (text != "" && !add)
                doc.Blocks.Add(para);
             if (add == true)
             {
@@ -74,7 +74,7 @@ namespace DorleVan
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
     }
