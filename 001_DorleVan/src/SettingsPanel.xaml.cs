@@ -192,9 +192,11 @@ namespace DorleVan
 
         private bool TryReadCover(string text, out double value)
         {
-            // NumberStyles.Any allows group separators, so "25.5" reads as 25.5, "1,000" as 1000
-            // and "25,5" as 255.
-            bool ok = double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out value);
+            // Invariant culture without group separators is tried first, so "25.5" reads as 25.5.
+            // Otherwise the current culture decides, so "25,5" reads as 25.5 where the comma is the
+            // decimal mark, and "1,000" as 1000 where it groups digits.
+            bool ok = double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)
+                || double.TryParse(text, NumberStyles.Any, CultureInfo.CurrentCulture, out value);
             // Zero, negative values and NaN all fail this check and are rejected.
             return ok && value > 0;
         }
