@@ -166,9 +166,11 @@ namespace DorleVan
 
         private bool TryReadCover(string text, out double value)
         {
-            // NumberStyles.Any accepts group separators, so "1,000" reads as 1000. Zero, negatives
-            // and NaN fail the > 0 test.
-            return double.TryParse(text, NumberStyles.Any, CultureInfo.InvariantCulture, out value) && value > 0;
+            // Invariant culture without group separators is tried first, so "25.5" reads as 25.5.
+            // Otherwise the current culture decides, so "25,5" reads as 25.5 where the comma is the
+            // decimal mark. Zero, negatives and NaN fail the > 0 test.
+            return (double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out value)
+                || double.TryParse(text, NumberStyles.Any, CultureInfo.CurrentCulture, out value)) && value > 0;
         }
     }
 }
