@@ -67,6 +67,7 @@ namespace DorleVan
             catch (Exception ex)
             {
                 MessageBox.Show("Error while selecting in Revit: " + ex.Message);
+                MainWindow.Open();
             }
         }
 
