@@ -108,11 +108,25 @@ namespace DorleVan
             {
                 Comm.Add(b[i].OrderTicket + " " + b[i].OrderSymbol + " " + OType(b[i].OrderType) + " " + b[i].OrderProfit + " " + b[i].OrderOpenPrice + " " + b[i].OrderStopLoss + " " + b[i].OrderTakeProfit + " ");
             }
-            listBox1.DataSource = Comm;
+            if (listBox1.InvokeRequired)
+            {
+                if (listBox1.IsDisposed || !listBox1.IsHandleCreated) return;
+                listBox1.BeginInvoke(new Action(() => listBox1.DataSource = Comm));
+            }
+            else
+            {
+                listBox1.DataSource = Comm;
+            }
         }
       
         protected override void Dispose(bool disposing)
         {
+            if (disposing)
+            {
+                Timer.Stop();
+                Timer.Elapsed -= TimerEvent;
+                Timer.Dispose();
+            }
             if (disposing && (components != null))
             {
                 components.Dispose();
@@ -165,9 +179,18 @@ namespace DorleVan
             {
                 thread = new Thread(() =>
                 {
-                    // Sets listBox1.DataSource from a thread that is not the one that created the
-                    // control.
-                    DataGridUpdate();
+                    // Builds the list here; DataGridUpdate hands the DataSource assignment to the
+                    // thread that created the control.
+                    try
+                    {
+                        DataGridUpdate();
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
+                    catch (InvalidOperationException)
+                    {
+                    }
                 });
                 thread.Start();
             }
