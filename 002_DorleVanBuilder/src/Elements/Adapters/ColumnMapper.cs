@@ -59,7 +59,7 @@ public static class ColumnMapper
                 {
                     ColumnShape.Rectangular => $"VCOL-{(int)column.Width}X{(int)column.Depth}",
                     ColumnShape.Circular    => $"VCOL-DIA{(int)column.Diameter}",
-                    _ /* Square */          => $"VCOL-{(int)column.Width}X{(int)column.Depth}",
+                    _ /* Square */          => $"VCOL-{(int)column.Size}X{(int)column.Size}",
                 },
                 LocalAxisAngle = column.OrientationMode == ColumnOrientationMode.Angle
                     ? column.RotationAngleDegrees
