@@ -77,7 +77,7 @@ public sealed class AuthSessionContext : IAuthStateSource
 			_email = null;
 			// Status depends only on whether a displayable name survived CleanForDisplay; the
 			// email is always reset until a check supplies one.
-			_status = _fullName is null ? AccountStatus.SignedIn : AccountStatus.SignedInNotValidated;
+			_status = _fullName is null ? AccountStatus.SignedInNotValidated : AccountStatus.SignedIn;
 			_signedOutNoticePending = false;
 		}
 		// Raised after the lock is released, so handlers run without holding it and can read the
