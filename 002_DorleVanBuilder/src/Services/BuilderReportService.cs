@@ -235,10 +235,10 @@ public class BuilderReportService
             // Rounding to 6 decimals trims subtraction noise, so a value like 2999.9999999996 is
             // written as 3000.
             ws.Cell(row, 2).Value = Math.Round(height, 6);
-            ws.Cell(row, 3).Value = StringLookup.Resolve(ConstantTables.DataBlock405.Bytes40, ConstantTables.Block8_02.PrimarySeparator, ConstantTables.Block8_01.DefaultSuffix);
+            ws.Cell(row, 3).Value = color;
             ws.Cell(row, 4).Value = StringLookup.Resolve(ConstantTables.DataBlock415.Bytes41, ConstantTables.Block8_02.PrimarySeparator, ConstantTables.Block8_01.DefaultSuffix);
             ws.Cell(row, 5).Value = StringLookup.Resolve(ConstantTables.DataBlock425.Bytes42, ConstantTables.Block8_02.PrimarySeparator, ConstantTables.Block8_01.DefaultSuffix);
-            ws.Cell(row, 6).Value = color;
+            ws.Cell(row, 6).Value = StringLookup.Resolve(ConstantTables.DataBlock405.Bytes40, ConstantTables.Block8_02.PrimarySeparator, ConstantTables.Block8_01.DefaultSuffix);
             ws.Cell(row, 7).Value = Guid.NewGuid().ToString().ToLowerInvariant();
             row++;
         }
