@@ -73,7 +73,7 @@ public static class SnapCalculator
                 add(c.Center, "CEN", PCen);
                 foreach (var q in Quadrants(c.Center, c.Radius))
                 {
-                    add(q, "INT", PQua);
+                    add(q, "QUA", PQua);
                 }
 
                 add(NearestOnCircle(c.Center, c.Radius, mouse), "NEAR", PNear);
@@ -90,7 +90,7 @@ public static class SnapCalculator
                 add(a.Center, "CEN", PCen);
                 foreach (var q in ArcQuadrants(a))
                 {
-                    add(q, "INT", PQua);
+                    add(q, "QUA", PQua);
                 }
 
                 add(NearestOnArc(a, mouse), "NEAR", PNear);
@@ -108,7 +108,7 @@ public static class SnapCalculator
                 add(e.Center, "CEN", PCen);
                 foreach (var q in e.AxisCandidates())
                 {
-                    add(q, "INT", PQua);
+                    add(q, "QUA", PQua);
                 }
 
                 if (!e.IsFullEllipse)
