@@ -77,7 +77,8 @@ internal static class HatchConverter
         double diagonal = Math.Sqrt(bounds.Width * bounds.Width + bounds.Height * bounds.Height);
         // With no usable pattern delta this becomes diagonal / 40 / 0.5 = diagonal / 20, so the
         // estimate below comes out at about 20 segments.
-        double spacingWorld = ResolveSpacingWorld(hatch, diagonal) / PatternDensityFactor;
+        double linearScale = LinearScaleOf(worldToScreen);
+        double spacingWorld = ResolveSpacingWorld(hatch, diagonal / linearScale) * linearScale / PatternDensityFactor;
         int approximateSegments = EstimateSegmentCount(bounds, spacingWorld);
         // An estimate of 0, from a zero-size boundary, or one above the cap falls through to
         // outline plus faint fill.
@@ -440,6 +441,14 @@ internal static class HatchConverter
         }
 
         return (int)estimate;
+    }
+
+    private static double LinearScaleOf(Affine2 b)
+    {
+        Vec2 origin = b.ApplyPoint(new(0d, 0d));
+        Vec2 axisX = b.ApplyPoint(new(1d, 0d)) - origin;
+        Vec2 axisY = b.ApplyPoint(new(0d, 1d)) - origin;
+        return Math.Sqrt(Math.Abs((axisX.X * axisY.Y) - (axisX.Y * axisY.X)));
     }
 
     private static Aabb BoundsOf(List<List<Vec2>> rings)
