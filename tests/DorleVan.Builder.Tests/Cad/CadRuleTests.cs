@@ -55,7 +55,7 @@ public class CadRuleTests
         Assert.Equal(new[] { false, false, true }, names.Select(n => state.LayerVisibility[n]));
 
         LayerFilter.ClearIsolation(state);
-        Assert.Equal(new[] { true, false, true }, names.Select(n => state.LayerVisibility[n]));
+        Assert.Equal(new[] { true, false, true }, names.Select(n => LayerFilter.IsLayerVisible(state, null, n)));
         Assert.Empty(state.IsolatedLayers);
 
         LayerFilter.IsolateLayers(state, new[] { "OLD" }, names);

@@ -82,14 +82,14 @@ public static class LayerFilter
     {
         var names = allLayerNames.ToList();
         // The snapshot is taken only when not already isolated, so isolating again keeps the
-        // visibility from before the first isolation as the restore set. Names without an override
-        // are saved as visible.
+        // visibility from before the first isolation as the restore set. Only existing overrides
+        // are saved, so layers without one fall back to their layer record after restore.
         if (state.IsolatedLayers.Count == 0)
         {
             var snapshot = new Dictionary<string, bool>();
-            foreach (var name in names)
+            foreach (var pair in state.LayerVisibility)
             {
-                snapshot[name] = state.LayerVisibility.TryGetValue(name, out var visible) ? visible : true;
+                snapshot[pair.Key] = pair.Value;
             }
 
             state.PreIsolationVisibility = snapshot;
@@ -111,8 +111,15 @@ public static class LayerFilter
             return;
         }
 
-        // Only layers named in the snapshot are restored. Overrides for other layers keep their
-        // isolated value.
+        // Overrides that did not exist before isolation are dropped, and the saved ones are restored.
+        foreach (var key in state.LayerVisibility.Keys.ToList())
+        {
+            if (!state.PreIsolationVisibility.ContainsKey(key))
+            {
+                state.LayerVisibility.Remove(key);
+            }
+        }
+
         foreach (var pair in state.PreIsolationVisibility)
         {
             state.LayerVisibility[pair.Key] = pair.Value;
