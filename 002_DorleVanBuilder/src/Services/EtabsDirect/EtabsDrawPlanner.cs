@@ -245,11 +245,10 @@ public static class EtabsDrawPlanner
             c.Geometry.WidthMm, c.Geometry.DepthMm, c.Geometry.DiameterMm,
             c.Geometry.RotationAngleDegrees, c.Geometry.Shape == ColumnShape.Circular)).ToList();
 
-        // This requires InternalIds to be unique across all input columns, because ToDictionary
-        // throws ArgumentException on a repeated key. The de-duplicating column loop above does
-        // not relieve that requirement.
-        var colBands = columns.ToDictionary(
-            c => c.Identity.InternalId, ColumnBandElevations, StringComparer.Ordinal);
+        // A repeated InternalId keeps the band of its first occurrence, as in the column loop
+        // above.
+        var colBands = columns.GroupBy(c => c.Identity.InternalId, StringComparer.Ordinal).ToDictionary(
+            g => g.Key, g => ColumnBandElevations(g.First()), StringComparer.Ordinal);
 
         var wallThickness = new Dictionary<string, double>(StringComparer.Ordinal);
         foreach (var wallType in wallTypes ?? Array.Empty<AreaSection>())
