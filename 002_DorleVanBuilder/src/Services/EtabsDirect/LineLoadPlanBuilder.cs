@@ -76,7 +76,8 @@ public static class LineLoadPlanner
             }
             else if (string.Equals(loadUnit, "kN/m²", StringComparison.OrdinalIgnoreCase))
             {
-                valueKnPerM = def.Value * 1000.0;
+                warnings.Add($"LineLoadDefinition '{def.Name}': Unit '{loadUnit}' is an area load and cannot be applied as a line load — skipped.");
+                continue;
             }
             else
             {
