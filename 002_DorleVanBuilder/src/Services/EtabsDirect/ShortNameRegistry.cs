@@ -39,16 +39,16 @@ internal sealed class ShortNameRegistry
             return;
         _resolved = true;
 
-        // Duplicates are found on full names with ordinal comparison, so names that differ only by
+        // Duplicates are found on truncated names with ordinal comparison, so names that differ only by
         // case are not collisions.
         var duplicatedNames = _entries
-            .GroupBy(kv => kv.Value, StringComparer.Ordinal)
+            .GroupBy(kv => Truncate(kv.Value), StringComparer.Ordinal)
             .Where(g => g.Count() > 1)
             .Select(g => g.Key)
             .ToHashSet(StringComparer.Ordinal);
 
         foreach (var (key, name) in _entries)
-            _shortNames[key] = duplicatedNames.Contains(name) ? BuildCollisionName(name, key) : Truncate(name);
+            _shortNames[key] = duplicatedNames.Contains(Truncate(name)) ? BuildCollisionName(name, key) : Truncate(name);
     }
 
     /// <summary>
