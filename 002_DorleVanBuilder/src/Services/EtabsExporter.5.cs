@@ -305,7 +305,7 @@ public static partial class EtabsExporter
             foreach (LoadPatternDefinition pattern in patterns)
             {
                 sheet.Cell(row, 1).Value = (XLCellValue)pattern.Name;
-                sheet.Cell(row, 2).Value = (XLCellValue)(IsSupportedType(pattern.Type) ? "Super Dead" : "Dead");
+                sheet.Cell(row, 2).Value = (XLCellValue)(IsSupportedType(pattern.Type) ? "Super Dead" : (string.Equals(pattern.Type, "Live", StringComparison.OrdinalIgnoreCase) ? "Live" : "Dead"));
                 sheet.Cell(row, 3).Value = (XLCellValue)pattern.Type;
                 // Only a Type of exactly "Dead" (case-sensitive) gets 1 here; every other pattern
                 // gets 0.
