@@ -19,7 +19,7 @@ public static partial class EtabsExporter
         foreach (var name in rows)
         {
             ws.Cell(r, 1).Value = name;
-            ws.Cell(r, 2).Value = "Dead";
+            ws.Cell(r, 2).Value = loadPatterns?.FirstOrDefault(p => p.Name == name)?.Type ?? "Dead";
             ws.Cell(r, 3).Value = "No";
             ws.Cell(r, 4).Value = "1";
             ws.Cell(r, 5).Value = "Yes";
