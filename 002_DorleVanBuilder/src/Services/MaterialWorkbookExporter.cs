@@ -72,6 +72,7 @@ public class MaterialWorkbookExporter
         {
             var name = EtabsNameOf(r.EtabsName, r.DorleVanName);
             if (r.Fy <= 0) return new ValidationResult(false, $"ExcelFyEmpty'{name}'ExcelNameEmptySuffix");
+            if (r.Fu <= 0) return new ValidationResult(false, $"ExcelFuEmpty'{name}'ExcelNameEmptySuffix");
             if (r.ElasticModulus <= 0) return new ValidationResult(false, $"ExcelEmptyRebarEs'{name}'ExcelNameEmptySuffix");
             if (r.UnitWeight <= 0) return new ValidationResult(false, $"ExcelEmptyRebarUnitWeight'{name}'.");
         }
