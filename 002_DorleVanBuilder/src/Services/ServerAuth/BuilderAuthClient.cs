@@ -32,6 +32,9 @@ namespace DorleVan.Builder.Services.ServerAuth
         {
             var req = new ClientLoginRequest
             { Email = email, Password = password, TokenName = tokenName };
+            if (!ServerBaseUrlPolicy.IsAllowed(_options.BaseUrl))
+                return new ServerCall<CreateClientTokenResponse>
+                { Result = ClientCallResult.Transport(CallKind.Login, timedOut: false) };
             using var httpRequest = new HttpRequestMessage(
                 HttpMethod.Post, _options.BaseUrl + "/api/client/auth/login")
             { Content = JsonContent.Create(req, options: DorleVanJson.Options) };
