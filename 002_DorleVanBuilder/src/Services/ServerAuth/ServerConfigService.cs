@@ -14,7 +14,7 @@ namespace DorleVan.Builder.Services.ServerAuth;
 ///      (%AppData%\DorleVan\Builder\server-settings.json)
 ///   2. built-in defaults
 ///
-/// If the settings file is missing or cannot be read, a default settings file
+/// If the settings file is missing, a default settings file
 /// is written automatically so the user has a template to edit.
 ///
 /// Official product builds ignore a redirected BaseUrl in server-settings.json (file
@@ -82,11 +82,12 @@ public static class ServerConfigService
         }
         catch (Exception)
         {
-            // Fall through to defaults
+            // Use defaults for this call and keep the existing file untouched
+            return new DorleVanServerOptions();
         }
 
-        // Reached for an absent, unreadable or malformed file. The default template is written
-        // over a malformed file, so its contents are replaced.
+        // Reached for an absent file or one holding JSON null. The default template is written
+        // so the user has a file to edit.
         var defaults = new DorleVanServerOptions();
         TrySave(defaults);
         return defaults;
