@@ -163,7 +163,7 @@ public sealed class AccountMenuViewModel : INotifyPropertyChanged, IDisposable
         {
             AccountStatus.SignedIn => DescribeIdentity(fullName, email),
             AccountStatus.Checking => "Checking…",
-            AccountStatus.NotVerified => "Offline",
+            AccountStatus.NotVerified or AccountStatus.Offline => "Offline",
             AccountStatus.Suspended => "Account suspended",
             _ => SignInLabel,
         };
@@ -178,7 +178,7 @@ public sealed class AccountMenuViewModel : INotifyPropertyChanged, IDisposable
         {
             AccountStatus.SignedIn => string.Empty,
             AccountStatus.Checking => "Checking…",
-            AccountStatus.NotVerified =>
+            AccountStatus.NotVerified or AccountStatus.Offline =>
                 "DorleVan could not confirm your sign-in with the server.",
             AccountStatus.Suspended =>
                 "Your account is suspended. Contact support.",
