@@ -20,6 +20,7 @@ namespace DorleVan.Builder.ViewModels
     {
         private readonly ObservableCollection<BuilderLevel> _source;
         private LevelDisplayRow _selectedRow;
+        private List<LevelDisplayRow> _originalRows;
 
         private readonly Dictionary<string, List<SlabElement>> _slabsByLevel;
         private readonly Dictionary<string, List<SlabOpening>> _openingsByLevel;
@@ -173,6 +174,7 @@ namespace DorleVan.Builder.ViewModels
                 levels.Select(ToDisplayRow));
             foreach (LevelDisplayRow row in DisplayRows)
                 row.PropertyChanged += OnRowPropertyChanged;
+            _originalRows = DisplayRows.ToList();
 
             // Similar-to options are refreshed before the dirty check, because the refresh can
             // reset a row's SimilarTo.
@@ -312,12 +314,14 @@ namespace DorleVan.Builder.ViewModels
             if (!Validate()) return;
 
             var renameMap = new Dictionary<string, string>(StringComparer.Ordinal);
-            // Renames are paired by position. Only indexes present in both lists are compared, so
-            // added or removed rows at the end produce no entry.
-            for (int i = 0; i < _source.Count && i < DisplayRows.Count; i++)
+            // Renames are paired by row identity. Each surviving original row is compared with the
+            // level it was built from, so added or removed rows produce no entry.
+            for (int i = 0; i < _source.Count && i < _originalRows.Count; i++)
             {
+                LevelDisplayRow row = _originalRows[i];
+                if (!DisplayRows.Any(r => ReferenceEquals(r, row))) continue;
                 string oldName = _source[i].Name;
-                string newName = DisplayRows[i].Name.Trim();
+                string newName = row.Name.Trim();
                 if (!string.Equals(oldName, newName, StringComparison.Ordinal))
                     renameMap[oldName] = newName;
             }
@@ -338,6 +342,7 @@ namespace DorleVan.Builder.ViewModels
                     StoryColor   = r.ColorHex
                 });
             }
+            _originalRows = DisplayRows.ToList();
 
             // Elements are renamed only after the source holds the new names.
             if (renameMap.Count > 0)
@@ -357,56 +362,47 @@ namespace DorleVan.Builder.ViewModels
         /// </summary>
         private void CascadeRename(Dictionary<string, string> map)
         {
+            MoveLists(_slabsByLevel, map, (s, n) => s.Identity.LevelId = n);
+            MoveLists(_openingsByLevel, map, (o, n) => o.LevelName = n);
+            MoveLists(_beamsByLevel, map, (b, n) => b.Identity.LevelId = n);
+            MoveLists(_columnsByLevel, map, (c, n) => c.Identity.LevelId = n);
+            MoveLists(_wallsByLevel, map, (w, n) => w.BaseLevelName = n);
+
+            if (_columnsByLevel != null)
+            {
+                // A column stored under a lower level can end at the renamed level, so all
+                // lists are searched, not just the moved one.
+                foreach (List<ColumnElement> levelCols in _columnsByLevel.Values)
+                    foreach (ColumnElement c in levelCols)
+                        if (c.LevelSpan.TopLevelId != null && map.TryGetValue(c.LevelSpan.TopLevelId, out string top))
+                            c.LevelSpan.TopLevelId = top;
+            }
+
+            if (_wallsByLevel != null)
+            {
+                foreach (List<StructureWall> levelWalls in _wallsByLevel.Values)
+                    foreach (StructureWall w in levelWalls)
+                        if (w.TopLevelName != null && map.TryGetValue(w.TopLevelName, out string top))
+                            w.TopLevelName = top;
+            }
+        }
+
+        private static void MoveLists<T>(Dictionary<string, List<T>> dict, Dictionary<string, string> map, Action<T, string> setOwner)
+        {
+            if (dict == null) return;
+            var moved = new List<(string NewName, List<T> Items)>();
             foreach (var (oldName, newName) in map)
             {
-                if (_slabsByLevel != null && _slabsByLevel.TryGetValue(oldName, out List<SlabElement> slabs))
+                if (dict.TryGetValue(oldName, out List<T> items))
                 {
-                    _slabsByLevel.Remove(oldName);
-                    foreach (SlabElement s in slabs) s.Identity.LevelId = newName;
-                    _slabsByLevel[newName] = slabs;
+                    dict.Remove(oldName);
+                    moved.Add((newName, items));
                 }
-
-                if (_openingsByLevel != null && _openingsByLevel.TryGetValue(oldName, out List<SlabOpening> openings))
-                {
-                    _openingsByLevel.Remove(oldName);
-                    foreach (SlabOpening o in openings) o.LevelName = newName;
-                    _openingsByLevel[newName] = openings;
-                }
-
-                if (_beamsByLevel != null && _beamsByLevel.TryGetValue(oldName, out List<BeamElement> beams))
-                {
-                    _beamsByLevel.Remove(oldName);
-                    foreach (BeamElement b in beams) b.Identity.LevelId = newName;
-                    _beamsByLevel[newName] = beams;
-                }
-
-                if (_columnsByLevel != null)
-                {
-                    if (_columnsByLevel.TryGetValue(oldName, out List<ColumnElement> cols))
-                    {
-                        _columnsByLevel.Remove(oldName);
-                        foreach (ColumnElement c in cols) c.Identity.LevelId = newName;
-                        _columnsByLevel[newName] = cols;
-                    }
-                    // A column stored under a lower level can end at the renamed level, so all
-                    // lists are searched, not just the moved one.
-                    foreach (List<ColumnElement> levelCols in _columnsByLevel.Values)
-                        foreach (ColumnElement c in levelCols)
-                            if (c.LevelSpan.TopLevelId == oldName) c.LevelSpan.TopLevelId = newName;
-                }
-
-                if (_wallsByLevel != null)
-                {
-                    if (_wallsByLevel.TryGetValue(oldName, out List<StructureWall> walls))
-                    {
-                        _wallsByLevel.Remove(oldName);
-                        foreach (StructureWall w in walls) w.BaseLevelName = newName;
-                        _wallsByLevel[newName] = walls;
-                    }
-                    foreach (List<StructureWall> levelWalls in _wallsByLevel.Values)
-                        foreach (StructureWall w in levelWalls)
-                            if (w.TopLevelName == oldName) w.TopLevelName = newName;
-                }
+            }
+            foreach (var (newName, items) in moved)
+            {
+                foreach (T item in items) setOwner(item, newName);
+                dict[newName] = items;
             }
         }
 
