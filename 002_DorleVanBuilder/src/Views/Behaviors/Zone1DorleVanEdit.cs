@@ -153,8 +153,8 @@ namespace DorleVan.Builder.Views.Behaviors
                 return null;
             DataGridCellsPresenter presenter = FindDescendant<DataGridCellsPresenter>(row);
             // Null when the row has no cells presenter yet or no cell container at the column's
-            // DisplayIndex.
-            return presenter?.ItemContainerGenerator.ContainerFromIndex(column.DisplayIndex) as DataGridCell;
+            // index in grid.Columns.
+            return presenter?.ItemContainerGenerator.ContainerFromIndex(grid.Columns.IndexOf(column)) as DataGridCell;
         }
 
         // ----------------------------------------------------------------------
