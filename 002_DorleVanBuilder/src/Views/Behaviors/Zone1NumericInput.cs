@@ -38,6 +38,7 @@ public static class Zone1NumericInput
         // Handlers are removed first so repeated mode changes never attach them twice. None leaves
         // them detached.
         box.PreviewTextInput -= OnPreviewTextInput;
+        box.PreviewKeyDown -= OnPreviewKeyDown;
         DataObject.RemovePastingHandler(box, OnPaste);
         if ((NumericInputMode)e.NewValue == NumericInputMode.None)
         {
@@ -45,6 +46,7 @@ public static class Zone1NumericInput
         }
 
         box.PreviewTextInput += OnPreviewTextInput;
+        box.PreviewKeyDown += OnPreviewKeyDown;
         DataObject.AddPastingHandler(box, OnPaste);
     }
 
@@ -57,6 +59,15 @@ public static class Zone1NumericInput
         // The candidate is the current text with the selection replaced by the input. Marking the
         // event handled rejects the keystroke.
         e.Handled = !IsResultValid(box, e.Text, GetMode(box));
+    }
+
+    private static void OnPreviewKeyDown(object sender, KeyEventArgs e)
+    {
+        // A TextBox inserts a space without raising PreviewTextInput, so it is validated here.
+        if (e.Key == Key.Space && sender is TextBox box)
+        {
+            e.Handled = !IsResultValid(box, " ", GetMode(box));
+        }
     }
 
     private static void OnPaste(object sender, DataObjectPastingEventArgs e)
