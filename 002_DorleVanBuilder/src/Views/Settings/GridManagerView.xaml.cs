@@ -30,6 +30,9 @@ namespace DorleVan.Builder.Views.Settings
             // Row selection → ViewModel
             XGridData.SelectionChanged += OnXGridSelectionChanged;
             YGridData.SelectionChanged += OnYGridSelectionChanged;
+
+            // Redraw the preview at the new scale whenever the canvas is laid out or resized
+            GridPreviewCanvas.SizeChanged += (_, _) => DrawFromVm();
         }
 
         private DorleVan.Builder.ViewModels.GridManagerViewModel? _wiredVm;
