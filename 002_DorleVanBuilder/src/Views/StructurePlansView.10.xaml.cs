@@ -141,6 +141,13 @@ public partial class StructurePlansView : UserControl
                 }
                 break;
             }
+            case "Pile":
+            {
+                var pile = GetAllPilesDistinct(vm.PilesByLevel).FirstOrDefault(p => p.Identity.InternalId == t.Id);
+                if (pile != null)
+                    (pile.Geometry.X, pile.Geometry.Y) = RotateAroundCenter(pile.Geometry.X, pile.Geometry.Y);
+                break;
+            }
         }
     }
 
