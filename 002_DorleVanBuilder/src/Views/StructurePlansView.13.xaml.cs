@@ -448,8 +448,7 @@ public partial class StructurePlansView
                 rangeErrorLbl.Text = "Bottom level must be below top level";
                 rangeErrorLbl.Visibility = Visibility.Visible;
                 btmCombo.SelectedItem = topLvlCombo.SelectedItem;
-                o.BottomLevelName = btmLvl;
-                vm.StatusMessage = $"Opening bottom level: {btmLvl}";
+                vm.StatusMessage = "Bottom level must be below top level";
             }
             else
             {
@@ -472,8 +471,7 @@ public partial class StructurePlansView
                 rangeErrorLbl.Text = "Top level must be above bottom level";
                 rangeErrorLbl.Visibility = Visibility.Visible;
                 topLvlCombo.SelectedItem = btmCombo.SelectedItem;
-                o.TopLevelName = topLvl;
-                vm.StatusMessage = $"Opening top level: {topLvl}";
+                vm.StatusMessage = "Top level must be above bottom level";
             }
             else
             {
