@@ -863,6 +863,12 @@ public partial class StructurePlansView : UserControl, IComponentConnector
                 {
                     _selectedBeamId    = beamHit;
                     _selectedWallId    = string.Empty;
+                    _selectedDetailLineId = string.Empty;
+                    _selectedFoundationId = string.Empty;
+                    _selectedRetainingWallId = string.Empty;
+                    _selectedPileId = string.Empty;
+                    _selectedDrawnGridId = string.Empty;
+                    _multiSelection.Clear();
                     _selectedColumnId  = string.Empty;
                     _selectedOpeningId = string.Empty;
                     _selectedSlabIndex = -1;
@@ -882,6 +888,11 @@ public partial class StructurePlansView : UserControl, IComponentConnector
                     _selectedBeamId    = string.Empty;
                     _selectedColumnId  = string.Empty;
                     _selectedOpeningId = string.Empty;
+                    _selectedDetailLineId = string.Empty;
+                    _selectedFoundationId = string.Empty;
+                    _selectedRetainingWallId = string.Empty;
+                    _selectedPileId = string.Empty;
+                    _selectedDrawnGridId = string.Empty;
                     _selectedSlabIndex = -1;
                 }
                 DrawPlan();
@@ -900,6 +911,9 @@ public partial class StructurePlansView : UserControl, IComponentConnector
                 _selectedOpeningId = string.Empty;
                 _selectedSlabIndex = -1;
                 _selectedRetainingWallId = string.Empty;
+                _selectedPileId = string.Empty;
+                _selectedDrawnGridId = string.Empty;
+                _selectedDetailLineId = string.Empty;
                 DrawPlan();
                 e.Handled = true;
                 return;
@@ -917,6 +931,8 @@ public partial class StructurePlansView : UserControl, IComponentConnector
                 _selectedSlabIndex = -1;
                 _selectedFoundationId = string.Empty;
                 _selectedPileId = string.Empty;
+                _selectedDrawnGridId = string.Empty;
+                _selectedDetailLineId = string.Empty;
                 DrawPlan();
                 e.Handled = true;
                 return;
@@ -935,6 +951,7 @@ public partial class StructurePlansView : UserControl, IComponentConnector
                 _selectedOpeningId = string.Empty;
                 _selectedSlabIndex = -1;
                 _selectedDrawnGridId = string.Empty;
+                _selectedDetailLineId = string.Empty;
                 DrawPlan();
                 e.Handled = true;
                 return;
@@ -944,6 +961,7 @@ public partial class StructurePlansView : UserControl, IComponentConnector
             if (!string.IsNullOrEmpty(drawnGridHit))
             {
                 _selectedDrawnGridId = drawnGridHit;
+                _selectedDetailLineId = string.Empty;
                 _selectedPileId = string.Empty;
                 _selectedRetainingWallId = string.Empty;
                 _selectedFoundationId = string.Empty;
@@ -1043,6 +1061,11 @@ public partial class StructurePlansView : UserControl, IComponentConnector
                     _selectedBeamId    = string.Empty;
                     _selectedWallId    = string.Empty;
                     _selectedColumnId  = string.Empty;
+                    _selectedDetailLineId = string.Empty;
+                    _selectedFoundationId = string.Empty;
+                    _selectedRetainingWallId = string.Empty;
+                    _selectedPileId = string.Empty;
+                    _selectedDrawnGridId = string.Empty;
                     _selectedSlabIndex = -1;
                 }
                 DrawPlan();
@@ -1061,6 +1084,9 @@ public partial class StructurePlansView : UserControl, IComponentConnector
                 _selectedColumnId  = string.Empty;
                 _selectedFoundationId = string.Empty;
                 _selectedRetainingWallId = string.Empty;
+                _selectedPileId = string.Empty;
+                _selectedDrawnGridId = string.Empty;
+                _selectedDetailLineId = string.Empty;
                 _selectedSlabIndex = slabHit;
                 DrawPlan();
                 e.Handled = true;
