@@ -83,24 +83,46 @@ public partial class StructurePlansView : UserControl
     };
 
     /// <summary>
-    /// A slab copy carries only the identity ids, slab type, geometry and material name. Every
-    /// other part of the restored slab takes the defaults of a new SlabElement.
+    /// A slab copy carries the identity, slab type, geometry with its usage materials, material,
+    /// display, snap and metadata of the live slab.
     /// </summary>
     private static DorleVan.Builder.Elements.Slabs.SlabElement CloneSlab(DorleVan.Builder.Elements.Slabs.SlabElement s) => new()
     {
         Identity = new ElementIdentity
         {
             InternalId = s.Identity.InternalId, Category = s.Identity.Category,
-            LevelId = s.Identity.LevelId
+            LevelId = s.Identity.LevelId, Name = s.Identity.Name, Mark = s.Identity.Mark
         },
         Definition = new SlabDefinition { SlabType = s.Definition.SlabType },
         Geometry = new SlabGeometry
         {
             Points = s.Geometry.Points.Select(p => new DorleVan.Builder.Models.BuilderPoint(p.X, p.Y, p.Z)).ToList(),
             ThicknessMm = s.Geometry.ThicknessMm, DrawingMode = s.Geometry.DrawingMode,
-            UsageName = s.Geometry.UsageName, StructuralType = s.Geometry.StructuralType
+            UsageName = s.Geometry.UsageName, StructuralType = s.Geometry.StructuralType,
+            ConcreteMaterialName = s.Geometry.ConcreteMaterialName, Rebar1MaterialName = s.Geometry.Rebar1MaterialName
         },
-        Material = new ElementMaterialReference { MaterialName = s.Material.MaterialName }
+        Material = new ElementMaterialReference { MaterialId = s.Material.MaterialId, MaterialName = s.Material.MaterialName },
+        Display = new ElementDisplayProperties
+        {
+            ColorKey = s.Display.ColorKey, HatchKey = s.Display.HatchKey,
+            LineWeight = s.Display.LineWeight, ShowLabel = s.Display.ShowLabel,
+            LabelPosition = s.Display.LabelPosition, IsVisible = s.Display.IsVisible,
+            IsLocked = s.Display.IsLocked
+        },
+        Snap = new ElementSnapProperties
+        {
+            SnapToCenter = s.Snap.SnapToCenter, SnapToCorners = s.Snap.SnapToCorners,
+            SnapToEdges = s.Snap.SnapToEdges, SnapToMidpoints = s.Snap.SnapToMidpoints,
+            SnapToIntersection = s.Snap.SnapToIntersection,
+            SnapPriority = s.Snap.SnapPriority
+        },
+        Metadata = new ElementMetadata
+        {
+            CreatedBy = s.Metadata.CreatedBy, CreatedDate = s.Metadata.CreatedDate,
+            ModifiedDate = s.Metadata.ModifiedDate, Source = s.Metadata.Source,
+            Notes = s.Metadata.Notes,
+            UserTags = new System.Collections.Generic.List<string>(s.Metadata.UserTags)
+        }
     };
 
     private static DorleVan.Builder.Models.DrawnGrid CloneDrawnGrid(DorleVan.Builder.Models.DrawnGrid g) => new()
