@@ -380,15 +380,17 @@ public partial class StructurePlansView : UserControl
     /// <summary>Converts the current plan zoom into the DPI needed to render the PDF sharply.</summary>
     private int ComputeAutoDpi()
     {
-        // Without a bitmap there is no pixel width to compare against.
+        // Without a bitmap there is no loaded page to size against.
         if (_pdfBitmap == null) return PdfDefaultRenderDpi;
 
         double worldWidthMeters = (_pdfPointsW / 2834.645) * _pdfScaleX;
         double screenCoveragePerInch = System.Math.Abs(_viewMatrix.M11);
-        // Ratio of screen pixels to bitmap pixels across the page width. A 0.5 m page at 4000 px
-        // per meter covers 2000 screen pixels; over a 1000-pixel bitmap that gives 2.0, which
-        // selects the default DPI.
-        double screenPixelsPerRenderPixel = (worldWidthMeters * screenCoveragePerInch) / _pdfBitmap.PixelWidth;
+        // Ratio of screen pixels to render pixels across the page width, measured against a render
+        // at the minimum DPI so the result does not depend on the current bitmap. A 0.5 m page at
+        // 4000 px per meter covers 2000 screen pixels; over a 1000-pixel render that gives 2.0,
+        // which selects the default DPI.
+        double basePixelWidth = (_pdfPointsW / 72.0) * PdfMinRenderDpi;
+        double screenPixelsPerRenderPixel = (worldWidthMeters * screenCoveragePerInch) / basePixelWidth;
         if (screenPixelsPerRenderPixel < 1.2) return PdfMinRenderDpi;
         if (screenPixelsPerRenderPixel < 2.5) return PdfDefaultRenderDpi;
         if (screenPixelsPerRenderPixel < 5.0) return 450;
