@@ -60,7 +60,7 @@ namespace DorleVan.Builder.Views
                     col.Material.MaterialName ?? "", col.Geometry.X, col.Geometry.Y,
                     col.Geometry.OrientationMode.ToString(),
                     col.Geometry.RotationAngleDegrees,
-                    "Concrete"
+                    col.ColumnSystem.ToString()
                 )).ToList(),
                 vm.UsageDefinitions.Select(u => new UsageDto(u.Name, u.SuperDeadLoadKNPerM2, u.LiveLoadKNPerM2)).ToList(),
                 null,
@@ -74,9 +74,16 @@ namespace DorleVan.Builder.Views
                     w.StartX, w.StartY, w.EndX, w.EndY, w.ThicknessMm, w.MaterialName
                 )).ToList()
             );
-            var json = JsonSerializer.Serialize(dto, new JsonSerializerOptions { WriteIndented = true });
-            // Any existing file at the chosen path is overwritten.
-            File.WriteAllText(dlg.FileName, json);
+            try
+            {
+                var json = JsonSerializer.Serialize(dto, new JsonSerializerOptions { WriteIndented = true });
+                // Any existing file at the chosen path is overwritten.
+                File.WriteAllText(dlg.FileName, json);
+            }
+            catch (Exception ex)
+            {
+                DorleVanDialog.Show($"Failed to save plan:\n{ex.Message}", "Save Error", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
         }
 
         private void LoadPlan_Click(object sender, RoutedEventArgs e)
