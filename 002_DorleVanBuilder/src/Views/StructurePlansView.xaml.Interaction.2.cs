@@ -542,11 +542,34 @@ namespace DorleVan.Builder.Views
 
         private void PlanCanvas_LostMouseCapture(object sender, System.Windows.Input.MouseEventArgs e)
         {
-            // Only panning is ended here. The element drag flags are cleared only in MouseUp.
+            // Panning and element drags are ended here as well as in MouseUp.
             if (_isPanning)
             {
                 _isPanning = false;
                 PlanCanvas.Cursor = GetCommandCursor();
+            }
+
+            if (_isDraggingBeamGrip || _isDraggingBeamBody || _isDraggingWallGrip || _isDraggingWallBody
+                || _isDraggingDetailLineGrip || _isDraggingColumn || _isDraggingPile || _isDraggingVertex
+                || _isDraggingSlab || _isDraggingOpeningVertex || _isDraggingOpening)
+            {
+                _isDraggingBeamGrip = false;
+                _isDraggingBeamBody = false;
+                _isDraggingWallGrip = false;
+                _isDraggingWallBody = false;
+                _isDraggingDetailLineGrip = false;
+                _isDraggingColumn = false;
+                _isDraggingPile = false;
+                _draggingPile = null;
+                _isDraggingVertex = false;
+                _dragVertexIndex = -1;
+                _isDraggingSlab = false;
+                _isDraggingOpeningVertex = false;
+                _openingVertexDragIndex = -1;
+                _isDraggingOpening = false;
+                _draggingOpening = null;
+                _openingOriginalPoints = null;
+                DrawPlan();
             }
         }
     }
