@@ -104,7 +104,7 @@ namespace WizardControl
             Panel P = (Panel)sender;
             object Counter = 0;
 
-            if (m_UIPanels == null)
+            if (m_UIPanels == null || Array.IndexOf(m_UIPanels, P) < 0)
             {
                 //do nothing
             }
