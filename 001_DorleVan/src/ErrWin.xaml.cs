@@ -38,7 +38,7 @@ namespace DorleVan
         {
             // Opens the link in the system's default handler; Handled stops WPF from trying to
             // navigate itself.
-            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri));
+            System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 

@@ -54,7 +54,7 @@ namespace DorleVan
 
         private void Hyperlink_RequestNavigate(object sender, RequestNavigateEventArgs e)
         {
-            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri));
+            Process.Start(new ProcessStartInfo(e.Uri.AbsoluteUri) { UseShellExecute = true });
             e.Handled = true;
         }
 
@@ -149,7 +149,7 @@ namespace DorleVan
                     Uri link;
                     if (Uri.TryCreate(service.DoUrlLink(), UriKind.Absolute, out link)
                         && (link.Scheme == Uri.UriSchemeHttp || link.Scheme == Uri.UriSchemeHttps))
-                        Process.Start(link.AbsoluteUri);
+                        Process.Start(new ProcessStartInfo(link.AbsoluteUri) { UseShellExecute = true });
                 }
             }
             catch (Exception EX)
@@ -218,7 +218,7 @@ namespace DorleVan
             AutorizeSystems.autorize = 0;
             Hide();
             auto_procesed = false;
-            Process.Start("http://service.example/");
+            Process.Start(new ProcessStartInfo("http://service.example/") { UseShellExecute = true });
         }
 
         private void Login_TextChanged(object sender, TextChangedEventArgs e)
