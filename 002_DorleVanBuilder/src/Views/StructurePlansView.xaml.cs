@@ -316,10 +316,10 @@ namespace DorleVan.Builder.Views
         /// </summary>
         private void LoadOrParseInto(CadReferenceState st, string path)
         {
-            // The key includes the hash, parser version, units, placement and stored offsets.
-            // Changing any of these misses the cache and forces a re-parse, and the entry is saved
-            // under the new key.
-            string key = CadGeometryCache.ComputeCacheKey(st.SourceFileHash, st.ParserVersion,
+            // The key includes the file's current hash, parser version, units, placement and stored
+            // offsets. Changing any of these, editing the file included, misses the cache and forces
+            // a re-parse, and the entry is saved under the new key.
+            string key = CadGeometryCache.ComputeCacheKey(CadDxfImporter.ComputeFileHash(path), st.ParserVersion,
                 st.ConfirmedUnits, st.PlacementMode, st.LocalOriginOffsetX, st.LocalOriginOffsetY);
             if (CadGeometryCache.TryLoadGeometry(key, out CadGeometryStore? cached))
             {
