@@ -90,6 +90,13 @@ namespace WizardControl.Tests
             panels[0].Dispose();
             panels[2].Dispose();
             Assert.Null(wizard.UIPanels);
+
+            // A panel of a set the wizard no longer holds leaves the current set as it is.
+            var (rewired, earlier) = NewWizard(2);
+            var current = new[] { new Panel(), new Panel() };
+            rewired.UIPanels = current;
+            earlier[0].Dispose();
+            Assert.Equal(current, rewired.UIPanels);
         }
 
         [Fact]

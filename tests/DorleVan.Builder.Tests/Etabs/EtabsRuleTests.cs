@@ -37,6 +37,11 @@ public class EtabsRuleTests
         Assert.Equal(60, names.GetShortName("k3").Length);
         Assert.Equal("fallback", names.GetShortName("unknown", "fallback"));
         Assert.Throws<InvalidOperationException>(() => names.AddEntry("k4", "T"));
+        // Names that differ only past the cut collide as well.
+        var cut = new ShortNameRegistry();
+        cut.AddEntry("k1", new string('L', 60) + "A");
+        cut.AddEntry("k2", new string('L', 60) + "B");
+        Assert.NotEqual(cut.GetShortName("k1"), cut.GetShortName("k2"));
 
         // A column label adds the bar layout; a label that needs sanitising gets a hash suffix.
         var design = new ReinforcementDesign(false, "T16", 16, 12, 4, 4, "T10", 10, 0.015, true);
@@ -132,6 +137,20 @@ public class EtabsRuleTests
     }
 
     [Fact]
+    public void DrawPlan_IsBuiltWhenAColumnIsListedTwice()
+    {
+        var b = new SmallBuilding();
+        // A steel column is skipped with a warning before its id is shortened (hidden text).
+        var steel = new DorleVan.Builder.Elements.Columns.ColumnElement
+        {
+            Identity = new() { InternalId = "col-s", LevelId = "GF" }, LevelSpan = new() { TopLevelId = "L1" }, ColumnSystem = ColumnSystem.Steel,
+        };
+        var plan = EtabsDrawPlanner.BuildPlan(b.Levels, b.Concrete, b.Rebar, new List<ElementTypeMaterialSettings>(),
+            new[] { steel, steel }, new List<DorleVan.Builder.Elements.Beams.BeamElement>());
+        Assert.Empty(plan.Columns);
+    }
+
+    [Fact]
     public void LoadPlans_MapTypesToEtabsCodes_AndLineLoadsMatchBeamsEitherWay()
     {
         var plan = EtabsLoadWriter.BuildLoadPlan(new LoadPatternDefinition[]
@@ -158,6 +177,10 @@ public class EtabsRuleTests
         }, new[] { beam });
         Assert.Equal(("b1", 2.5, 4), lines.Assignments.Select(a => (a.MatchedBeamDorleVanId, a.ValueKnPerM, a.EtabsDir)).Single());
         Assert.Equal(2, lines.PlanWarnings.Count);
+        // An area load has no line value: it is skipped, not scaled.
+        var area = LineLoadPlanner.PlanLineLoads(new List<LineLoadDefinition> { new() { Name = "Slab", LoadPatternName = "SDL", Value = 5, Unit = "kN/m²", Direction = "Gravity" } },
+            new[] { new LineLoadPlacement { LevelName = "L1", LineLoadDefinitionName = "Slab", StartX = 0, StartY = 0, EndX = 6, EndY = 0 } }, new[] { beam });
+        Assert.Empty(area.Assignments);
 
         var temperature = TemperatureLoadService.BuildPlan(
             new LoadPatternDefinition[] { new() { Name = "T+", Type = "temperature" }, new() { Name = "T-", Type = "Temperature" }, new() { Name = "t+", Type = "Temperature" } },

@@ -165,4 +165,26 @@ public class DefinitionScreenTests
         Assert.Equal(new[] { "Duplicate story names: Story1", "Story names must not be empty." }, DorleVanDialog.Shown);
         Assert.Equal("Story2", levels[2].Name);
     }
+
+    [Fact]
+    public void LevelManager_KeepsEachStoreysElementsWhenAStoreyIsDeletedOrTwoSwapNames()
+    {
+        var levels = Levels();
+        var (lower, upper) = (new ColumnElement { Identity = new() { LevelId = "Story1" } }, new ColumnElement { Identity = new() { LevelId = "Story2" } });
+        var columns = new Dictionary<string, List<ColumnElement>> { ["Story1"] = new() { lower }, ["Story2"] = new() { upper } };
+        var vm = new LevelManagerViewModel(levels, columnsByLevel: columns);
+        vm.SetSelectedRows(new[] { vm.DisplayRows[1] });
+        vm.DeleteStoryCommand.Execute(null);
+        vm.OkCommand.Execute(null);
+        Assert.Equal(new[] { "Base", "Story2" }, levels.Select(l => l.Name));
+        Assert.Same(upper, Assert.Single(columns["Story2"]));
+
+        levels = Levels();
+        columns = new Dictionary<string, List<ColumnElement>> { ["Story1"] = new() { lower }, ["Story2"] = new() { upper } };
+        vm = new LevelManagerViewModel(levels, columnsByLevel: columns);
+        (vm.DisplayRows[1].Name, vm.DisplayRows[2].Name) = ("Story2", "Story1");
+        vm.OkCommand.Execute(null);
+        Assert.Equal((upper, "Story1"), (Assert.Single(columns["Story1"]), upper.Identity.LevelId));
+        Assert.Equal((lower, "Story2"), (Assert.Single(columns["Story2"]), lower.Identity.LevelId));
+    }
 }

@@ -38,6 +38,25 @@ public sealed class AccountAndBridgeTests
         Assert.Equal(new AccountCheckDecision(expected, clearToken, suspendedNotice, promptSignIn, shownName!, shownEmail!), decision);
     }
 
+    private sealed class NoTokenStore : AuthSessionContext.ITokenStore
+    {
+        public string Load() => null!;
+        public void Save(string token) { }
+        public void Clear() { }
+    }
+
+    /// <summary>A sign-in that names the account is signed in at once; one without a displayable name waits for the check.</summary>
+    [Fact]
+    public void A_sign_in_with_a_name_is_signed_in_and_one_without_is_not_yet_validated()
+    {
+        var context = new AuthSessionContext(new NoTokenStore());
+
+        context.SetAuthenticated("token-1", " Ann Lee ");
+        Assert.Equal((AccountStatus.SignedIn, "Ann Lee"), (context.Status, context.FullName));
+        context.SetAuthenticated("token-2", " \u200E");
+        Assert.Equal(AccountStatus.SignedInNotValidated, context.Status);
+    }
+
     /// <summary>
     /// Without a sign-in there is no bridge grant: the package for the Revit add-in is dropped, and
     /// a response that already failed passes through as it is.
