@@ -216,7 +216,7 @@ public partial class StructurePlansView : UserControl
         if (Math.Abs(start.X - end.X) < 0.001 && Math.Abs(start.Y - end.Y) < 0.001) return WallCommitResult.InvalidGeometry;
         var (sx, sy, ex, ey) = ApplyDrawReference(
             start.X, start.Y, end.X, end.Y,
-            WallMath.MmToMeters(_wallThicknessMm),
+            WallMath.HalfMmToMeters(_wallThicknessMm),
             _wallDrawReference);
         var wall = new StructureWall
         {

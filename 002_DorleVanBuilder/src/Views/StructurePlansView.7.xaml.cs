@@ -147,7 +147,7 @@ namespace DorleVan.Builder.Views
             var (x1, y1, x2, y2) = ApplyDrawReference(
                 _retainingWallLineStart.X, _retainingWallLineStart.Y,
                 end.X, end.Y,
-                WallMath.MmToMeters(_retainingWallThicknessMm),
+                WallMath.HalfMmToMeters(_retainingWallThicknessMm),
                 _retainingWallDrawReference);
             DrawLinearElement(x1, y1, x2, y2, _retainingWallThicknessMm, sw, previewFill, previewStroke, 1.5, fill);
         }
@@ -327,7 +327,7 @@ namespace DorleVan.Builder.Views
 
             var (wstartX, wstartY, wendX, wendY) = ApplyDrawReference(
                 start.X, start.Y, end.X, end.Y,
-                WallMath.MmToMeters(_retainingWallThicknessMm),
+                WallMath.HalfMmToMeters(_retainingWallThicknessMm),
                 _retainingWallDrawReference);
 
             var wall = new RetainingWallElement
@@ -418,7 +418,7 @@ namespace DorleVan.Builder.Views
                     if (elev < baseLevel.Elevation || elev > topLevel.Elevation) continue;
                     // The full thickness in metres plus 0.1 is measured from the stored line. For
                     // example, 300 mm gives 0.4.
-                    double tolerance = WallMath.MmToMeters(rw.ThicknessMm) + 0.1;
+                    double tolerance = WallMath.HalfMmToMeters(rw.ThicknessMm) + 0.1;
                     if (DistanceToSegment(wp, rw.StartX, rw.StartY, rw.EndX, rw.EndY) <= tolerance)
                         return rw.Id;
                 }

@@ -232,14 +232,14 @@ namespace DorleVan.Builder.Views
             {
                 var rawEnd = EffectiveWorldPoint();
                 var viewEnd = OrthoPoint(rawEnd, new System.Windows.Point(_coreWallLastPoint!.X, _coreWallLastPoint.Y));
-                var (cpx1, cpy1, cpx2, cpy2) = ApplyDrawReference(_coreWallLastPoint!.X, _coreWallLastPoint.Y, viewEnd.X, viewEnd.Y, WallMath.MmToMeters(_wallThicknessMm), _wallDrawReference);
+                var (cpx1, cpy1, cpx2, cpy2) = ApplyDrawReference(_coreWallLastPoint!.X, _coreWallLastPoint.Y, viewEnd.X, viewEnd.Y, WallMath.HalfMmToMeters(_wallThicknessMm), _wallDrawReference);
                 DrawLinearElement(cpx1, cpy1, cpx2, cpy2, _wallThicknessMm, prevScale, prevFill, prevCenter, 1.5, prevStroke);
             }
             else if (_isDrawingWallLine)
             {
                 var rawEnd = EffectiveWorldPoint();
                 var viewEnd = OrthoPoint(rawEnd, new System.Windows.Point(_wallLineStart!.X, _wallLineStart.Y));
-                var (wpx1, wpy1, wpx2, wpy2) = ApplyDrawReference(_wallLineStart!.X, _wallLineStart.Y, viewEnd.X, viewEnd.Y, WallMath.MmToMeters(_wallThicknessMm), _wallDrawReference);
+                var (wpx1, wpy1, wpx2, wpy2) = ApplyDrawReference(_wallLineStart!.X, _wallLineStart.Y, viewEnd.X, viewEnd.Y, WallMath.HalfMmToMeters(_wallThicknessMm), _wallDrawReference);
                 DrawLinearElement(wpx1, wpy1, wpx2, wpy2, _wallThicknessMm, prevScale, prevFill, prevCenter, 1.5, prevStroke);
             }
         }

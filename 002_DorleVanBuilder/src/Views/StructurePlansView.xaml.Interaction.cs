@@ -132,7 +132,7 @@ public partial class StructurePlansView
                 if (currentLevelElevation < baseLevel.Elevation || currentLevelElevation > topLevel.Elevation)
                     continue;
 
-                var halfW = WallMath.MmToMeters(wall.ThicknessMm);
+                var halfW = WallMath.HalfMmToMeters(wall.ThicknessMm);
                 const double tolerance = 0.1;
                 var dist = DistanceToSegment(worldPt,
                     wall.StartX, wall.StartY,

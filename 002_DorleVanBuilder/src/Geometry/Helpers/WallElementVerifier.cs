@@ -63,7 +63,7 @@ public static class WallElementVerifier
         // Each check recomputes the value inline and compares it with WallMath within Tolerance,
         // so a change to either side shows up here.
         double expectedHalfM = thicknessMm / 2000.0;
-        double actualHalfM = WallMath.MmToMeters(thicknessMm);
+        double actualHalfM = WallMath.HalfMmToMeters(thicknessMm);
         if (Math.Abs(expectedHalfM - actualHalfM) > Tolerance)
         {
             errors.Add($"ThicknessMm invariant: WallThicknessMm(m)={expectedHalfM}, ConvertMmToMeters(ThicknessMm)/2={actualHalfM}");

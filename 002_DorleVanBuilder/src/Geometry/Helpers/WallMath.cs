@@ -9,7 +9,7 @@ namespace DorleVan.Builder.Geometry.Helpers;
 public static class WallMath
 {
     /// <summary>คืนครึ่งหนึ่งของค่า mm ในหน่วยเมตร (ครึ่งความหนา).</summary>
-    public static double MmToMeters(double value)
+    public static double HalfMmToMeters(double value)
     {
         // This includes the halving: 200 mm returns 0.1 m. WallElementVerifier checks it against
         // thickness / 2000.
