@@ -648,12 +648,12 @@ public partial class LoadingPlansView : UserControl
                 }
                 else
                 {
-                    var wM = col.Geometry.WidthMm;
-                    var dM = col.Geometry.DepthMm;
+                    var widthMm = col.Geometry.WidthMm;
+                    var depthMm = col.Geometry.DepthMm;
                     // A rectangular column with a non-positive width or depth is skipped.
-                    if (wM <= 0 || dM <= 0) continue;
+                    if (widthMm <= 0 || depthMm <= 0) continue;
 
-                    var corners = WallShapeFactory.RotatedRectCorners(0, 0, wM, dM, col.Geometry.RotationAngleDegrees);
+                    var corners = WallShapeFactory.RotatedRectCorners(0, 0, widthMm, depthMm, col.Geometry.RotationAngleDegrees);
 
                     var center = WorldToScreen(col.Geometry.X, col.Geometry.Y);
                     var poly   = new Polygon { Fill = fillBrush, Stroke = strokeBrush, StrokeThickness = 0.8 };

@@ -30,12 +30,12 @@ public static class CadGeometryCache
     private const int Magic = 0x43414432; // "CAD2"
 
     /// <summary>
-    /// Path, code page, unit, placement and both offsets all feed the key, so changing any one of
-    /// them selects a different cache file.
+    /// The file's hash, code page, unit, placement and both offsets all feed the key, so changing
+    /// any one of them selects a different cache file.
     /// </summary>
-    public static string ComputeCacheKey(string filePath, int codePage, Models.Cad.CadUnit unit, Models.Cad.CadPlacementMode placement, double xOffsetM, double yOffsetM)
+    public static string ComputeCacheKey(string fileHash, int codePage, Models.Cad.CadUnit unit, Models.Cad.CadPlacementMode placement, double xOffsetM, double yOffsetM)
     {
-        var key = filePath
+        var key = fileHash
             + StringLookup.Resolve(ConstantTables.Blob312.Data31, ConstantTables.Block8_02.PrimarySeparator, ConstantTables.Block8_01.DefaultSuffix)
             + codePage
             + StringLookup.Resolve(ConstantTables.Blob322.Data32, ConstantTables.Block8_02.PrimarySeparator, ConstantTables.Block8_01.DefaultSuffix)
