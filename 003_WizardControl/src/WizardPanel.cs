@@ -102,7 +102,7 @@ namespace WizardControl
         void PanelDisposed(object sender,EventArgs e)
         {
             Panel P = (Panel)sender;
-            object Counter = 0;
+            int Counter = 0;
 
             if (m_UIPanels == null || Array.IndexOf(m_UIPanels, P) < 0)
             {
@@ -112,7 +112,7 @@ namespace WizardControl
             {
                 // The new array is one slot shorter than the current one, so 3 panels give 2
                 // slots; every panel except the disposed one is copied across in order.
-                Panel[] PanelArr = new Panel[m_UIPanels.Length - 2 + 1];
+                Panel[] PanelArr = new Panel[m_UIPanels.Length - 1];
 
                 //eliminate disposed one
                 for(int K = 0; K<= (m_UIPanels.Length - 1); K++)
@@ -120,8 +120,8 @@ namespace WizardControl
 
                     if(m_UIPanels[K] != P)
                     {
-                        PanelArr[System.Convert.ToInt32(Counter)] = m_UIPanels[K];
-                        Counter = Microsoft.VisualBasic.CompilerServices.Operators.AddObject(Counter, 1);
+                        PanelArr[Counter] = m_UIPanels[K];
+                        Counter++;
                     }
                 }
 

@@ -78,7 +78,7 @@ namespace DorleVan.Builder.Models
         // informational/ignored after seismic bake). Seeded site inputs still clear every
         // CHANGE_ flag, so readiness matches a fresh-project picture.
         public const string NewProjectTimePeriod = PeriodProgramCalculated;
-        // Initial session-only linked-site fallbacks while Step 5 auto-fetch/skip
+        // Initial session-only linked-site fallbacks while the site auto-fetch/skip
         // waits for valid lat/lon on New Project; not workbook defaults.
         public const double NewProjectSs = 0.85;
         /// <summary>
