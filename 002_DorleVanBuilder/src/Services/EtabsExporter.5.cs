@@ -20,32 +20,32 @@ public static partial class EtabsExporter
         if (sheet == null)
         {
             sheet = workbook.Worksheets.Add("Beam Object Connectivity");
-            sheet.Cell(1, 1).Value = (XLCellValue)"ETABS v22 - Beam Object Connectivity";
-            sheet.Cell(2, 1).Value = (XLCellValue)"UniqueName";
-            sheet.Cell(2, 2).Value = (XLCellValue)"Story";
-            sheet.Cell(2, 3).Value = (XLCellValue)"BeamLabel";
-            sheet.Cell(2, 4).Value = (XLCellValue)"UniqueName";
-            sheet.Cell(2, 5).Value = (XLCellValue)"UniqueNamePt-I";
-            sheet.Cell(2, 6).Value = (XLCellValue)"UniqueNamePt-J";
-            sheet.Cell(2, 7).Value = (XLCellValue)"Length";
-            sheet.Cell(2, 8).Value = (XLCellValue)"GUID";
-            sheet.Cell(3, 7).Value = (XLCellValue)"Text";
+            sheet.Cell(1, 1).Value = "ETABS v22 - Beam Object Connectivity";
+            sheet.Cell(2, 1).Value = "UniqueName";
+            sheet.Cell(2, 2).Value = "Story";
+            sheet.Cell(2, 3).Value = "BeamLabel";
+            sheet.Cell(2, 4).Value = "UniqueName";
+            sheet.Cell(2, 5).Value = "UniqueNamePt-I";
+            sheet.Cell(2, 6).Value = "UniqueNamePt-J";
+            sheet.Cell(2, 7).Value = "Length";
+            sheet.Cell(2, 8).Value = "GUID";
+            sheet.Cell(3, 7).Value = "Text";
         }
         int row = 4;
         foreach (BeamObj beam in beams)
         {
             // Ids and point numbers are written as invariant-culture text, not as numeric cells.
-            sheet.Cell(row, 1).Value = (XLCellValue)beam.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 2).Value = (XLCellValue)beam.Story;
-            sheet.Cell(row, 3).Value = (XLCellValue)beam.BeamLabel;
-            sheet.Cell(row, 4).Value = (XLCellValue)"Object";
-            sheet.Cell(row, 5).Value = (XLCellValue)beam.PtI.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 6).Value = (XLCellValue)beam.PtJ.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 1).Value = beam.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 2).Value = beam.Story;
+            sheet.Cell(row, 3).Value = beam.BeamLabel;
+            sheet.Cell(row, 4).Value = "Object";
+            sheet.Cell(row, 5).Value = beam.PtI.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 6).Value = beam.PtJ.ToString(CultureInfo.InvariantCulture);
             // Lengths are rounded to six decimals, e.g. 5.12345678 becomes 5.123457.
-            sheet.Cell(row, 7).Value = (XLCellValue)Math.Round(beam.Length, 6);
+            sheet.Cell(row, 7).Value = Math.Round(beam.Length, 6);
             // A new GUID is generated on every export, so the same beam gets a different GUID on
             // each run.
-            sheet.Cell(row, 8).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 8).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
             row++;
         }
     }
@@ -59,26 +59,26 @@ public static partial class EtabsExporter
         // member in each of these sheets.
         foreach (ColSeg column in columns)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)column.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)column.ColLabel;
-            sheet.Cell(row, 3).Value = (XLCellValue)column.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 4).Value = (XLCellValue)"Column";
-            sheet.Cell(row, 5).Value = (XLCellValue)Math.Round(column.Length, 6);
-            sheet.Cell(row, 6).Value = (XLCellValue)column.Section;
-            sheet.Cell(row, 7).Value = (XLCellValue)column.Section;
-            sheet.Cell(row, 8).Value = (XLCellValue)3;
+            sheet.Cell(row, 1).Value = column.Story;
+            sheet.Cell(row, 2).Value = column.ColLabel;
+            sheet.Cell(row, 3).Value = column.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 4).Value = "Column";
+            sheet.Cell(row, 5).Value = Math.Round(column.Length, 6);
+            sheet.Cell(row, 6).Value = column.Section;
+            sheet.Cell(row, 7).Value = column.Section;
+            sheet.Cell(row, 8).Value = 3;
             row++;
         }
         foreach (BeamObj beam in beams)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)beam.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)beam.BeamLabel;
-            sheet.Cell(row, 3).Value = (XLCellValue)beam.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 4).Value = (XLCellValue)"Beam";
-            sheet.Cell(row, 5).Value = (XLCellValue)Math.Round(beam.Length, 6);
-            sheet.Cell(row, 6).Value = (XLCellValue)beam.Section;
-            sheet.Cell(row, 7).Value = (XLCellValue)beam.Section;
-            sheet.Cell(row, 8).Value = (XLCellValue)3;
+            sheet.Cell(row, 1).Value = beam.Story;
+            sheet.Cell(row, 2).Value = beam.BeamLabel;
+            sheet.Cell(row, 3).Value = beam.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 4).Value = "Beam";
+            sheet.Cell(row, 5).Value = Math.Round(beam.Length, 6);
+            sheet.Cell(row, 6).Value = beam.Section;
+            sheet.Cell(row, 7).Value = beam.Section;
+            sheet.Cell(row, 8).Value = 3;
             row++;
         }
     }
@@ -89,23 +89,23 @@ public static partial class EtabsExporter
         int row = 4;
         foreach (ColSeg column in columns)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)column.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)column.ColLabel;
-            sheet.Cell(row, 3).Value = (XLCellValue)column.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 4).Value = (XLCellValue)column.ShapeType;
-            sheet.Cell(row, 5).Value = (XLCellValue)"0";
-            sheet.Cell(row, 6).Value = (XLCellValue)column.Section;
+            sheet.Cell(row, 1).Value = column.Story;
+            sheet.Cell(row, 2).Value = column.ColLabel;
+            sheet.Cell(row, 3).Value = column.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 4).Value = column.ShapeType;
+            sheet.Cell(row, 5).Value = "0";
+            sheet.Cell(row, 6).Value = column.Section;
             row++;
         }
         foreach (BeamObj beam in beams)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)beam.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)beam.BeamLabel;
-            sheet.Cell(row, 3).Value = (XLCellValue)beam.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 1).Value = beam.Story;
+            sheet.Cell(row, 2).Value = beam.BeamLabel;
+            sheet.Cell(row, 3).Value = beam.Id.ToString(CultureInfo.InvariantCulture);
             // Beams are always written as rectangular; only columns carry their own ShapeType.
-            sheet.Cell(row, 4).Value = (XLCellValue)"Rectangular";
-            sheet.Cell(row, 5).Value = (XLCellValue)"0";
-            sheet.Cell(row, 6).Value = (XLCellValue)beam.Section;
+            sheet.Cell(row, 4).Value = "Rectangular";
+            sheet.Cell(row, 5).Value = "0";
+            sheet.Cell(row, 6).Value = beam.Section;
             row++;
         }
     }
@@ -116,18 +116,18 @@ public static partial class EtabsExporter
         int row = 4;
         foreach (AreaObj area in areas)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)area.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 2).Value = (XLCellValue)area.Story;
-            sheet.Cell(row, 3).Value = (XLCellValue)area.Label;
-            sheet.Cell(row, 4).Value = (XLCellValue)area.Pt1.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 5).Value = (XLCellValue)area.Pt2.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 6).Value = (XLCellValue)area.Pt3.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 1).Value = area.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 2).Value = area.Story;
+            sheet.Cell(row, 3).Value = area.Label;
+            sheet.Cell(row, 4).Value = area.Pt1.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 5).Value = area.Pt2.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 6).Value = area.Pt3.ToString(CultureInfo.InvariantCulture);
             // A Pt4 of zero or less leaves the fourth point cell blank, so the area is written
             // with three points.
-            sheet.Cell(row, 7).Value = (XLCellValue)((area.Pt4 > 0) ? area.Pt4.ToString(CultureInfo.InvariantCulture) : "");
-            sheet.Cell(row, 8).Value = (XLCellValue)Math.Round(area.Perimeter, 6);
-            sheet.Cell(row, 9).Value = (XLCellValue)Math.Round(area.Area, 6);
-            sheet.Cell(row, 10).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 7).Value = (area.Pt4 > 0) ? area.Pt4.ToString(CultureInfo.InvariantCulture) : "";
+            sheet.Cell(row, 8).Value = Math.Round(area.Perimeter, 6);
+            sheet.Cell(row, 9).Value = Math.Round(area.Area, 6);
+            sheet.Cell(row, 10).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
             row++;
         }
     }
@@ -142,12 +142,12 @@ public static partial class EtabsExporter
         int row = 4;
         foreach (AreaObj area in areas)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)area.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)area.Label;
-            sheet.Cell(row, 3).Value = (XLCellValue)area.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 4).Value = (XLCellValue)area.Section;
-            sheet.Cell(row, 5).Value = (XLCellValue)area.PropType;
-            sheet.Cell(row, 6).Value = (XLCellValue)"Yes";
+            sheet.Cell(row, 1).Value = area.Story;
+            sheet.Cell(row, 2).Value = area.Label;
+            sheet.Cell(row, 3).Value = area.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 4).Value = area.Section;
+            sheet.Cell(row, 5).Value = area.PropType;
+            sheet.Cell(row, 6).Value = "Yes";
             row++;
         }
     }
@@ -161,11 +161,11 @@ public static partial class EtabsExporter
             where ar.PropType != "Opening"
             select ar)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)area.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)area.Label;
-            sheet.Cell(row, 3).Value = (XLCellValue)area.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 4).Value = (XLCellValue)area.Section;
-            sheet.Cell(row, 5).Value = (XLCellValue)area.PropType;
+            sheet.Cell(row, 1).Value = area.Story;
+            sheet.Cell(row, 2).Value = area.Label;
+            sheet.Cell(row, 3).Value = area.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 4).Value = area.Section;
+            sheet.Cell(row, 5).Value = area.PropType;
             row++;
         }
     }
@@ -178,38 +178,38 @@ public static partial class EtabsExporter
     private static void WriteFrameResults(XLWorkbook workbook, List<ColSeg> columns, List<BeamObj> beams, double[] columnOffsets, double[] beamOffsets)
     {
         IXLWorksheet sheet = FindWorksheet(workbook, "Frame_Local1AxisOffset") ?? workbook.Worksheets.Add("Frame_Local1AxisOffset");
-        sheet.Cell(1, 1).Value = (XLCellValue)"ETABS v22 - Frame Local 1-Axis Offset";
-        sheet.Cell(2, 1).Value = (XLCellValue)"Story";
-        sheet.Cell(2, 2).Value = (XLCellValue)"Label";
-        sheet.Cell(2, 3).Value = (XLCellValue)"UniqueName";
-        sheet.Cell(2, 4).Value = (XLCellValue)"AxisOffsetI0";
-        sheet.Cell(2, 5).Value = (XLCellValue)"AxisOffsetJ0";
-        sheet.Cell(2, 6).Value = (XLCellValue)"AxisOffsetI2";
-        sheet.Cell(2, 7).Value = (XLCellValue)"AxisOffsetJ2";
-        sheet.Cell(2, 8).Value = (XLCellValue)"AxisOffsetI3";
-        sheet.Cell(2, 9).Value = (XLCellValue)"AxisOffsetJ3";
-        sheet.Cell(2, 10).Value = (XLCellValue)"RigidJoint";
-        sheet.Cell(2, 11).Value = (XLCellValue)"If_rigid_0_mean_offset_L";
+        sheet.Cell(1, 1).Value = "ETABS v22 - Frame Local 1-Axis Offset";
+        sheet.Cell(2, 1).Value = "Story";
+        sheet.Cell(2, 2).Value = "Label";
+        sheet.Cell(2, 3).Value = "UniqueName";
+        sheet.Cell(2, 4).Value = "AxisOffsetI0";
+        sheet.Cell(2, 5).Value = "AxisOffsetJ0";
+        sheet.Cell(2, 6).Value = "AxisOffsetI2";
+        sheet.Cell(2, 7).Value = "AxisOffsetJ2";
+        sheet.Cell(2, 8).Value = "AxisOffsetI3";
+        sheet.Cell(2, 9).Value = "AxisOffsetJ3";
+        sheet.Cell(2, 10).Value = "RigidJoint";
+        sheet.Cell(2, 11).Value = "If_rigid_0_mean_offset_L";
         int row = 4;
         foreach (ColSeg column in columns)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)column.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)column.ColLabel;
-            sheet.Cell(row, 3).Value = (XLCellValue)column.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 1).Value = column.Story;
+            sheet.Cell(row, 2).Value = column.ColLabel;
+            sheet.Cell(row, 3).Value = column.Id.ToString(CultureInfo.InvariantCulture);
             for (int i = 0; i < 8; i++)
             {
-                sheet.Cell(row, 4 + i).Value = (XLCellValue)columnOffsets[i];
+                sheet.Cell(row, 4 + i).Value = columnOffsets[i];
             }
             row++;
         }
         foreach (BeamObj beam in beams)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)beam.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)beam.BeamLabel;
-            sheet.Cell(row, 3).Value = (XLCellValue)beam.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 1).Value = beam.Story;
+            sheet.Cell(row, 2).Value = beam.BeamLabel;
+            sheet.Cell(row, 3).Value = beam.Id.ToString(CultureInfo.InvariantCulture);
             for (int j = 0; j < 8; j++)
             {
-                sheet.Cell(row, 4 + j).Value = (XLCellValue)beamOffsets[j];
+                sheet.Cell(row, 4 + j).Value = beamOffsets[j];
             }
             row++;
         }
@@ -222,20 +222,20 @@ public static partial class EtabsExporter
     private static void WriteAreaResults(XLWorkbook workbook, List<AreaObj> areas, Func<string, double[]> offsetsForSection)
     {
         IXLWorksheet sheet = FindWorksheet(workbook, "Area_Local1AxisOffset") ?? workbook.Worksheets.Add("Area_Local1AxisOffset");
-        sheet.Cell(1, 1).Value = (XLCellValue)"ETABS v22 - Area Local 1-Axis Offset";
-        sheet.Cell(2, 1).Value = (XLCellValue)"Story";
-        sheet.Cell(2, 2).Value = (XLCellValue)"Label";
-        sheet.Cell(2, 3).Value = (XLCellValue)"UniqueName";
-        sheet.Cell(2, 4).Value = (XLCellValue)"AxisOffsetI0";
-        sheet.Cell(2, 5).Value = (XLCellValue)"AxisOffsetJ0";
-        sheet.Cell(2, 6).Value = (XLCellValue)"AxisOffsetK0";
-        sheet.Cell(2, 7).Value = (XLCellValue)"AxisOffsetI2";
-        sheet.Cell(2, 8).Value = (XLCellValue)"AxisOffsetJ2";
-        sheet.Cell(2, 9).Value = (XLCellValue)"AxisOffsetI3";
-        sheet.Cell(2, 10).Value = (XLCellValue)"AxisOffsetJ3";
-        sheet.Cell(2, 11).Value = (XLCellValue)"AxisOffsetI4";
-        sheet.Cell(2, 12).Value = (XLCellValue)"AxisOffsetJ4";
-        sheet.Cell(2, 13).Value = (XLCellValue)"If_rigid_0_mean_offset_L";
+        sheet.Cell(1, 1).Value = "ETABS v22 - Area Local 1-Axis Offset";
+        sheet.Cell(2, 1).Value = "Story";
+        sheet.Cell(2, 2).Value = "Label";
+        sheet.Cell(2, 3).Value = "UniqueName";
+        sheet.Cell(2, 4).Value = "AxisOffsetI0";
+        sheet.Cell(2, 5).Value = "AxisOffsetJ0";
+        sheet.Cell(2, 6).Value = "AxisOffsetK0";
+        sheet.Cell(2, 7).Value = "AxisOffsetI2";
+        sheet.Cell(2, 8).Value = "AxisOffsetJ2";
+        sheet.Cell(2, 9).Value = "AxisOffsetI3";
+        sheet.Cell(2, 10).Value = "AxisOffsetJ3";
+        sheet.Cell(2, 11).Value = "AxisOffsetI4";
+        sheet.Cell(2, 12).Value = "AxisOffsetJ4";
+        sheet.Cell(2, 13).Value = "If_rigid_0_mean_offset_L";
         int row = 4;
         foreach (AreaObj area in from ar in areas
             where ar.PropType != "Opening"
@@ -246,12 +246,12 @@ public static partial class EtabsExporter
             double[] offsets = offsetsForSection(area.Section);
             if (offsets != null)
             {
-                sheet.Cell(row, 1).Value = (XLCellValue)area.Story;
-                sheet.Cell(row, 2).Value = (XLCellValue)area.Label;
-                sheet.Cell(row, 3).Value = (XLCellValue)area.Id.ToString(CultureInfo.InvariantCulture);
+                sheet.Cell(row, 1).Value = area.Story;
+                sheet.Cell(row, 2).Value = area.Label;
+                sheet.Cell(row, 3).Value = area.Id.ToString(CultureInfo.InvariantCulture);
                 for (int i = 0; i < 10; i++)
                 {
-                    sheet.Cell(row, 4 + i).Value = (XLCellValue)offsets[i];
+                    sheet.Cell(row, 4 + i).Value = offsets[i];
                 }
                 row++;
             }
@@ -266,11 +266,11 @@ public static partial class EtabsExporter
             where ar.PropType != "Opening"
             select ar)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)area.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)area.Label;
-            sheet.Cell(row, 3).Value = (XLCellValue)area.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 4).Value = (XLCellValue)"Default";
-            sheet.Cell(row, 5).Value = (XLCellValue)"Yes";
+            sheet.Cell(row, 1).Value = area.Story;
+            sheet.Cell(row, 2).Value = area.Label;
+            sheet.Cell(row, 3).Value = area.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 4).Value = "Default";
+            sheet.Cell(row, 5).Value = "Yes";
             row++;
         }
     }
@@ -285,10 +285,10 @@ public static partial class EtabsExporter
             where ar.IsHorizontal
             select ar)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)area.Story;
-            sheet.Cell(row, 2).Value = (XLCellValue)area.Label;
-            sheet.Cell(row, 3).Value = (XLCellValue)area.Id.ToString(CultureInfo.InvariantCulture);
-            sheet.Cell(row, 4).Value = (XLCellValue)"Diaphragm";
+            sheet.Cell(row, 1).Value = area.Story;
+            sheet.Cell(row, 2).Value = area.Label;
+            sheet.Cell(row, 3).Value = area.Id.ToString(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 4).Value = "Diaphragm";
             row++;
         }
     }
@@ -304,41 +304,41 @@ public static partial class EtabsExporter
         {
             foreach (LoadPatternDefinition pattern in patterns)
             {
-                sheet.Cell(row, 1).Value = (XLCellValue)pattern.Name;
-                sheet.Cell(row, 2).Value = (XLCellValue)(IsSupportedType(pattern.Type) ? "Super Dead" : (string.Equals(pattern.Type, "Live", StringComparison.OrdinalIgnoreCase) ? "Live" : "Dead"));
-                sheet.Cell(row, 3).Value = (XLCellValue)pattern.Type;
+                sheet.Cell(row, 1).Value = pattern.Name;
+                sheet.Cell(row, 2).Value = IsSupportedType(pattern.Type) ? "Super Dead" : (string.Equals(pattern.Type, "Live", StringComparison.OrdinalIgnoreCase) ? "Live" : "Dead");
+                sheet.Cell(row, 3).Value = pattern.Type;
                 // Only a Type of exactly "Dead" (case-sensitive) gets 1 here; every other pattern
                 // gets 0.
-                sheet.Cell(row, 4).Value = (XLCellValue)((pattern.Type == "Dead") ? 1 : 0);
-                sheet.Cell(row, 5).Value = (XLCellValue)(IsSupportedType(pattern.Type) ? "Seismic" : "None");
-                sheet.Cell(row, 6).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+                sheet.Cell(row, 4).Value = (pattern.Type == "Dead") ? 1 : 0;
+                sheet.Cell(row, 5).Value = IsSupportedType(pattern.Type) ? "Seismic" : "None";
+                sheet.Cell(row, 6).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
                 row++;
             }
             return;
         }
-        sheet.Cell(row, 1).Value = (XLCellValue)"Dead";
-        sheet.Cell(row, 2).Value = (XLCellValue)"Dead";
-        sheet.Cell(row, 3).Value = (XLCellValue)"Dead";
-        sheet.Cell(row, 4).Value = (XLCellValue)1;
-        sheet.Cell(row, 5).Value = (XLCellValue)"None";
-        sheet.Cell(row, 6).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+        sheet.Cell(row, 1).Value = "Dead";
+        sheet.Cell(row, 2).Value = "Dead";
+        sheet.Cell(row, 3).Value = "Dead";
+        sheet.Cell(row, 4).Value = 1;
+        sheet.Cell(row, 5).Value = "None";
+        sheet.Cell(row, 6).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
         row++;
-        sheet.Cell(row, 1).Value = (XLCellValue)"Live";
-        sheet.Cell(row, 2).Value = (XLCellValue)"Live";
-        sheet.Cell(row, 3).Value = (XLCellValue)"Live";
-        sheet.Cell(row, 4).Value = (XLCellValue)0;
-        sheet.Cell(row, 5).Value = (XLCellValue)"None";
-        sheet.Cell(row, 6).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+        sheet.Cell(row, 1).Value = "Live";
+        sheet.Cell(row, 2).Value = "Live";
+        sheet.Cell(row, 3).Value = "Live";
+        sheet.Cell(row, 4).Value = 0;
+        sheet.Cell(row, 5).Value = "None";
+        sheet.Cell(row, 6).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
         row++;
         // The SuperDead row is added only when both flags are set.
         if (hasSuperDead && addSuperDead)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)"SuperDead";
-            sheet.Cell(row, 2).Value = (XLCellValue)"Super Dead";
-            sheet.Cell(row, 3).Value = (XLCellValue)"SuperDead";
-            sheet.Cell(row, 4).Value = (XLCellValue)0;
-            sheet.Cell(row, 5).Value = (XLCellValue)"Seismic";
-            sheet.Cell(row, 6).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 1).Value = "SuperDead";
+            sheet.Cell(row, 2).Value = "Super Dead";
+            sheet.Cell(row, 3).Value = "SuperDead";
+            sheet.Cell(row, 4).Value = 0;
+            sheet.Cell(row, 5).Value = "Seismic";
+            sheet.Cell(row, 6).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
         }
     }
 
@@ -393,27 +393,27 @@ public static partial class EtabsExporter
         {
             if (entry.TotalSdl > 0.0)
             {
-                sheet.Cell(row, 1).Value = (XLCellValue)entry.Story;
-                sheet.Cell(row, 2).Value = (XLCellValue)entry.Label;
-                sheet.Cell(row, 3).Value = (XLCellValue)entry.UniqueName;
-                sheet.Cell(row, 4).Value = (XLCellValue)entry.SdlPattern;
-                sheet.Cell(row, 5).Value = (XLCellValue)"Area";
+                sheet.Cell(row, 1).Value = entry.Story;
+                sheet.Cell(row, 2).Value = entry.Label;
+                sheet.Cell(row, 3).Value = entry.UniqueName;
+                sheet.Cell(row, 4).Value = entry.SdlPattern;
+                sheet.Cell(row, 5).Value = "Area";
                 // Loads are rounded to four decimals, e.g. 2.45678 becomes 2.4568. The positive
                 // test above uses the unrounded value.
-                sheet.Cell(row, 6).Value = (XLCellValue)Math.Round(entry.TotalSdl, 4);
-                sheet.Cell(row, 7).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+                sheet.Cell(row, 6).Value = Math.Round(entry.TotalSdl, 4);
+                sheet.Cell(row, 7).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
                 row++;
                 count++;
             }
             if (entry.Ll > 0.0)
             {
-                sheet.Cell(row, 1).Value = (XLCellValue)entry.Story;
-                sheet.Cell(row, 2).Value = (XLCellValue)entry.Label;
-                sheet.Cell(row, 3).Value = (XLCellValue)entry.UniqueName;
-                sheet.Cell(row, 4).Value = (XLCellValue)entry.LlPattern;
-                sheet.Cell(row, 5).Value = (XLCellValue)"Area";
-                sheet.Cell(row, 6).Value = (XLCellValue)Math.Round(entry.Ll, 4);
-                sheet.Cell(row, 7).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+                sheet.Cell(row, 1).Value = entry.Story;
+                sheet.Cell(row, 2).Value = entry.Label;
+                sheet.Cell(row, 3).Value = entry.UniqueName;
+                sheet.Cell(row, 4).Value = entry.LlPattern;
+                sheet.Cell(row, 5).Value = "Area";
+                sheet.Cell(row, 6).Value = Math.Round(entry.Ll, 4);
+                sheet.Cell(row, 7).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
                 row++;
                 count++;
             }
@@ -436,9 +436,9 @@ public static partial class EtabsExporter
         int row = 4;
         foreach (string name in names)
         {
-            sheet.Cell(row, 1).Value = (XLCellValue)name;
-            sheet.Cell(row, 2).Value = (XLCellValue)"No";
-            sheet.Cell(row, 3).Value = (XLCellValue)Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
+            sheet.Cell(row, 1).Value = name;
+            sheet.Cell(row, 2).Value = "No";
+            sheet.Cell(row, 3).Value = Guid.NewGuid().ToString().ToLower(CultureInfo.InvariantCulture);
             row++;
         }
     }
