@@ -397,7 +397,7 @@ public class MaterialWorkbookExporter
     }
 
     /// <summary>
-    /// Uses the same column layout as the steel sheet, minus FinalSlope, and with different fixed
+    /// Uses the same column layout as the steel sheet, minus SRup, and with different fixed
     /// strain values.
     /// </summary>
     private static void BuildRebarProps(XLWorkbook wb, IReadOnlyList<RebarMaterial> rebar)
@@ -413,7 +413,7 @@ public class MaterialWorkbookExporter
         ws.Cell(2, 7).Value = "SSHysType";
         ws.Cell(2, 8).Value = "SHard";
         ws.Cell(2, 9).Value = "SMax";
-        ws.Cell(2, 10).Value = "SRup";
+        ws.Cell(2, 10).Value = "FinalSlope";
         ws.Cell(3, 2).Value = "psi";
         ws.Cell(3, 3).Value = "psi";
         ws.Cell(3, 4).Value = "psi";

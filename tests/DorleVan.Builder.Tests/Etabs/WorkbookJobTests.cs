@@ -27,6 +27,10 @@ public class WorkbookJobTests
                 Enumerable.Range(4, 3).Select(r => (materials.Cell(r, 1).GetString(), materials.Cell(r, 2).GetString())));
             Assert.True(materials.Cell(7, 1).IsEmpty());
             Assert.Equal(30000, wb.Worksheet("Concrete Materials 01 - General").Cell(4, 2).GetDouble());
+            // The rebar sheet's last strain columns: hardening and ultimate strain, then the final slope.
+            var rebar = wb.Worksheet("Material Prop 03a - Steel Data");
+            Assert.Equal(new[] { ("SHard", 0.01), ("SMax", 0.09), ("FinalSlope", -0.1) },
+                Enumerable.Range(8, 3).Select(c => (rebar.Cell(2, c).GetString(), rebar.Cell(4, c).GetDouble())));
             var sizes = wb.Worksheet("Rebar Sizes");
             Assert.Equal(new[] { ("T12", 1.13), ("T16", 2.01) },
                 Enumerable.Range(4, 2).Select(r => (sizes.Cell(r, 1).GetString(), sizes.Cell(r, 3).GetDouble())));
