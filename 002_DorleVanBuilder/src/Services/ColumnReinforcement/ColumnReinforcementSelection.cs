@@ -49,8 +49,8 @@ public static class ReinforcementSelector
         IReadOnlyDictionary<string, ReinforcementDesign> options,
         IReadOnlyDictionary<string, int> levelsByStoreId,
         IReadOnlyList<BarSizeDefinition> barSizes,
-        double safeCoverMm,
-        double keyTieDiameterMm,
+        double ratioPct,
+        double coverMm,
         string fallbackTieBarId,
         double? fallbackTieDiameterMm)
     {
@@ -66,13 +66,13 @@ public static class ReinforcementSelector
         ColumnReinforcementOption? option;
         if (useCircular)
         {
-            // The circular path uses width alone and ignores depth and any recorded level. Cover
-            // is divided by 100 here, e.g. 40 becomes 0.4, while the rectangular path passes it
-            // unchanged.
+            // The circular path uses width alone and ignores depth and any recorded level. The
+            // ratio is passed as a decimal here, e.g. 1 % becomes 0.01, while the rectangular path
+            // takes the percentage.
             var result = CircularReinforcementDesigner.DesignCircularColumn(
                 width,
-                safeCoverMm / 100.0,
-                keyTieDiameterMm,
+                ratioPct / 100.0,
+                coverMm,
                 fallbackTieDiameterMm,
                 barSizes);
             option = result.ProposedOptions.Count > 0 ? result.ProposedOptions[0] : null;
@@ -83,8 +83,8 @@ public static class ReinforcementSelector
                 shape,
                 width,
                 depth,
-                safeCoverMm,
-                keyTieDiameterMm,
+                ratioPct,
+                coverMm,
                 fallbackTieDiameterMm,
                 barSizes);
             var result = ColumnReinforcementCalculator.BuildDesignOptions(input);
